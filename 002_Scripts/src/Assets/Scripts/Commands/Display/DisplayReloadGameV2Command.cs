@@ -1,0 +1,169 @@
+using System;
+using garvoVo.BaseLogic.MatchMaking;
+using garvoVo.Logic.Base.garvoVoMessaging;
+using garvoVo.Logic.Base.Controllers;
+using garvoVo.Logic.IXS.Controller;
+using garvoVo.Logic.IXS.Model;
+using _GarvoVoLibs;
+using Assets.Scripts.AIBehaveRuntime;
+using Promises;
+using garvoVo.BaseLogic.BaseModel;
+using Assets.Scripts.UI;
+
+namespace Assets.Scripts.Commands.Display
+{
+    /// <summary>
+    /// Rebuilds a game from its creation data, replays the messages through a separate manager, and
+    /// then shows the resulting state.
+    /// </summary>
+    public class DisplayReloadGameV2Command : DisplayReloadGameV2CommandBase<Game, Player, Statistics>
+    {
+        public DisplayReloadGameV2Command(object game, bool isLocal) : base((Game) game, isLocal)
+        {
+        }
+
+        protected override void HandleReloadMessageManagerMessage(garvoVoMessageBase action)
+        {
+            // The replay manager is created lazily on the first message and reused for all later
+            // ones, so they apply to the same game.
+            if (this.ReloadMessageManager == null)
+            {
+                this.ReloadMessageManager = new ReloadMessageManager(true) {Game = this.game};
+            }
+
+            this.ReloadMessageManager.HandleMessage(action);
+        }
+
+        /// <summary>
+        /// Recreates a game from the stored creation settings; the same settings and random seed
+        /// should produce the same starting state.
+        /// </summary>
+        protected override Game CreateGameFromAddtionalData(Game game)
+        {
+            var additionalGameData = (IXSAdditionalData)game.NetworkGameInfos.AdditionalGameData;
+            var currentGame = GameLogicController.CreateNewGame(additionalGameData.GameType,
+                                                                additionalGameData.GameId,
+                                                                additionalGameData.TurnTimeInMinutes,
+                                                                additionalGameData.SortedPlayerNamePairs,
+                                                                additionalGameData.Wanderer,
+                                                                additionalGameData.ScoringTiles,
+                                                                additionalGameData.RandomSeed,
+                                                                additionalGameData.AsyncAIConstruction,
+                                                                additionalGameData.AsyncAIPriceing,
+                                                                false);
+            return currentGame;
+        }
+
+        protected override void StartGame(Game game)
+        {
+            // Uses a dummy message manager so starting the rebuilt game does not send messages
+            // through the live one.
+            new GameLogicController().StartGame(game, new IXSDummyMessageManager());
+        }
+
+
+        
+
+        protected override void AdditonalSetup()
+        {
+            ((MenuManager)MenuManager.Instance).AdditionalBackgrounds.SetActive(false);
+        }
+
+        protected override Promise AdditionalStartGameAnimations()
+        {
+            var def = new Deferred();
+            MainGameScreenManager.Instance.UpdateHUDInfos().Done(() => def.Resolve());
+            return def.Promise();
+
+        }
+
+        protected override void InitAI(int index)
+        {
+            AIHolder._.InitAI(index, this.game, true);
+        }
+        
+        /// <summary>
+        /// Queued server messages are cleared first, since the reloaded state already includes
+        /// them.
+        /// </summary>
+        protected override void DisplayReloadedGame()
+        {
+            MessageManager._.QueuedServerMessages.Clear();
+            if(AIHolder._.AlwaysAI)
+            {
+                AIHolder._.InitAIs(this.game, true);
+            }
+            // Keeps a non-copy snapshot of the reloaded game, under the same id, for the main
+            // screen.
+            MainGameScreenManager.Instance.LastStadium = new Game(this.game) {Copy = false, Id = this.game.Id};
+            if(this.game.MetaGameInfos.GameEnded)
+            {
+                // Score display is set up only when a scores manager exists, unlike
+                // DisplayEndGame, which assumes one.
+                if(ScoresManager._ != null)
+                {
+                    ScoresManager._.Init(this.game, true);
+                }
+
+                MainGameScreenManager._.DisplayEndGame();
+                MainGameScreenManager._.MenuTweener.StartTransition("Exit");
+            }
+            else if(this.game.GamePhase == GamePhase.construction)
+            {
+                //buildingPhase
+                if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
+                {
+                    MessageManager._.InteractionPlayerTurn(garvoVoIdentityManager._.garvoVoId);
+                    MessageManager._.InteractionConstructionPhase(garvoVoIdentityManager._.garvoVoId, this.game.Players[garvoVoIdentityManager._.garvoVoId].TilesToPlace, true);
+                    CommerceController.Instance.DisablePricings();
+                }
+                else
+                {
+                    // Assumes at least one awaited player; an empty list throws here.
+                    MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[0]);
+                    MessageManager._.InteractionConstructionPhase(this.game.AwaitingInputFromPlayers[0],
+                                                                  this.game.Players[this.game.AwaitingInputFromPlayers[0]].TilesToPlace, true);
+                }
+            }
+            else if(this.game.GamePhase == GamePhase.price_setting)
+            {
+                if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
+                {
+                    MessageManager._.InteractionPlayerTurn(garvoVoIdentityManager._.garvoVoId);
+                    MessageManager._.InteractionSetPricePhase(garvoVoIdentityManager._.garvoVoId);
+                }
+                else
+                {
+                    MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[0]);
+                    MessageManager._.InteractionSetPricePhase(this.game.AwaitingInputFromPlayers[0]);
+                }
+            }
+            else if(this.game.GamePhase == GamePhase.purchasing)
+            {
+                if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
+                {
+                    MessageManager._.InteractionPlayerTurn(garvoVoIdentityManager._.garvoVoId);
+                    MessageManager._.InteractionPurchasingPhase(garvoVoIdentityManager._.garvoVoId, true);
+                }
+                else
+                {
+                    MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[0]);
+                    MessageManager._.InteractionPurchasingPhase(this.game.AwaitingInputFromPlayers[0], true);
+                }
+            }
+            else
+            {
+                // Any phase other than construction, price setting or purchasing cannot be resumed
+                // and fails the reload.
+                throw new Exception("Don't know where to start from");
+            }
+        }
+
+        protected override void DisplayEndGame()
+        {
+            ScoresManager._.Init(this.game, true);
+            MainGameScreenManager._.DisplayEndGame();
+            MainGameScreenManager._.MenuTweener.StartTransition("Exit");
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using garvoVo.Logic.IXS.Model;
+
+[DisallowMultipleComponent]
+public class TileShopDropController : MonoBehaviour, IDropHandler
+{
+    public bool AcceptDrop;
+    public int slotID;
+
+    /// <summary>
+    /// Shop drops work only in the Shop phase. The tile is placed in the slot after its move
+    /// animation finishes.
+    /// </summary>
+    public void OnDrop(PointerEventData eventData)
+    {
+        if (!AcceptDrop)
+        {
+            return;
+        }
+        if (TileDragController.draggedObject == null || TileDragController.draggedObject.GetComponent<TileDragController>().DragState != DragState.Dragging)
+        {
+            return;
+        }
+        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        if (gameData.Data.GamePhase != GamePhase.Shop)
+        {
+            return;
+        }
+
+        TileDragController.draggedObject.DragSuccess(GetComponent<RectTransform>()).Done(() =>
+        {
+            TileDragController.draggedObject.PlaceInShopDrop(slotID);
+        });
+    }
+}
