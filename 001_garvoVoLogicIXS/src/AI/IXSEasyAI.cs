@@ -4,7 +4,6 @@ using System.Linq;
 using garvoVo.Logic.IXS.Model;
 using garvoVo.Logic.IXS.Model.Actions;
 using garvoVo.BaseLogic.AI;
-using garvoVo.Logic.IXS.Misc;
 
 namespace garvoVo.Logic.IXS.AI
 {

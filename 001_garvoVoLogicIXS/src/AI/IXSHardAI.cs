@@ -588,7 +588,7 @@ namespace garvoVo.Logic.IXS.AI
                     double pointsPerScroll = scrollGain / scrollRequired;
 
                     // If we have nothing, approximate as some of us have zero and some of us have one?
-                    double remainingObjects = player.LandscapeObjects[(int)scrollType] + (2 * IXSBaseAI.aiParameters[aiPersonality, (int)eParameters.scrollPredictedRemainingObjAt0] * IXSBaseAI.averageObjectsPerTile[(int)scrollType] * turnsToUse);
+                    double remainingObjects = player.LandscapeObjects[(int)scrollType] + (2 * IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.ACTIVELY_SEEKING_OBJECT_FACTOR] * IXSBaseAI.averageObjectsPerTile[(int)scrollType] * turnsToUse);
                     toReturn += pointsPerScroll * remainingObjects;
                 }
             }
@@ -664,7 +664,7 @@ namespace garvoVo.Logic.IXS.AI
                             + BROCHS_POINTS_PER_ROUND * decayFactors;
                         break;
                     case (int)(ScoringType.EconomicSportCompetition):
-                        int castle = player.LandscapeObjects[(int)LandscapeObjectType.Castle],
+                        int castle = player.LandscapeObjects[(int)LandscapeObjectType.Farm],
                             lh = player.LandscapeObjects[(int)LandscapeObjectType.Lighthouse],
                             buildings = player.LandscapeObjects[(int)LandscapeObjectType.Broch];
 
@@ -749,7 +749,7 @@ namespace garvoVo.Logic.IXS.AI
             {
                 // A region with exactly one open edge earns a tuned bonus.
                 if (r.OpenEdges == 1)
-                    playerScore += IXSBaseAI.aiParameters[aiPersonality, (int)eParameters.startLocationPoints];
+                    playerScore += IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.ONE_OPEN_EDGE];
             }
             return playerScore;
         }

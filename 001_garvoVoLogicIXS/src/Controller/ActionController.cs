@@ -770,9 +770,8 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         private static void ExecuteConstructionPhaseAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             ConstructionPhaseAction constructionPhaseAction = (ConstructionPhaseAction) action;
-            // What gets saved is AwaitingEndTurnFromPlayers, yet the undo writes it back into
-            // AwaitingInputFromPlayers.
-            constructionPhaseAction.OldAwaigingInputFromPlayers = new List<Guid>(game.AwaitingEndTurnFromPlayers);
+            // Saves AwaitingInputFromPlayers, which the undo writes back.
+            constructionPhaseAction.OldAwaigingInputFromPlayers = new List<Guid>(game.AwaitingInputFromPlayers);
             game.AwaitingInputFromPlayers.Clear();
 
             // The marker goes in first and the action on top, so undoing this step stops right

@@ -38,7 +38,7 @@ namespace garvoVo.Logic.IXS.Controller
                     AxeIndex = -1,
                     MaxWandererActions = 2,
                     Regions = new Dictionary<int, Region>(),
-                    RoundScoringActions = new List<Actions.IXSActionBase>(),
+                    RoundScoringActions = new List<Model.Actions.IXSActionBase>(),
                     TileList = new List<int>(),
                     TilePrices = new List<int>(3),
                     TilesToPlace = new List<int>(),

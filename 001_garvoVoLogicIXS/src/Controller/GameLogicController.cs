@@ -5,7 +5,6 @@ using garvoVo.BaseLogic.BaseController;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.garvoVoMessaging;
 using garvoVo.BaseLogic.MatchMaking;
-using garvoVo.BaseLogic.Social;
 using garvoVo.Logic.IXS.AI;
 using garvoVo.Logic.IXS.Model;
 using garvoVo.Logic.IXS.Model.Actions;

@@ -1,4 +1,3 @@
-using garvoVo.Logic.IXS.Misc;
 using System;
 
 namespace garvoVo.Logic.IXS.Model

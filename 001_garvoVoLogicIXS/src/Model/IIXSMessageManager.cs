@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using garvoVo.Logic.IXS.Model.Actions;
 using garvoVo.BaseLogic.BaseController;
 using garvoVo.Logic.IXS.Model.Preconditions;
-using garvoVo.Logic.IXS.Misc;
 
 #endregion
 

@@ -1,9 +1,6 @@
 using System;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.Logic.IXS.Model.Actions;
-using garvoVo.Logic.IXS.Model.ScoringCards;
-using garvoVo.Logic.IXS.Tools.Extensibility;
-using garvoVo.Logic.IXS.Tools.Extensibility.Attributes;
 
 namespace garvoVo.Logic.IXS.Model
 {

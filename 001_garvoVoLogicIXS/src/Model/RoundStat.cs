@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.Logic.IXS.Model.Actions;
-using garvoVo.Logic.IXS.Tools.Extensibility;
 
 namespace garvoVo.Logic.IXS.Model
 {
