@@ -19,6 +19,7 @@ namespace garvoVo.BaseLogic.BaseModel
     /// <summary>A game as the base logic knows it.</summary>
     public interface IBaseGameBase
     {
+        Guid Id { get; }
         MetaGameInfos MetaGameInfos { get; }
     }
 
