@@ -54,9 +54,19 @@ namespace garvoVo.Logic.IXS.AI
             GameLogicController.RequestUndo(game);
         }
 
+        /// <summary>
+        /// Ends the turn at once. Copies prompt nobody to build, so the next awaited builder is
+        /// asked here.
+        /// </summary>
         public override void InteractionEndTurn(Guid playerId)
         {
-            if (!game.StopContinuing) RequestEndTurn(playerId);
+            if (game.StopContinuing) return;
+            RequestEndTurn(playerId);
+            if (game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Count > 0)
+            {
+                Guid next = game.AwaitingInputFromPlayers[0];
+                InteractionConstructionPhase(next, new List<int>(game.Players[next].TilesToPlace), false);
+            }
         }
 
         public override void InteractionSetPricePhase(Guid playerId)

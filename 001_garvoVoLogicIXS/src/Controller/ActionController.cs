@@ -88,6 +88,8 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         private static void UndoContinueAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             ContinueAction a = (ContinueAction) action;
+            // A continue within purchasing prompted the next buyer, who is no longer awaited.
+            if (a.OldGamePhase == GamePhase.PurchasingPhase && game.GamePhase == GamePhase.PurchasingPhase) game.AwaitingInputFromPlayers.Remove(game.GetNextPlayerInOrder(activeplayer.Id));
             if (game.GamePhase == GamePhase.IncomePhase) game.PlayerOrder = game.GetPriorPlayerOrder(game.PlayerOrder[0]);
             game.GamePhase = a.OldGamePhase;
             if (game.GamePhase == GamePhase.ScoringPhase) game.CurrentRoundIndex--;
