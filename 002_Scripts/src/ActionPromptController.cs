@@ -43,13 +43,13 @@ public class ActionPromptController : zfMonoBehaviourSingleton<ActionPromptContr
         // Phases not listed leave the key as "actionPrompt" alone.
         switch (phase)
         {
-            case GamePhase.SettingPrice:
+            case GamePhase.SetPricePhase:
                 locString = locString + "SetPrice";
                 break;
-            case GamePhase.TilePurchase:
+            case GamePhase.PurchasingPhase:
                 locString = locString + "PurchaseTile";
                 break;
-            case GamePhase.TilePlacement:
+            case GamePhase.ConstructionPhase:
                 locString = locString + "PlaceTiles";
                 break;
             case GamePhase.WaitingForPlayers:

@@ -110,7 +110,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         if (!Active) return;
         // Refuses to end the turn while a tile is still being dragged, since the purchase path
         // below reads the dragged object.
-        if (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != TileDragController.DragState.Idle) return;
+        if (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.Idle) return;
 
         // Reset action prompt marker
         zfMonoBehaviourSingleton<CommerceController>.Instance.SetActiveMarker(false);
@@ -123,7 +123,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         zfMonoBehaviourSingleton<ActionPromptController>.Instance.HideActionPrompt();
 
         // Only actually do something if the player is actually in the correct phase and his action is finished
-        if (gd.Data.GamePhase == GamePhase.Pricing) {
+        if (gd.Data.GamePhase == GamePhase.SetPricePhase) {
             // In tutorial mode players don't actually want to gain/lose money, so cancel this action and go to next tutorial step
             if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial) {
                 // Only tutorial step 13 may end a pricing turn; every other tutorial step ignores
@@ -147,7 +147,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
                 zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);
             }
 
-        } else if (gd.Data.GamePhase == GamePhase.Purchasing) {
+        } else if (gd.Data.GamePhase == GamePhase.PurchasingPhase) {
             if (purchase) {
                 purchase = false;
                 Db.Log("Purchase: " + currentPlayer + " " + otherPlayer + " " + purchaseTileID);
@@ -221,7 +221,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
                 MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
                 zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
             }
-        } else if (gd.Data.GamePhase == GamePhase.Construction) {
+        } else if (gd.Data.GamePhase == GamePhase.ConstructionPhase) {
             // Copied before the asynchronous Confirm so the later callback ends the turn for this
             // player even if currentPlayer changes meanwhile.
             var playerId = currentPlayer;

@@ -55,9 +55,9 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
         var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
 
         // Exactly one panel matches the current phase; any other phase shows none.
-        pricingHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.Pricing);
-        purchaseHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.Purchasing);
-        constructionHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.Construction);
+        pricingHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);
+        purchaseHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.PurchasingPhase);
+        constructionHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
 
         // Transition in
         Go.to(group, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {

@@ -491,7 +491,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
     public void ShowPlayerMap()
     {
         // Ignored while a tile is being dragged.
-        if (!Interactable || (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != TileDragController.DragStates.free))
+        if (!Interactable || (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.Idle))
             return;
 
         // During the tutorial, only steps 6 and 7 allow switching maps.
@@ -503,7 +503,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 garvoVo.Logic.IXS.Model.Player,
 garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         // Tiles on hand are returned before the view leaves the shopping map.
-        if (g.Data.GamePhase == GamePhase.tileShopping)
+        if (g.Data.GamePhase == GamePhase.PurchasingPhase)
         {
             zfMonoBehaviourSingleton<TileSlotController>.Instance.ReturnAllTiles();
         }

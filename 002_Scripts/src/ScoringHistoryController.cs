@@ -50,7 +50,7 @@ public class ScoringHistoryController : zfMonoBehaviourSingleton<ScoringHistoryC
 			var avatar = avatars[j];
 
 			var timerGroup = timers[j].transform.parent.GetComponent<CanvasGroup>();
-			if (gData.Data.MetaGameInfos.GameType == GameType.hotseat || gData.Data.MetaGameInfos.GameType == GameType.passnplay)
+			if (gData.Data.MetaGameInfos.GameType == GameType.SinglePlayerHotseat)
 			{
 				timerGroup.alpha = 0;
 			}
@@ -189,7 +189,7 @@ public class ScoringHistoryController : zfMonoBehaviourSingleton<ScoringHistoryC
 			var timerGroup = timers[j].transform.parent.GetComponent<CanvasGroup>();
 			// The timer is hidden in shared-device games and for the active local player; other
 			// players show their remaining turn time quota.
-			if (gameData.Data.MetaGameInfos.GameType == GameType.hotseat || gameData.Data.MetaGameInfos.GameType == GameType.passnplay || order[j] == MainGameScreenManager.Instance.ActiveLocalPlayer)
+			if (gameData.Data.MetaGameInfos.GameType == GameType.SinglePlayerHotseat || order[j] == MainGameScreenManager.Instance.ActiveLocalPlayer)
 			{
 				timerGroup.alpha = 0;
 			}

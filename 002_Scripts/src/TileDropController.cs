@@ -198,7 +198,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
             return;
         }
         GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
-        if (gameData.Data.GamePhase != GamePhase.InGame)
+        if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
         }
@@ -256,7 +256,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     public void OnPointerEnter(PointerEventData eventData)
     {
         GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
-        if (gameData.Data.GamePhase != GamePhase.InGame)
+        if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
         }
@@ -329,7 +329,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     public void OnPointerExit(PointerEventData eventData)
     {
         GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
-        if (gameData.Data.GamePhase != GamePhase.InGame)
+        if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
         }

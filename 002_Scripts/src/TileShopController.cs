@@ -79,7 +79,7 @@ public class TileShopController : MonoBehaviour
         GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
         List<int> tileBuffer = new List<int>();
 
-        if (gameData.Data.GamePhase == GamePhase.InGame)
+        if (gameData.Data.GamePhase == GamePhase.ConstructionPhase)
         {
             // In game, the buffer holds tiles still to place, followed by tiles with placement
             // orders that are not yet in the list.
@@ -100,7 +100,7 @@ public class TileShopController : MonoBehaviour
         {
             if (player.AvailableTiles.Count > i) //Grab from available tiles
             {
-                if (gameData.Data.GamePhase != GamePhase.Shop)
+                if (gameData.Data.GamePhase != GamePhase.PurchasingPhase)
                 {
                     tiles[i].Setup(player.Id, i, player.AvailableTiles[i]);
                 }else
@@ -126,7 +126,7 @@ public class TileShopController : MonoBehaviour
                 }
             }else
             {
-                if(gameData.Data.GamePhase == GamePhase.InGame) //In case we are in game we grab from our buffer.
+                if(gameData.Data.GamePhase == GamePhase.ConstructionPhase) //In case we are in game we grab from our buffer.
                 {
                     if(tileBuffer.Count > i)
                     {

@@ -21,6 +21,7 @@ namespace garvoVo.BaseLogic.BaseModel
     {
         Guid Id { get; }
         MetaGameInfos MetaGameInfos { get; }
+        NetworkGameInfos NetworkGameInfos { get; set; }
     }
 
     public interface IGameStatistics

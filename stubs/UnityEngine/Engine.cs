@@ -338,7 +338,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
-                    if (!f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                    if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                     {
                         yield return f;

@@ -55,6 +55,11 @@ namespace garvoVo.Logic.IXS.Model
         /// <summary>
         /// Final scoring once the game is over, separate from the scoring of each round.
         /// </summary>
-        EndScoringPhase
+        EndScoringPhase,
+
+        /// <summary>
+        /// Not a phase of the rules: the client's prompt when nothing is affordable in a purchasing turn.
+        /// </summary>
+        WaitingForPlayers
     }
 }

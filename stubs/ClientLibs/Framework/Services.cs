@@ -34,17 +34,15 @@ public class garvoVoIdentityManager : zfMonoBehaviourSingleton<garvoVoIdentityMa
 }
 
 /// <summary>Profile pictures by address, loaded once.</summary>
-public class ProfilePicsRepo
+public class ProfilePicsRepo : zfMonoBehaviourSingleton<ProfilePicsRepo>
 {
-    public static readonly ProfilePicsRepo Instance = new ProfilePicsRepo();
-
     private readonly Dictionary<string, Texture> pictures = new Dictionary<string, Texture>();
 
     public Promise<Tuple<string, Texture>> GetProfilePic(string url)
     {
         var def = new Deferred<Tuple<string, Texture>>();
         var key = url ?? string.Empty;
-        if (!pictures.TryGetValue(key, out var picture)) pictures[key] = picture = new Texture2D(1, 1);
+        if (!pictures.TryGetValue(key, out var picture)) pictures[key] = picture = new Texture();
         def.Resolve(Tuple.Create(url, picture));
         return def.Promise();
     }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class zfUGUITweener : MonoBehaviour
 {
-    public float Duration = 0.4f;
+    private const float Duration = 0.4f;
 
     public void StartTransition(string name, Action onComplete = null)
     {

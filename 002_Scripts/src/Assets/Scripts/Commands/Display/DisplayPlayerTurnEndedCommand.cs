@@ -44,7 +44,7 @@ namespace Assets.Scripts.Commands.Display
                 TurnOrderController.Instance.CheckReady(PlayerId);
                 // During price setting there is no hand-over yet, so the command finishes here
                 // without picking a next player.
-                if (game.Data.GamePhase == GamePhase.price_setting)
+                if (game.Data.GamePhase == GamePhase.SetPricePhase)
                 {
                     def.Resolve();
                     return def.Promise();
@@ -69,11 +69,11 @@ namespace Assets.Scripts.Commands.Display
                     {
                         switch (game.Data.GamePhase)
                         {
-                            case GamePhase.price_setting:
+                            case GamePhase.SetPricePhase:
                                 PlayerShopController.Instance.Setup();
                                 HotSeatBlend._.Show(false).Done(() => def.Resolve());
                                 break;
-                            case GamePhase.purchasing:
+                            case GamePhase.PurchasingPhase:
                                 MapController.Instance.SwitchAnimation(nextPlayer, "swap players").Done(() =>
                                 {
                                     TileSlotController.Instance.SpawnTiles(nextPlayer, instantUpdate).Done(() =>
@@ -100,7 +100,7 @@ namespace Assets.Scripts.Commands.Display
                                     });
                                 });
                                 break;
-                            case GamePhase.construction:
+                            case GamePhase.ConstructionPhase:
                                 TileSlotController.Instance.SpawnTiles(nextPlayer, instantUpdate).Done(() =>
                                 {
                                     CommerceController.Instance.UpdateData(nextPlayer);

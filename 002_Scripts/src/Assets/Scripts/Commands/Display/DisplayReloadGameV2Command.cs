@@ -4,6 +4,7 @@ using garvoVo.Logic.Base.garvoVoMessaging;
 using garvoVo.Logic.Base.Controllers;
 using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Messages;
 using _GarvoVoLibs;
 using Assets.Scripts.AIBehaveRuntime;
 using Promises;
@@ -28,7 +29,7 @@ namespace Assets.Scripts.Commands.Display
             // ones, so they apply to the same game.
             if (this.ReloadMessageManager == null)
             {
-                this.ReloadMessageManager = new ReloadMessageManager(true) {Game = this.game};
+                this.ReloadMessageManager = new ReloadMessageManager() {Game = this.game};
             }
 
             this.ReloadMessageManager.HandleMessage(action);
@@ -48,8 +49,8 @@ namespace Assets.Scripts.Commands.Display
                                                                 additionalGameData.Wanderer,
                                                                 additionalGameData.ScoringTiles,
                                                                 additionalGameData.RandomSeed,
-                                                                additionalGameData.AsyncAIConstruction,
                                                                 additionalGameData.AsyncAIPriceing,
+                                                                additionalGameData.AsyncAIConstruction,
                                                                 false);
             return currentGame;
         }
@@ -108,7 +109,7 @@ namespace Assets.Scripts.Commands.Display
                 MainGameScreenManager._.DisplayEndGame();
                 MainGameScreenManager._.MenuTweener.StartTransition("Exit");
             }
-            else if(this.game.GamePhase == GamePhase.construction)
+            else if(this.game.GamePhase == GamePhase.ConstructionPhase)
             {
                 //buildingPhase
                 if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
@@ -125,7 +126,7 @@ namespace Assets.Scripts.Commands.Display
                                                                   this.game.Players[this.game.AwaitingInputFromPlayers[0]].TilesToPlace, true);
                 }
             }
-            else if(this.game.GamePhase == GamePhase.price_setting)
+            else if(this.game.GamePhase == GamePhase.SetPricePhase)
             {
                 if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
                 {
@@ -138,7 +139,7 @@ namespace Assets.Scripts.Commands.Display
                     MessageManager._.InteractionSetPricePhase(this.game.AwaitingInputFromPlayers[0]);
                 }
             }
-            else if(this.game.GamePhase == GamePhase.purchasing)
+            else if(this.game.GamePhase == GamePhase.PurchasingPhase)
             {
                 if(this.game.AwaitingInputFromPlayers.Contains(garvoVoIdentityManager._.garvoVoId))
                 {

@@ -110,7 +110,7 @@ namespace Assets.Scripts.Commands.Display
                         // orders yet; otherwise the command just resolves.
                         if (game.Data.Players[PlayerId].TilePlacementOrders.Count == 0)
                         {
-                            ActionPromptController.Instance.ShowActionPrompt(GamePhase.TilePlacementPhase);
+                            ActionPromptController.Instance.ShowActionPrompt(GamePhase.ConstructionPhase);
                             TileSlotController.Instance.SpawnTiles(game.Data.Players[PlayerId], true, false).Done(() =>
                             {
                                 if (reload)

@@ -50,7 +50,7 @@ namespace Assets.Scripts.Commands.Display
                 }
 
                 // Only the pricing phase swaps the hot-seat view; other phases end here.
-                if(game.Data.GamePhase != GamePhase.PricingPhase)
+                if(game.Data.GamePhase != GamePhase.SetPricePhase)
                 {
                     def.Resolve();
                     return def.Promise();

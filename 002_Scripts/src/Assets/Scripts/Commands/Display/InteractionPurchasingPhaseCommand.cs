@@ -148,7 +148,7 @@ namespace Assets.Scripts.Commands.Display
                             // the prompt for that case is shown.
                             if (min > player.Gold)
                             {
-                                ActionPromptController.Instance.ShowActionPrompt(GamePhase.TilePurchasingPhase);
+                                ActionPromptController.Instance.ShowActionPrompt(GamePhase.WaitingForPlayers);
 
                             }
                             else

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a tile is being dragged.
+/// </summary>
+public enum DragState
+{
+    Idle,
+    Dragging
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using garvoVo.Logic.IXS.Model;
+using Promises;
+
+/// <summary>
+/// The game screen: which local seat it shows (the hot-seat view), which phase it shows, the
+/// snapshot of the game at the first local turn of each phase, and the tutorial's state.
+/// </summary>
+public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenManager>
+{
+    /// <summary>
+    /// The menu's transitions: Exit while a game is on screen, Enter back in the menu.
+    /// </summary>
+    public zfUGUITweener MenuTweener;
+
+    /// <summary>
+    /// The kind of guided game (TutorialType as int), or -1 for a free game.
+    /// </summary>
+    public int Tutorial = -1;
+    public int TutorialStep;
+
+    /// <summary>
+    /// The phase of the last snapshot.
+    /// </summary>
+    public GamePhase lastSave = GamePhase.None;
+    public Game LastStadium;
+    public string End_Reason;
+
+    private GamePhase shownPhase = GamePhase.None;
+
+    public Guid ActiveLocalPlayer { get; private set; }
+
+    public bool InTutorial
+    {
+        get { return Tutorial > -1; }
+    }
+
+    /// <summary>
+    /// Shows the seat's view if it is a local seat; with no local seat, the first seat shown stays.
+    /// Returns whether the shown seat changed.
+    /// </summary>
+    public bool SetActiveLocalPlayer(Guid playerId, bool instantUpdate, string reason, bool animate = true)
+    {
+        var local = GameHolder.Instance.GetCurrentGameData().LocalPlayers;
+        if (local.Count > 0 ? playerId == ActiveLocalPlayer || !local.Contains(playerId) : ActiveLocalPlayer != Guid.Empty)
+        {
+            return false;
+        }
+        ActiveLocalPlayer = playerId;
+        return true;
+    }
+
+    /// <summary>
+    /// Whether the screen already shows the phase; from now on it does.
+    /// </summary>
+    public bool CheckGamePhase(GamePhase phase)
+    {
+        bool shown = shownPhase == phase;
+        shownPhase = phase;
+        return shown;
+    }
+
+    public Promise UpdateHUDInfos()
+    {
+        var def = new Deferred();
+        TurnOrderController.Instance.UpdateInfos();
+        def.Resolve();
+        return def.Promise();
+    }
+
+    public void AdvanceTutorial()
+    {
+        TutorialStep++;
+    }
+
+    public void ToMainMenuClicked()
+    {
+        MenuTweener.StartTransition("Enter");
+    }
+
+    /// <summary>
+    /// Opens the game-over screen with the players by final score.
+    /// </summary>
+    public void DisplayEndGame()
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        GameOverScreen.Instance.GameOver(game.PlayerGuidsSorted.OrderByDescending(id => game.Players[id].Score).ToList());
+    }
+}

@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.Commands;
+using Assets.Scripts.Commands.Display;
+using Assets.Scripts.IXSHubs;
+using garvoVo.Logic.Base.garvoVoMessaging;
+using garvoVo.Logic.IXS.Model;
+using _GarvoVoLibs;
+
+/// <summary>
+/// The client's message manager: each call of the rules, the UI or an AI becomes its command,
+/// queued and run one at a time on the frame step; the next one starts when the last one's
+/// promise settles. Calls may come on any thread (the AI thinks on pool threads).
+/// </summary>
+public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMessageManager
+{
+    /// <summary>
+    /// The game's server hub.
+    /// </summary>
+    public static garvoVoGameIXSHub GameHub = new garvoVoGameIXSHub();
+
+    /// <summary>
+    /// Messages of the game's server that wait to be shown.
+    /// </summary>
+    public Queue<garvoVoMessageBase> QueuedServerMessages = new Queue<garvoVoMessageBase>();
+
+    private readonly Queue<ICommand> commands = new Queue<ICommand>();
+    private bool running;
+
+    /// <summary>
+    /// Runs queued commands until one is still busy.
+    /// </summary>
+    private void Update()
+    {
+        while (true)
+        {
+            ICommand command;
+            lock (commands)
+            {
+                if (running || commands.Count == 0)
+                {
+                    return;
+                }
+                command = commands.Dequeue();
+                running = true;
+            }
+            command.Execute().Done(e => Finish()).Fail(e =>
+            {
+                Db.LogException(e.Message, e);
+                Finish();
+            });
+        }
+    }
+
+    private void Finish()
+    {
+        lock (commands)
+        {
+            running = false;
+        }
+    }
+
+    private void Enqueue(ICommand command)
+    {
+        lock (commands)
+        {
+            commands.Enqueue(command);
+        }
+    }
+
+    public void DisplayVictory(List<Guid> scoreorder)
+    {
+        Enqueue(new DisplayVictoryCommand(scoreorder));
+    }
+
+    public void DisplaySetTilePrices(Guid playerId, List<int> prices)
+    {
+        Enqueue(new DisplaySetTilePricesCommand(playerId, prices));
+    }
+
+    public void DisplayPlayerTurnEnded(Guid playerId)
+    {
+        Enqueue(new DisplayPlayerTurnEndedCommand(playerId));
+    }
+
+    public void DisplayTilePurchased(Guid buyingplayerId, Guid fromplayerId, int pieceId, int cost)
+    {
+        Enqueue(new DisplayTilePurchasedCommand(buyingplayerId, fromplayerId, pieceId, cost));
+    }
+
+    public void DisplayTileSaved(Guid playerId, int tileId)
+    {
+        Enqueue(new DisplayTileSavedCommand(playerId, tileId));
+    }
+
+    public void DisplayAddedLandscapeObjects(Guid playerId, List<int> newObjects)
+    {
+        Enqueue(new DisplayAddedLandscapeObjectsCommand(playerId, newObjects));
+    }
+
+    public void DisplayCastleRoadScore(Guid playerId, int tileId, int score)
+    {
+        Enqueue(new DisplayCastleRoadScoreCommand(playerId, tileId, score));
+    }
+
+    public void DisplayTileSquareScore(Guid playerId, int topleftindex, int toprightindex, int bottomleftindex, int bottomrightindex, int score)
+    {
+        Enqueue(new DisplayTileSquareScoreCommand(playerId, topleftindex, toprightindex, bottomleftindex, bottomrightindex, score));
+    }
+
+    public void DisplayRegionScore(Guid playerId, int regionId, int score)
+    {
+        Enqueue(new DisplayRegionScoreCommand(playerId, regionId, score));
+    }
+
+    public void DisplayScrollScoring(Guid playerId, int regionId, int fieldId, bool doubled)
+    {
+        Enqueue(new DisplayScrollScoringCommand(playerId, regionId, fieldId, doubled));
+    }
+
+    public void DisplayBroochFarmLighthouseSetScore(Guid playerId, int score)
+    {
+        Enqueue(new DisplayBroochFarmLighthouseSetScoreCommand(playerId, score));
+    }
+
+    public void DisplayBrochsOnMountainsScore(Guid playerId, int regionId, int score)
+    {
+        Enqueue(new DisplayBrochsOnMountainsScoreCommand(playerId, regionId, score));
+    }
+
+    public void DisplayCattleOnCastleRoadScore(Guid playerId, int tileId, int score)
+    {
+        Enqueue(new DisplayCattleOnCastleRoadScoreCommand(playerId, tileId, score));
+    }
+
+    public void DisplayScoreForVerticalLine(Guid playerId, List<int> tileIds, int score)
+    {
+        Enqueue(new DisplayScoreForVerticalLineCommand(playerId, tileIds, score));
+    }
+
+    public void InteractionPlayerTurn(Guid PlayerId)
+    {
+        Enqueue(new InteractionPlayerTurnCommand(PlayerId));
+    }
+
+    public void InteractionPurchasingPhase(Guid playerId, bool reload)
+    {
+        Enqueue(new InteractionPurchasingPhaseCommand(playerId, reload));
+    }
+
+    public void InteractionEndTurn(Guid playerId)
+    {
+        Enqueue(new InteractionEndTurnCommand(playerId));
+    }
+
+    public void InteractionConstructionPhase(Guid playerId, List<int> tilesToPlace, bool reload)
+    {
+        Enqueue(new InteractionConstructionPhaseCommand(playerId, tilesToPlace, reload));
+    }
+
+    public void RequestEndTurn(Guid playerId)
+    {
+        Enqueue(new DisplayRequestEndTurnCommand(playerId));
+    }
+
+    public void RequestPlaceTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
+    {
+        Enqueue(new DisplayRequestPlaceTileCommand(playerId, tileId, xPos, yPos, orientation));
+    }
+
+    public void RequestPurchase(Guid playerId, Guid fromPlayer, int tileIndex)
+    {
+        Enqueue(new DisplayRequestPurchaseCommand(playerId, fromPlayer, tileIndex));
+    }
+
+    public void RequestSetPrice(Guid playerId, List<int> prices)
+    {
+        Enqueue(new DisplayRequestSetPriceCommand(playerId, prices));
+    }
+
+    // The calls below have no command yet: the screen does not show them.
+
+    public void DisplayAITakeOver(Guid userId)
+    {
+    }
+
+    public void DisplayPlacedTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
+    {
+    }
+
+    public void DisplayDraftedTiles(Guid playerId, List<int> tiles)
+    {
+    }
+
+    public void DisplayFocusPlayer(Guid playerId, int round, GamePhase phase)
+    {
+    }
+
+    public void DisplayPlayerIncomeIncreased(Guid playerId, int byamount, int newamount)
+    {
+    }
+
+    public void DisplayIncome(Guid playerId, int totalincome, int newgold)
+    {
+    }
+
+    public void DisplayTileConnectedByRoadToCaslte(Guid playerId, int tileId, int coordinateX, int coordinateY)
+    {
+    }
+
+    public void DisplayCompletedRegion(Guid playerId, int regionid)
+    {
+    }
+
+    public void DisplayEvaluatingScoringCard(int scoringcardIndex)
+    {
+    }
+
+    public void DisplayEarnScorePerRessources(Guid playerId, LandscapeObjectType ressourcetype, int ressourceamount, int score, bool isScroll)
+    {
+    }
+
+    public void DisplayEarnScoreForMostRessources(Guid playerId, int rank, int score)
+    {
+    }
+
+    public void DisplayFarmAnimalScoring(Guid playerId, int scoreforfarm, List<int> fieldindexes)
+    {
+    }
+
+    public void DisplayEarnScoreForShipLighthouseRegion(Guid playerId, int regionId, int score)
+    {
+    }
+
+    public void DisplayLargestSeaScore(Guid playerId, int regiondId, int score)
+    {
+    }
+
+    public void DisplayGoldToScoreEndgame(Guid playerId, int score)
+    {
+    }
+
+    public void DisplayAIThinking(string message)
+    {
+    }
+
+    public void DisplayDiscardUnplacableTile(Guid playerId, int tileId)
+    {
+    }
+
+    public void DisplayDiscardedTile(Guid playerId, int discardTileId)
+    {
+    }
+
+    public void InteractionSetPricePhase(Guid playerId)
+    {
+    }
+
+    public void RequestUndo()
+    {
+    }
+}

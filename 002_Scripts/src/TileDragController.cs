@@ -1,0 +1,115 @@
+using System;
+using Promises;
+using UnityEngine;
+
+/// <summary>
+/// The drag behaviour of a tile: which tile of which player it is, its rotation, the slot it is
+/// snapped to, its board position once placed, and the shop slot it is bought from.
+/// </summary>
+public class TileDragController : MonoBehaviour
+{
+    /// <summary>
+    /// The tile dragged last; it stays set after the drop, so the end of the turn can buy it.
+    /// </summary>
+    public static TileDragController draggedObject;
+
+    public int TileID;
+    public Guid PlayerID;
+    public bool inShopDrop;
+
+    private int orientation;
+    private TileDropController snap;
+    private TilePurchaseController purchaseSlot;
+    private int shopSlot;
+
+    public DragState DragState { get; private set; }
+    public DragTriggerDir DragTriggerDir { get; set; }
+
+    /// <summary>
+    /// The board position the tile was placed at (the slot position offset by 18, y flipped).
+    /// </summary>
+    public int XPos { get; private set; }
+    public int YPos { get; private set; }
+
+    public int GetOrientation()
+    {
+        return orientation;
+    }
+
+    public void SetOrientation(int orientation)
+    {
+        this.orientation = orientation;
+        transform.localEulerAngles = Vector3.forward * (-90f * orientation);
+    }
+
+    public void SetSnap(TileDropController slot)
+    {
+        snap = slot;
+    }
+
+    public void ClearSnap(TileDropController slot)
+    {
+        if (snap == slot)
+        {
+            snap = null;
+        }
+    }
+
+    /// <summary>
+    /// The slot allows one rotation only: the tile shakes instead of turning.
+    /// </summary>
+    public void NoOtherOptions()
+    {
+        Go.to(transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale(1.1f).setEaseType(GoEaseType.Punch));
+    }
+
+    public void PlaceTile(int x, int y)
+    {
+        XPos = x + 18;
+        YPos = -y + 18;
+    }
+
+    /// <summary>
+    /// Ends the drag and moves the tile onto the target; resolves when it is there.
+    /// </summary>
+    public Promise DragSuccess(RectTransform target)
+    {
+        var def = new Deferred();
+        DragState = DragState.Idle;
+        Go.to(transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().position(target.position).onComplete(t => def.Resolve()));
+        return def.Promise();
+    }
+
+    /// <summary>
+    /// The tile lies on the map for good.
+    /// </summary>
+    public void FinalDrop()
+    {
+        DragState = DragState.Idle;
+        DragTriggerDir = DragTriggerDir.None;
+        snap = null;
+    }
+
+    /// <summary>
+    /// The tile waits in the local shop slot to be bought when the turn ends.
+    /// </summary>
+    public void PlaceInShopDrop(int slot)
+    {
+        inShopDrop = true;
+        shopSlot = slot;
+        EndTurnButton.Instance.ActivatePurchase(MainGameScreenManager.Instance.ActiveLocalPlayer, PlayerID, TileID);
+    }
+
+    public Promise Purchase()
+    {
+        return purchaseSlot.Purchase(shopSlot);
+    }
+
+    public void SetupPurchase(int tileIndex, Guid owner, bool purchasable, TilePurchaseController slot)
+    {
+        TileID = tileIndex;
+        PlayerID = owner;
+        purchaseSlot = slot;
+        DragTriggerDir = purchasable ? DragTriggerDir.Any : DragTriggerDir.None;
+    }
+}

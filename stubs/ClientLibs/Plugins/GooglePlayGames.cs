@@ -1,0 +1,33 @@
+// Stand-in of the Google Play Games plug-in (GooglePlayGames, GooglePlayGames.BasicApi): a plain
+// sign-in and achievements service that never signs in. Authenticate reports failure; unlocking an
+// achievement does nothing and reports failure to its callback, if any.
+using System;
+using GooglePlayGames.BasicApi;
+
+namespace GooglePlayGames.BasicApi
+{
+    public enum SignInStatus
+    {
+        Success,
+        InternalError,
+        Canceled
+    }
+}
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform
+    {
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+
+        public void Authenticate(Action<SignInStatus> callback)
+        {
+            callback?.Invoke(SignInStatus.Canceled);
+        }
+
+        public void UnlockAchievement(string achievementID, Action<bool> callback)
+        {
+            callback?.Invoke(false);
+        }
+    }
+}

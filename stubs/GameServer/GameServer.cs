@@ -1,0 +1,181 @@
+// Plain stand-in of the game's server: it holds games by id, loads a game's rules only through the
+// hooks GameLogicControllerBase declares, applies each player's end turn, plays the AI seats and
+// records each game's stream. No network, no accounts, no storage.
+using System;
+using System.Collections.Generic;
+using garvoVo.BaseLogic.AI;
+using garvoVo.BaseLogic.BaseController;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.garvoVoMessaging.Messages;
+using garvoVo.Logic.Base.garvoVoMessaging;
+
+namespace garvoVo.Server
+{
+    /// <summary>
+    /// The server's message manager of one game: what the game's own message interface needs of
+    /// a server (it records the requests into the stream), plus what the server asks of it.
+    /// </summary>
+    public interface IServerMessageManager<TGame> : IMessageManagerBase
+    {
+        /// <summary>Joins the manager to its game and to the stream its requests go into.</summary>
+        void Join(TGame game, Action<garvoVoMessageBase> record);
+
+        /// <summary>
+        /// While true, requests come from the server's AI and are applied to the game before they
+        /// are recorded; otherwise the end-turn type switch has applied them and they are only recorded.
+        /// </summary>
+        bool AIActing { get; set; }
+
+        /// <summary>An AI seat the game awaits input (or, with endTurn, an end turn) from; Guid.Empty if none.</summary>
+        Guid AwaitedAI(bool endTurn);
+
+        void Surrender(Guid playerId);
+    }
+
+    /// <summary>Holds games and calls the server hooks of their rules as the game's server does.</summary>
+    public class GameServer<TGame, TPlayer, TStats, TMessageManager>
+        where TGame : IBaseGameBase
+        where TMessageManager : IServerMessageManager<TGame>, new()
+    {
+        private class Held
+        {
+            public CustomGameDescription Description;
+            public TGame Game;
+            public TMessageManager Manager;
+            public IBaseAi AI;
+            public readonly List<garvoVoMessageBase> Stream = new List<garvoVoMessageBase>();
+        }
+
+        private readonly GameLogicControllerBase<TGame, TPlayer, TStats> controller;
+        private readonly Dictionary<Guid, Held> games = new Dictionary<Guid, Held>();
+        private readonly object gate = new object();
+
+        public GameServer(GameLogicControllerBase<TGame, TPlayer, TStats> controller)
+        {
+            this.controller = controller;
+        }
+
+        /// <summary>
+        /// Creates and starts a game; the seats in casualAIs are handed to the AI through
+        /// SetCasualAIPlayers (recorded as take-overs). Returns the game's id.
+        /// </summary>
+        public Guid CreateGame(CustomGameDescription gd, List<Guid> casualAIs = null)
+        {
+            lock (gate)
+            {
+                var held = new Held { Description = gd, Game = controller.CreateNewGame(gd), Manager = new TMessageManager() };
+                held.Game.NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = gd.AdditionalGameData };
+                held.Manager.Join(held.Game, m => Record(held, m));
+                games[held.Game.Id] = held;
+                controller.StartGame(held.Game, held.Manager);
+                if (casualAIs != null && casualAIs.Count > 0)
+                {
+                    controller.SetCasualAIPlayers(held.Game, casualAIs, held.Manager);
+                    foreach (var id in casualAIs) Record(held, new NotifyAiTakeOverMessage(id));
+                }
+                RunAIs(held);
+                return held.Game.Id;
+            }
+        }
+
+        /// <summary>The live game. Callers that change it do so at their own risk.</summary>
+        public TGame GetGame(Guid gameId)
+        {
+            lock (gate) return games[gameId].Game;
+        }
+
+        /// <summary>The description the game was created from, its seed included: what a replay is built from.</summary>
+        public CustomGameDescription GetDescription(Guid gameId)
+        {
+            lock (gate) return games[gameId].Description;
+        }
+
+        /// <summary>The additional data that goes out to the clients (the rules leave the seed out).</summary>
+        public IAdditionalGameData GetAdditionalGameData(Guid gameId)
+        {
+            lock (gate) return controller.GetAdditionalGameData(games[gameId].Game);
+        }
+
+        /// <summary>A copy of the game's recorded stream, in its order.</summary>
+        public List<garvoVoMessageBase> GetStream(Guid gameId)
+        {
+            lock (gate) return new List<garvoVoMessageBase>(games[gameId].Stream);
+        }
+
+        /// <summary>
+        /// A player's end turn: each step (a signal of the game) goes through the end-turn type
+        /// switch, then the turn ends; then the AI seats play until a human is awaited.
+        /// </summary>
+        public void EndTurn(Guid gameId, Guid playerId, IEnumerable<object> steps)
+        {
+            lock (gate)
+            {
+                var held = games[gameId];
+                foreach (var step in steps)
+                    controller.CreateServerEndTurnTypeSwitch(held.Game, playerId, held.Manager).Switch(step);
+                EndTurnOf(held, playerId);
+                RunAIs(held);
+            }
+        }
+
+        public void Surrender(Guid gameId, Guid playerId)
+        {
+            lock (gate)
+            {
+                var held = games[gameId];
+                held.Manager.Surrender(playerId);
+                Record(held, new NotifySurrenderActionStreamMessage(playerId));
+            }
+        }
+
+        /// <summary>The AI takes over a player's seat (through SetCasualAIPlayers) and plays it when awaited.</summary>
+        public void AITakeOver(Guid gameId, Guid playerId)
+        {
+            lock (gate)
+            {
+                var held = games[gameId];
+                controller.SetCasualAIPlayers(held.Game, new List<Guid> { playerId }, held.Manager);
+                Record(held, new NotifyAiTakeOverMessage(playerId));
+                RunAIs(held);
+            }
+        }
+
+        private void EndTurnOf(Held held, Guid playerId)
+        {
+            controller.ServerEndTurn(held.Game, playerId, held.Manager);
+            Record(held, new NotifyEndTurnMessage(playerId));
+        }
+
+        /// <summary>While an AI seat is awaited, it ends its turn or the server's AI makes its move.</summary>
+        private void RunAIs(Held held)
+        {
+            while (!held.Game.MetaGameInfos.GameEnded)
+            {
+                var id = held.Manager.AwaitedAI(true);
+                if (id != Guid.Empty)
+                {
+                    EndTurnOf(held, id);
+                    continue;
+                }
+                if (held.Manager.AwaitedAI(false) == Guid.Empty) return;
+                if (held.AI == null) held.AI = controller.CreateServerAI(held.Game);
+                held.Manager.AIActing = true;
+                try
+                {
+                    controller.RunServerAI(held.Game, held.Manager, held.AI);
+                }
+                finally
+                {
+                    held.Manager.AIActing = false;
+                }
+            }
+        }
+
+        private static void Record(Held held, garvoVoMessageBase message)
+        {
+            message.GameId = held.Game.Id;
+            message.MessageID = Guid.NewGuid();
+            held.Stream.Add(message);
+        }
+    }
+}
