@@ -17,6 +17,8 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
     [SerializeField]
     private GameObject activeMarker;
     [SerializeField]
+    private Text nameText;
+    [SerializeField]
     private Text goldText;
     [SerializeField]
     private Text pricesText;
@@ -29,9 +31,17 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
     {
         var def = new Deferred();
         this.prices = new List<int>(prices);
-        pricesText.text = string.Join(" ", prices);
+        pricesText.text = string.Join(" ", prices.ConvertAll(price => price < 0 ? "x" : price + string.Empty));
         pricingEnabled = true;
-        def.Resolve();
+        // The prices pop up unless instant; the promise resolves when they have.
+        if (instant)
+        {
+            def.Resolve();
+        }
+        else
+        {
+            Go.to(pricesText.transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete(t => def.Resolve()));
+        }
         return def.Promise();
     }
 
@@ -48,6 +58,7 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
     public void UpdateData(Player player, bool animate = true)
     {
         this.player = player;
+        nameText.text = player.Name;
         goldText.text = player.Gold + string.Empty;
         panel.alpha = 1f;
     }

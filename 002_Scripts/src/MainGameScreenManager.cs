@@ -28,6 +28,7 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
     public string End_Reason;
 
     private GamePhase shownPhase = GamePhase.None;
+    private Game shownGame;
 
     public Guid ActiveLocalPlayer { get; private set; }
 
@@ -61,11 +62,31 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
         return shown;
     }
 
+    /// <summary>
+    /// The first time the current game is shown, the menu leaves and the screen is set up for it:
+    /// no seat shown yet, the seats' entries, the shops, the scoring strip, the maps and the score
+    /// panel; resolves when the menu has left. Later calls change nothing, as the numbers on the
+    /// screen change through the commands that show them.
+    /// </summary>
     public Promise UpdateHUDInfos()
     {
         var def = new Deferred();
-        TurnOrderController.Instance.UpdateInfos();
-        def.Resolve();
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        if (game == shownGame)
+        {
+            def.Resolve();
+            return def.Promise();
+        }
+        shownGame = game;
+        ActiveLocalPlayer = Guid.Empty;
+        shownPhase = lastSave = GamePhase.None;
+        TurnOrderController.Instance.Setup();
+        PlayerShopController.Instance.Setup();
+        ScoringController.Instance.Setup();
+        MapController.Instance.Setup(game);
+        ScoringHistoryController.Instance.Setup();
+        CommerceController.Instance.Hide();
+        MenuTweener.StartTransition("Exit", () => def.Resolve());
         return def.Promise();
     }
 

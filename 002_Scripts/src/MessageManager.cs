@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Assets.Scripts.Commands;
 using Assets.Scripts.Commands.Display;
 using Assets.Scripts.IXSHubs;
@@ -25,30 +26,49 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     public Queue<garvoVoMessageBase> QueuedServerMessages = new Queue<garvoVoMessageBase>();
 
     private readonly Queue<ICommand> commands = new Queue<ICommand>();
+    private readonly Queue<WaitCallback> aiWork = new Queue<WaitCallback>();
+    private int aiDecisions;
     private bool running;
 
     /// <summary>
-    /// Runs queued commands until one is still busy.
+    /// True while an AI decision waits or runs; the command queue waits for it.
+    /// </summary>
+    public bool AIThinking
+    {
+        get { lock (commands) return aiWork.Count > 0; }
+    }
+
+    /// <summary>
+    /// Runs queued commands until one is still busy or one hands a decision to an AI, which ends
+    /// the frame's run however fast the AI is; a command that fails at once is reported as this
+    /// frame's exception.
     /// </summary>
     private void Update()
     {
-        while (true)
+        int decisions = aiDecisions;
+        while (aiDecisions == decisions)
         {
             ICommand command;
             lock (commands)
             {
-                if (running || commands.Count == 0)
+                if (running || aiWork.Count > 0 || commands.Count == 0)
                 {
                     return;
                 }
                 command = commands.Dequeue();
                 running = true;
             }
+            Exception failure = null;
             command.Execute().Done(e => Finish()).Fail(e =>
             {
                 Db.LogException(e.Message, e);
+                failure = e;
                 Finish();
             });
+            if (failure != null)
+            {
+                throw new Exception(command.GetType().Name + " failed", failure);
+            }
         }
     }
 
@@ -60,11 +80,49 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         }
     }
 
-    private void Enqueue(ICommand command)
+    /// <summary>
+    /// Queues a command; it runs on the frame step after the ones before it.
+    /// </summary>
+    public void Enqueue(ICommand command)
     {
         lock (commands)
         {
             commands.Enqueue(command);
+        }
+    }
+
+    /// <summary>
+    /// Runs an AI's decision on a pool thread. Decisions run one at a time in the order given, and
+    /// no command runs meanwhile, so the AI reads a game that nothing changes under it.
+    /// </summary>
+    public void RunAI(WaitCallback work)
+    {
+        lock (commands)
+        {
+            aiDecisions++;
+            aiWork.Enqueue(work);
+            if (aiWork.Count == 1)
+            {
+                ThreadPool.QueueUserWorkItem(NextAI);
+            }
+        }
+    }
+
+    private void NextAI(object state)
+    {
+        WaitCallback work;
+        lock (commands)
+        {
+            work = aiWork.Peek();
+        }
+        work(null);
+        lock (commands)
+        {
+            aiWork.Dequeue();
+            if (aiWork.Count > 0)
+            {
+                ThreadPool.QueueUserWorkItem(NextAI);
+            }
         }
     }
 
@@ -178,29 +236,78 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         Enqueue(new DisplayRequestSetPriceCommand(playerId, prices));
     }
 
-    // The calls below have no command yet: the screen does not show them.
+    public void InteractionSetPricePhase(Guid playerId)
+    {
+        Enqueue(new InteractionSetPricePhaseCommand(playerId));
+    }
+
+    public void DisplayFocusPlayer(Guid playerId, int round, GamePhase phase)
+    {
+        Enqueue(new DisplayFocusPlayerCommand(playerId, round, phase));
+    }
+
+    public void DisplayIncome(Guid playerId, int totalincome, int newgold)
+    {
+        Enqueue(new DisplayIncomeCommand(playerId, totalincome, newgold));
+    }
+
+    public void DisplayDraftedTiles(Guid playerId, List<int> tiles)
+    {
+        Enqueue(new DisplayDraftedTilesCommand(playerId, tiles));
+    }
+
+    public void DisplayDiscardedTile(Guid playerId, int discardTileId)
+    {
+        Enqueue(new DisplayDiscardedTileCommand(playerId, discardTileId));
+    }
+
+    public void DisplayPlacedTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
+    {
+        Enqueue(new DisplayPlacedTileCommand(playerId, tileId, xPos, yPos, orientation));
+    }
+
+    public void DisplayEvaluatingScoringCard(int scoringcardIndex)
+    {
+        Enqueue(new DisplayEvaluatingScoringCardCommand(scoringcardIndex));
+    }
+
+    public void DisplayEarnScorePerRessources(Guid playerId, LandscapeObjectType ressourcetype, int ressourceamount, int score, bool isScroll)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    public void DisplayEarnScoreForMostRessources(Guid playerId, int rank, int score)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    public void DisplayFarmAnimalScoring(Guid playerId, int scoreforfarm, List<int> fieldindexes)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, scoreforfarm));
+    }
+
+    public void DisplayEarnScoreForShipLighthouseRegion(Guid playerId, int regionId, int score)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    public void DisplayLargestSeaScore(Guid playerId, int regiondId, int score)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    public void DisplayGoldToScoreEndgame(Guid playerId, int score)
+    {
+        Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    // The calls below have no command: the screen has nothing that shows them.
 
     public void DisplayAITakeOver(Guid userId)
     {
     }
 
-    public void DisplayPlacedTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
-    {
-    }
-
-    public void DisplayDraftedTiles(Guid playerId, List<int> tiles)
-    {
-    }
-
-    public void DisplayFocusPlayer(Guid playerId, int round, GamePhase phase)
-    {
-    }
-
     public void DisplayPlayerIncomeIncreased(Guid playerId, int byamount, int newamount)
-    {
-    }
-
-    public void DisplayIncome(Guid playerId, int totalincome, int newgold)
     {
     }
 
@@ -212,47 +319,11 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     {
     }
 
-    public void DisplayEvaluatingScoringCard(int scoringcardIndex)
-    {
-    }
-
-    public void DisplayEarnScorePerRessources(Guid playerId, LandscapeObjectType ressourcetype, int ressourceamount, int score, bool isScroll)
-    {
-    }
-
-    public void DisplayEarnScoreForMostRessources(Guid playerId, int rank, int score)
-    {
-    }
-
-    public void DisplayFarmAnimalScoring(Guid playerId, int scoreforfarm, List<int> fieldindexes)
-    {
-    }
-
-    public void DisplayEarnScoreForShipLighthouseRegion(Guid playerId, int regionId, int score)
-    {
-    }
-
-    public void DisplayLargestSeaScore(Guid playerId, int regiondId, int score)
-    {
-    }
-
-    public void DisplayGoldToScoreEndgame(Guid playerId, int score)
-    {
-    }
-
     public void DisplayAIThinking(string message)
     {
     }
 
     public void DisplayDiscardUnplacableTile(Guid playerId, int tileId)
-    {
-    }
-
-    public void DisplayDiscardedTile(Guid playerId, int discardTileId)
-    {
-    }
-
-    public void InteractionSetPricePhase(Guid playerId)
     {
     }
 

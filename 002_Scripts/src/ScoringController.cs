@@ -1,9 +1,12 @@
 using System;
+using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Model.TransportData;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The strip of scoring cards (A to D): their colours, the card being evaluated and whether the
-/// player may use the strip.
+/// The strip of scoring cards (A to D): their colours, the round shown, the card being evaluated
+/// and whether the player may use the strip.
 /// </summary>
 public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
 {
@@ -18,16 +21,62 @@ public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
     private CanvasGroup cards;
     [SerializeField]
     private GameObject highlight;
+    [SerializeField]
+    private Text[] cardTexts;
+    [SerializeField]
+    private Text roundText;
     private int highlightedCard;
+    private int round;
 
+    /// <summary>
+    /// The round shown, which the scores that follow count for.
+    /// </summary>
     public int GetRound()
     {
-        return GameHolder.Instance.GetCurrentGameData().Data.CurrentRoundIndex;
+        return round;
     }
 
     public int GetHighlightedScoringCard()
     {
         return highlightedCard;
+    }
+
+    /// <summary>
+    /// Shows the current game's four scoring cards, each in its colour.
+    /// </summary>
+    public void Setup()
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        for (int i = 0; i < cardTexts.Length; i++)
+        {
+            cardTexts[i].text = (char)('A' + i) + " " + (ScoringType)game.RoundScorings[i].Id;
+            cardTexts[i].color = scoringColors[i];
+        }
+        ShowRound(0, GamePhase.IncomePhase);
+    }
+
+    /// <summary>
+    /// Shows the round the rules are in; in the end scoring the scrolls are scored.
+    /// </summary>
+    public void ShowRound(int round, GamePhase phase)
+    {
+        this.round = round;
+        scrollScoring = phase == GamePhase.EndScoringPhase;
+        roundText.text = scrollScoring ? "Final scoring" : RoundLabel();
+    }
+
+    private string RoundLabel()
+    {
+        return "Round " + (round + 1) + "/" + GameHolder.Instance.GetCurrentGameData().Data.Rounds.Count;
+    }
+
+    /// <summary>
+    /// Marks the card that is scored next.
+    /// </summary>
+    public void EvaluateCard(int index)
+    {
+        highlightedCard = index;
+        roundText.text = RoundLabel() + ": scoring " + (char)('A' + index);
     }
 
     public void ShowHighlight(bool show)

@@ -8,17 +8,51 @@ using UnityEngine;
 /// </summary>
 public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 {
+    [SerializeField]
+    private Transform[] slots;
+
     private TileDragController currentTile;
     private TileDropController currentSlot;
     private bool constructing;
 
     /// <summary>
-    /// Shows the player's hand; resolves at once.
+    /// Shows the player's hand, one tile per slot: the tiles to place in the construction phase,
+    /// else the drafted ones. Unless instant the tiles grow in, and the promise resolves when they
+    /// lie there.
     /// </summary>
     public Promise SpawnTiles(Player player, bool instant, bool reload = false)
     {
         var def = new Deferred();
-        def.Resolve();
+        var tiles = GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.ConstructionPhase ? player.TilesToPlace : player.AvailableTiles;
+        float duration = ParameterHolder.Instance.GUIMovementDuration * 0.5f;
+        for (int i = 0; i < slots.Length; i++)
+        {
+            foreach (Transform old in slots[i])
+            {
+                TrashMan.despawn(old.gameObject);
+            }
+            if (i < tiles.Count)
+            {
+                var tile = TrashMan.spawn(Prefabholder.Instance.GetTilePrefab(tiles[i]));
+                var drag = tile.GetComponent<TileDragController>();
+                drag.TileID = tiles[i];
+                drag.PlayerID = player.Id;
+                drag.DragTriggerDir = DragTriggerDir.None;
+                drag.SetOrientation(0);
+                tile.transform.SetParent(slots[i], false);
+                tile.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+                tile.transform.localScale = instant ? Vector3.one : Vector3.zero;
+                Go.to(tile.transform, instant ? 0f : duration, new GoTweenConfig().scale(1f));
+            }
+        }
+        if (instant)
+        {
+            def.Resolve();
+        }
+        else
+        {
+            Run.After(duration, () => def.Resolve());
+        }
         return def.Promise();
     }
 

@@ -8,13 +8,13 @@ using UnityEngine;
 public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelper>
 {
     /// <summary>
-    /// The price moves from the buyer to the seller; resolves at once.
+    /// The price that the buyer's entry shows as its shop preview flies to the seller, whose gold
+    /// grows by twice the price, as the rules pay the seller; resolves when the token has arrived.
     /// </summary>
     public Promise BuyTile(Guid buyingPlayerId, Guid fromPlayerId, int tileId, int cost)
     {
-        var def = new Deferred();
-        def.Resolve();
-        return def.Promise();
+        var token = TurnOrderController.Instance.GetPlayerInfo(buyingPlayerId).GetCoinToken();
+        return GainIncome(fromPlayerId, cost * 2, token, true);
     }
 
     /// <summary>

@@ -23,6 +23,25 @@ public class TurnOrderController : zfMonoBehaviourSingleton<TurnOrderController>
     }
 
     /// <summary>
+    /// Shows one entry per seat of the current game, with its player's picture, gold and score, and
+    /// hides the entries left over.
+    /// </summary>
+    public void Setup()
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        for (int i = 0; i < players.Length; i++)
+        {
+            players[i].gameObject.SetActive(i < game.PlayerGuidsSorted.Count);
+            if (i < game.PlayerGuidsSorted.Count)
+            {
+                players[i].Init();
+                players[i].Setup(game.Players[game.PlayerGuidsSorted[i]], true);
+                players[i].Interactable = true;
+            }
+        }
+    }
+
+    /// <summary>
     /// Shows each seat's gold and score as the game holds them.
     /// </summary>
     public void UpdateInfos()

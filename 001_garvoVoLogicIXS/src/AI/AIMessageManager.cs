@@ -61,7 +61,8 @@ namespace garvoVo.Logic.IXS.AI
         public override void InteractionEndTurn(Guid playerId)
         {
             if (game.StopContinuing) return;
-            RequestEndTurn(playerId);
+            // Every awaited turn is ended, oldest first: on a copy nobody ends those it was made with.
+            while (!game.StopContinuing && game.AwaitingEndTurnFromPlayers.Count > 0) RequestEndTurn(game.AwaitingEndTurnFromPlayers[0]);
             if (game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Count > 0)
             {
                 Guid next = game.AwaitingInputFromPlayers[0];

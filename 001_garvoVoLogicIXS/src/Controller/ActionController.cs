@@ -25,7 +25,7 @@ namespace garvoVo.Logic.IXS.Controller {
         /// Reverses the whole construction resolve. Tiles placed this round go back to unplaced
         /// state, with five region slots of -1 and negative starting regions on each side. Tiles
         /// that had regions before are restored from snapshots. Every per-player collection is
-        /// rebuilt from the copies saved at resolve time.
+        /// rebuilt from the copies saved at resolve time, and discarded tiles leave the pool again.
         /// </summary>
         private static void UndoConstructionPhaseResolveAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             ConstructionPhaseResolveAction a = (ConstructionPhaseResolveAction) action;
@@ -64,6 +64,7 @@ namespace garvoVo.Logic.IXS.Controller {
                 player.WhiskyIncome = a.OldWhiskyIncome[playerId];
                 player.WhiskyTiles = new List<int>(a.OldWhiskyTiles[playerId]);
                 player.TilePlacementOrders = new List<KeyValuePair<int, byte>>(a.OldPlacementOrders[playerId]);
+                foreach (var order in player.TilePlacementOrders) if (order.Key < 0) game.UnplacedTiles.Remove(order.Value);
                 // Exactly eight landscape object counters are restored, matching the eight that
                 // were saved at resolve time.
                 for (int i = 0; i < 8; i++ ) player.LandscapeObjects[i] = a.OldLandscapeObjects[playerId][i];
@@ -969,13 +970,15 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         /// <summary>
-        /// Restores each player's gold to its value before income was paid.
+        /// Restores each player's gold to its value before income was paid, and drops the round's
+        /// stats entry that income added.
         /// </summary>
         private static void UndoIncomePhaseAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             IncomePhaseAction incomePhaseAction = (IncomePhaseAction) action;
             foreach (KeyValuePair<Guid, int> playerEntry in incomePhaseAction.OldGolds) {
                 game.Players[playerEntry.Key].Gold = playerEntry.Value;
             }
+            game.RoundStats.RemoveAt(game.RoundStats.Count - 1);
             game.GamePhase = GamePhase.IncomePhase;
             DoFollowupUndo(game, activeplayer, messageManager);
         }
@@ -1051,7 +1054,7 @@ namespace garvoVo.Logic.IXS.Controller {
         /// <summary>
         /// Reverses a purchase using the stored price: the buyer gets the price back, the seller
         /// loses twice that amount, and the price slot gets its value back. The player is then put
-        /// back at the front of the awaiting-input list.
+        /// back at the front of the awaiting-input list, with this purchase pending again.
         /// </summary>
         private static void UndoPurchasingPhaseAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             PurchasingPhaseAction purchasingPhaseAction = (PurchasingPhaseAction) action;
@@ -1066,6 +1069,7 @@ namespace garvoVo.Logic.IXS.Controller {
             }
             game.AwaitingInputFromPlayers.Insert(0, activeplayer.Id);
             game.AwaitingEndTurnFromPlayers.Remove(activeplayer.Id);
+            game.RoundDescription.ActionToComplete = purchasingPhaseAction;
             DoFollowupUndo(game, activeplayer, messageManager);
         }
 
@@ -1121,15 +1125,16 @@ namespace garvoVo.Logic.IXS.Controller {
         #region Executeactions
 
         /// <summary>
-        /// Puts the card's own scoring action at the front of the queue. That way it runs before
-        /// the AddScoreToStats entry that was queued right after this card.
+        /// Puts a copy of the card's scoring action at the front of the queue, so each player's run
+        /// keeps its own old score for undo. It runs before the AddScoreToStats entry that was
+        /// queued right after this card.
         /// </summary>
         private static void ExecuteEvaluateScoringCardAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             EvaluateScoringCardAction evaluateScoringCardAction = (EvaluateScoringCardAction) action;
             RoundScoring scoringCard = evaluateScoringCardAction.ScoringCard;
             messageManager.DisplayEvaluatingScoringCard(scoringCard.Index);
 
-            game.RoundDescription.EnqueuedActions.Insert(0, scoringCard.Action);
+            game.RoundDescription.EnqueuedActions.Insert(0, Game.CopyAction(scoringCard.Action));
 
             game.UndoActions.Insert(0, evaluateScoringCardAction);
             DoFollowupAction(evaluateScoringCardAction, game, activeplayer, messageManager);
@@ -1607,9 +1612,8 @@ namespace garvoVo.Logic.IXS.Controller {
                 else {
                     if (price <= 0) throw new Exception("Price cannot be 0 or negative");
                 }
-                // The -1 entry is added too, so the total checked against gold is one less than
-                // the sum of the real prices. Example: prices -1, 4 and 6 give 9.
-                prices += price;
+                // Only the real prices count against gold. Example: prices -1, 4 and 6 give 10.
+                if (price > 0) prices += price;
             }
             if (!axeSet) throw new Exception("No axe was set");
             if (prices > activeplayer.Gold) throw new Exception("Cant afford prices set");

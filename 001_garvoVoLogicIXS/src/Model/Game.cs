@@ -129,7 +129,7 @@ namespace garvoVo.Logic.IXS.Model
 			target.CurrentRoundIndex = CurrentRoundIndex;
 			target.RoundScorings = RoundScorings.Select(r => new RoundScoring { Id = r.Id, Index = r.Index, Action = CopyAction(r.Action) }).ToList();
 			target.Rounds = Rounds;
-			target.LandscapeTiles = LandscapeTiles.Select(t => new LandscapeTile(t)).ToList();
+			target.LandscapeTiles = LandscapeTiles.Select(t => new LandscapeTile(t) { BonusScore = CopyAction(t.BonusScore) }).ToList();
 			target.UnplacedTiles = new List<int>(UnplacedTiles);
 			target.Wanderer = Wanderer;
 			target.PlayerOrder = new List<Guid>(PlayerOrder);
@@ -150,7 +150,7 @@ namespace garvoVo.Logic.IXS.Model
 		/// Actions that are still to run keep their undo values on themselves, so a copy gets its
 		/// own.
 		/// </summary>
-		private static IXSActionBase CopyAction(IXSActionBase action)
+		internal static IXSActionBase CopyAction(IXSActionBase action)
 		{
 			return action == null ? null : (IXSActionBase)memberwiseClone.Invoke(action, null);
 		}
@@ -184,7 +184,7 @@ namespace garvoVo.Logic.IXS.Model
 				TilePlacementOrders = new List<KeyValuePair<int, byte>>(p.TilePlacementOrders),
 				WhiskyIncome = p.WhiskyIncome,
 				WhiskyTiles = new List<int>(p.WhiskyTiles),
-				RoundScoringActions = new List<IXSActionBase>(p.RoundScoringActions),
+				RoundScoringActions = p.RoundScoringActions.Select(CopyAction).ToList(),
 				WandererAbilities = new List<WandererAbilities>(p.WandererAbilities),
 				AdditionalGoldIncome = p.AdditionalGoldIncome,
 				AdditionalScoreIncome = p.AdditionalScoreIncome,

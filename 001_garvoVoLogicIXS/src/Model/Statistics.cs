@@ -8,9 +8,9 @@ namespace garvoVo.Logic.IXS.Model
 	{
 		/// <summary>
 		/// Copies only the match and rating counters; the tile, gold and area fields stay at
-		/// defaults and GamesWithTiles stays null.
+		/// defaults, GamesWithTiles all zero.
 		/// </summary>
-		public Statistics(Statistics stats)
+		public Statistics(Statistics stats) : this()
 		{
 			PlayedMatches = stats.PlayedMatches;                      
 			WonMatches = stats.WonMatches;           

@@ -31,9 +31,9 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                // Skipped when the local player bought the tile or there is no seller; then the
-                // promise resolves at once with no slot change.
-                if (BuyingplayerId != MainGameScreenManager.Instance.ActiveLocalPlayer 
+                // Skipped when the local player bought the tile (not a watched AI in a game without
+                // local players) or there is no seller; then the promise resolves at once.
+                if ((BuyingplayerId != MainGameScreenManager.Instance.ActiveLocalPlayer || GameHolder.Instance.GetCurrentGameData().LocalPlayers.Count == 0)
                     && FromplayerId != Guid.Empty)
                 {
                     // Waits one GUI movement duration before touching slots, so the move starts

@@ -85,7 +85,7 @@ namespace Assets.Scripts.Commands.Display
                     // The AI runs off the main thread and reads the current game data itself; the
                     // promise resolves without waiting, and the AI reports back through
                     // MessageManager.
-                    ThreadPool.QueueUserWorkItem(o =>
+                    MessageManager.Instance.RunAI(o =>
                     {
                         try
                         {

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Commands.Display
                     int playernumber = game.Data.PlayerGuidsSorted.IndexOf(this.playerId);
                     // Resolves straight away; the AI result arrives later through MessageManager,
                     // and an exception there is only logged.
-                    ThreadPool.QueueUserWorkItem(o =>
+                    MessageManager.Instance.RunAI(o =>
                     {
                         try
                         {

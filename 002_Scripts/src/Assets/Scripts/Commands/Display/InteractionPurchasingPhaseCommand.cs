@@ -61,7 +61,7 @@ namespace Assets.Scripts.Commands.Display
 
                         int playernumber = game.Data.PlayerGuidsSorted.IndexOf(this.playerId);
                         TurnOrderController.Instance.GetPlayerInfo(this.playerId).ShowWaitingIndicator(true);
-                        ThreadPool.QueueUserWorkItem(o =>
+                        MessageManager.Instance.RunAI(o =>
                         {
                             try
                             {

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace IXS.Host
+{
+    /// <summary>
+    /// Starts a local game as the menu's start button does, steps frames until the game-over screen
+    /// shows (or the frame limit), and prints what the screen shows: each visible text when it
+    /// appears or changes, then the standings on the game-over screen.
+    /// Options: --seats 2..5 (3), --ai kinds of seats 1, 2, ... (easy, hard or random; seats past
+    /// the list are played here, and this host gives them no input), --seed n (1), --frames n (20000).
+    /// </summary>
+    public static class Program
+    {
+        private const float Dt = 0.1f;
+        private static readonly string[] Names = { "Ailsa", "Brodie", "Callum", "Dougal", "Eilidh" };
+
+        public static int Main(string[] args)
+        {
+            int seats = 3, seed = 1, frames = 20000;
+            string[] ai = { "easy", "random", "easy", "random", "easy" };
+            for (int i = 0; i < args.Length; i += 2)
+            {
+                string value = i + 1 < args.Length ? args[i + 1] : string.Empty;
+                switch (args[i])
+                {
+                    case "--seats": seats = int.Parse(value); break;
+                    case "--ai": ai = value.Split(','); break;
+                    case "--seed": seed = int.Parse(value); break;
+                    case "--frames": frames = int.Parse(value); break;
+                    default:
+                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n]");
+                        return 2;
+                }
+            }
+            var names = Names.Take(seats).ToList();
+            var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length ? ai[i] : null).ToList();
+            var scene = new Scene(names);
+            var ais = Scene.AddAIs(kinds);
+            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null));
+            Console.WriteLine("IXS local game, seed " + seed + ":");
+            for (int i = 0; i < seats; i++)
+            {
+                Console.WriteLine("  seat " + (i + 1) + "  " + names[i] + "  " + (ais[i] != null ? kinds[i] + " AI" : "played here"));
+            }
+
+            var shown = new Dictionary<string, string>();
+            int frame = 0;
+            while (scene.GameOver.alpha < 1f && frame < frames)
+            {
+                if (++frame == 2)
+                {
+                    scene.StartButton.onClick.Invoke();
+                }
+                Engine.Step(Dt);
+                while (MessageManager.Instance.AIThinking)
+                {
+                    Thread.Sleep(1);
+                }
+                var visible = Visible();
+                foreach (var text in visible.Where(t => !shown.TryGetValue(t.Key, out var before) || before != t.Value))
+                {
+                    Console.WriteLine($"{frame * Dt,8:0.0}s  {text.Key}: {text.Value}");
+                }
+                shown = visible;
+            }
+            return Report(scene, names, frame);
+        }
+
+        /// <summary>
+        /// The texts on screen by their object's path: active and enabled, not empty, not faded out
+        /// by a CanvasGroup, and inside the screen.
+        /// </summary>
+        private static Dictionary<string, string> Visible()
+        {
+            var visible = new Dictionary<string, string>();
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+            {
+                var position = text.transform.position;
+                if (!text.enabled || text.text.Length == 0 || Math.Abs(position.x) > Scene.Width / 2 || Math.Abs(position.y) > Scene.Height / 2)
+                {
+                    continue;
+                }
+                string path = null;
+                bool faded = false;
+                for (var t = text.transform; t.parent != null; t = t.parent)
+                {
+                    var group = t.GetComponent<CanvasGroup>();
+                    faded |= group != null && group.alpha < 0.01f;
+                    path = Name(t) + (path == null ? string.Empty : "/" + path);
+                }
+                if (!faded && path != null)
+                {
+                    visible[path] = text.text;
+                }
+            }
+            return visible;
+        }
+
+        /// <summary>The object's name, numbered among siblings of the same name.</summary>
+        private static string Name(Transform t)
+        {
+            var same = t.parent.Cast<Transform>().Where(s => s.name == t.name).ToList();
+            return same.Count > 1 ? t.name + "#" + (same.IndexOf(t) + 1) : t.name;
+        }
+
+        /// <summary>
+        /// Prints the standings that the game-over screen shows and checks them and the players'
+        /// entries against the game's final scores; fails on a mismatch, a missing game-over screen
+        /// or an exception thrown in the scripts.
+        /// </summary>
+        private static int Report(Scene scene, List<string> names, int frame)
+        {
+            bool ok = scene.GameOver.alpha >= 1f;
+            if (!ok)
+            {
+                Console.WriteLine($"No game-over screen within {frame} frames.");
+            }
+            else
+            {
+                var game = GameHolder.Instance.GetCurrentGameData().Data;
+                Console.WriteLine($"Game over at {frame * Dt:0.0}s (frame {frame}); the standings on the screen:");
+                foreach (int j in Enumerable.Range(0, names.Count).OrderBy(j => int.Parse(scene.Ranks[j].text)).ThenBy(j => j))
+                {
+                    Console.WriteLine($"  {scene.Ranks[j].text}  {names[j],-8} {scene.Scores[j].text,4}{(scene.Crowns[j].activeSelf ? "  crown" : string.Empty)}");
+                }
+                var scores = game.PlayerGuidsSorted.Select(id => game.Players[id].Score + string.Empty).ToList();
+                var entries = game.PlayerGuidsSorted.Select(id => TurnOrderController.Instance.GetPlayerInfo(id).GetScoreTarget().GetComponent<Text>().text).ToList();
+                ok = scores.SequenceEqual(names.Select((name, j) => scene.Scores[j].text)) && scores.SequenceEqual(entries);
+                Console.WriteLine("The game's final scores: " + string.Join(", ", names.Select((name, j) => name + " " + scores[j]))
+                    + (ok ? "; the standings and the players' entries show them." : "; the screen shows others."));
+            }
+            Console.WriteLine("Exceptions in the scripts: " + Engine.Exceptions.Count);
+            foreach (var exception in Engine.Exceptions)
+            {
+                Console.WriteLine("  " + exception.GetType().Name + ": " + exception.Message);
+            }
+            return ok && Engine.Exceptions.Count == 0 ? 0 : 1;
+        }
+    }
+}
