@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -10,9 +11,10 @@ namespace IXS.Host
     /// <summary>
     /// Starts a local game as the menu's start button does, steps frames until the game-over screen
     /// shows (or the frame limit), and prints what the screen shows: each visible text when it
-    /// appears or changes, then the standings on the game-over screen.
+    /// appears or changes, then the standings on the game-over screen; then it presses Quit.
     /// Options: --seats 2..5 (3), --ai kinds of seats 1, 2, ... (easy, hard or random; seats past
-    /// the list are played here, and this host gives them no input), --seed n (1), --frames n (20000).
+    /// the list are played here, and this host gives them no input), --seed n (1), --frames n (20000),
+    /// --continue [game id] (reopens that saved game, or the latest save, instead of a new one).
     /// </summary>
     public static class Program
     {
@@ -22,6 +24,7 @@ namespace IXS.Host
         public static int Main(string[] args)
         {
             int seats = 3, seed = 1, frames = 20000;
+            Guid continued = Guid.Empty;
             string[] ai = { "easy", "random", "easy", "random", "easy" };
             for (int i = 0; i < args.Length; i += 2)
             {
@@ -32,8 +35,15 @@ namespace IXS.Host
                     case "--ai": ai = value.Split(','); break;
                     case "--seed": seed = int.Parse(value); break;
                     case "--frames": frames = int.Parse(value); break;
+                    case "--continue":
+                        if (!Guid.TryParse(value, out continued))
+                        {
+                            continued = Latest();
+                            i--;
+                        }
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n]");
+                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]]");
                         return 2;
                 }
             }
@@ -41,8 +51,12 @@ namespace IXS.Host
             var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length ? ai[i] : null).ToList();
             var scene = new Scene(names);
             var ais = Scene.AddAIs(kinds);
-            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null));
-            Console.WriteLine("IXS local game, seed " + seed + ":");
+            scene.StartButton.onClick.AddListener(() =>
+            {
+                if (continued == Guid.Empty) ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null);
+                else ((MenuManager)MenuManager.Instance).ContinueLocalGame(continued, ais);
+            });
+            Console.WriteLine(continued == Guid.Empty ? "IXS local game, seed " + seed + ":" : "IXS local game " + continued + ", continued from its save:");
             for (int i = 0; i < seats; i++)
             {
                 Console.WriteLine("  seat " + (i + 1) + "  " + names[i] + "  " + (ais[i] != null ? kinds[i] + " AI" : "played here"));
@@ -68,7 +82,32 @@ namespace IXS.Host
                 }
                 shown = visible;
             }
-            return Report(scene, names, frame);
+            int result = Report(scene, names, frame);
+            return result != 0 ? result : Quit();
+        }
+
+        /// <summary>
+        /// Presses Quit on the game-over screen as its player would, steps until the menu is back
+        /// and prints the menu's texts; fails if the menu does not show or a script threw.
+        /// </summary>
+        private static int Quit()
+        {
+            GameOverScreen.Instance.QuitButton.onClick.Invoke();
+            for (int i = 0; i < 10; i++)
+            {
+                Engine.Step(Dt);
+            }
+            var menu = Visible().Where(t => t.Key.StartsWith("Menu/")).Select(t => t.Key + ": " + t.Value).ToList();
+            Console.WriteLine("Quit: " + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
+                + "; exceptions in the scripts: " + Engine.Exceptions.Count);
+            return menu.Count > 0 && Engine.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>The id of the game saved last on this device.</summary>
+        private static Guid Latest()
+        {
+            var saves = new DirectoryInfo(Application.persistentDataPath + "/games").GetFiles("*.gam");
+            return Guid.Parse(Path.GetFileNameWithoutExtension(saves.OrderBy(f => f.LastWriteTimeUtc).Last().Name));
         }
 
         /// <summary>

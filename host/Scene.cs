@@ -48,7 +48,8 @@ namespace IXS.Host
             var game = Make("Game", screen);
             Add<MainGameScreenManager>(game, "MenuTweener", menuTween);
             foreach (var type in new[] { typeof(GameHolder), typeof(MessageManager), typeof(AIHolder), typeof(SoundManager), typeof(ParameterHolder),
-                typeof(ProfilePicsRepo), typeof(DataHolder), typeof(TutorialHelper), typeof(MapZoom), typeof(TileViewController), typeof(TokenAnimationHelper) })
+                typeof(ProfilePicsRepo), typeof(DataHolder), typeof(TutorialHelper), typeof(MapZoom), typeof(TileViewController), typeof(TokenAnimationHelper),
+                typeof(garvoVoIdentityManager), typeof(Assets.Scripts.UI.ScoresManager) })
             {
                 game.AddComponent(type);
             }
@@ -67,19 +68,34 @@ namespace IXS.Host
             Add<ActionPromptController>(Make("Prompt", Make("PromptBar", screen, 0, 320).transform, 18, 62), "promptText", Label("text", null, 0, 0));
 
             var map = Make("Map", screen, 100, -20);
-            Add<MapController>(map, "board", Make("board", map.transform).GetComponent<RectTransform>(), "title", Label("title", map.transform, 0, 240));
+            Add<MapController>(map, "board", Make("board", map.transform).GetComponent<RectTransform>(), "title", Label("title", map.transform, 0, 240), "slotPrefab", Slot());
 
             var commerce = Make("Commerce", screen, 100, -300);
-            Add<CommerceController>(commerce, "panel", commerce.AddComponent<CanvasGroup>());
+            var prices = Add<CommerceController>(commerce, "panel", commerce.AddComponent<CanvasGroup>());
+            for (int i = 0; i < 3; i++)
+            {
+                int tile = i;
+                Make("up " + (i + 1), commerce.transform, -60 + 60 * i, 20).AddComponent<Button>().onClick.AddListener(() => prices.RaisePrice(tile));
+                Make("down " + (i + 1), commerce.transform, -60 + 60 * i, -20).AddComponent<Button>().onClick.AddListener(() => prices.LowerPrice(tile));
+                Make("discard " + (i + 1), commerce.transform, -40 + 60 * i, 0).AddComponent<Button>().onClick.AddListener(() => prices.Discard(tile));
+            }
+            var drop = Make("ShopDrop", screen, 300, -250).AddComponent<TileShopDropController>();
+            drop.AcceptDrop = true;
+            drop.slotID = 2;
             Add<TileSlotController>(Make("Hand", screen, 100, -250), "slots", Enumerable.Range(0, 3).Select(i => Make("slot " + (i + 1), null, -60 + 60 * i, 0).transform).ToArray());
 
             var shops = Make("Shops", screen, 100, 160);
             Add<PlayerShopController>(shops, "playerShops", Enumerable.Range(0, 5).Select(i => Shop(shops.transform, i < seats.Count ? seats[i] : "seat " + (i + 1))).ToArray());
 
             var endTurn = Make("EndTurn", screen, 560, -300);
-            Add<EndTurnButton>(endTurn, "button", endTurn.AddComponent<Button>());
+            var endTurnButton = Add<EndTurnButton>(endTurn, "button", endTurn.AddComponent<Button>());
+            endTurnButton.GetComponent<Button>().onClick.AddListener(endTurnButton.EndTurn);
             Faded(Make("HotSeat", screen).AddComponent<HotSeatBlend>());
             History(screen);
+            var profile = Make("Profile", screen, -300, 0);
+            Tweened(profile, 0f);
+            profile.AddComponent<zfTransitionQueueManager>();
+            Add<SmallProfileManager>(profile, "playerName", Label("name", profile.transform, 0, 0));
 
             var over = Make("GameOver", screen, 300, 0);
             GameOver = Tweened(over, 0f);
@@ -166,6 +182,19 @@ namespace IXS.Host
             tile.AddComponent<Button>();
             tile.AddComponent<TileDragController>().TileID = id;
             return tile;
+        }
+
+        /// <summary>A map slot: its image and four corner markers.</summary>
+        private TileDropController Slot()
+        {
+            var slot = Make("slot", prefabs);
+            slot.AddComponent<RawImage>();
+            var corners = Enumerable.Range(0, 4).Select(i => Make("corner " + (i + 1), slot.transform).GetComponent<RectTransform>()).ToArray();
+            foreach (var corner in corners)
+            {
+                corner.gameObject.AddComponent<Image>();
+            }
+            return Add<TileDropController>(slot, "corners", corners);
         }
 
         private GameObject Token(string name)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Shared;
 using garvoVo.Logic.IXS.Model;
 using Promises;
@@ -26,12 +27,13 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
     private Player player;
     private List<int> prices = new List<int>();
     private bool pricingEnabled;
+    private Deferred sent;
 
     public Promise ShowPricingDisplay(List<int> prices, bool instant)
     {
         var def = new Deferred();
         this.prices = new List<int>(prices);
-        pricesText.text = string.Join(" ", prices.ConvertAll(price => price < 0 ? "x" : price + string.Empty));
+        ShowPrices();
         pricingEnabled = true;
         // The prices pop up unless instant; the promise resolves when they have.
         if (instant)
@@ -43,6 +45,66 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
             Go.to(pricesText.transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete(t => def.Resolve()));
         }
         return def.Promise();
+    }
+
+    /// <summary>
+    /// Resolves when the shown seat has sent its prices.
+    /// </summary>
+    public Promise PricesSent()
+    {
+        sent = new Deferred();
+        return sent.Promise();
+    }
+
+    /// <summary>
+    /// The price buttons of the shown seat's tiles while it sets its prices: one gold more, as long
+    /// as the prices stay within its gold.
+    /// </summary>
+    public void RaisePrice(int tile)
+    {
+        if (CanPrice() && prices[tile] > 0 && prices.Where(price => price > 0).Sum() < player.Gold)
+        {
+            SetPrice(tile, prices[tile] + 1);
+        }
+    }
+
+    public void LowerPrice(int tile)
+    {
+        if (CanPrice() && prices[tile] > 1)
+        {
+            SetPrice(tile, prices[tile] - 1);
+        }
+    }
+
+    /// <summary>
+    /// Marks the tile for discard; the tile marked before is offered at 1 gold instead, if the gold
+    /// allows it.
+    /// </summary>
+    public void Discard(int tile)
+    {
+        int marked = prices.IndexOf(-1);
+        if (CanPrice() && marked >= 0 && marked != tile && prices.Where(price => price > 0).Sum() - prices[tile] < player.Gold)
+        {
+            SetPrice(marked, 1);
+            SetPrice(tile, -1);
+        }
+    }
+
+    private bool CanPrice()
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        return pricingEnabled && game.GamePhase == GamePhase.SetPricePhase && game.AwaitingInputFromPlayers.Contains(player.Id);
+    }
+
+    private void SetPrice(int tile, int price)
+    {
+        prices[tile] = price;
+        ShowPrices();
+    }
+
+    private void ShowPrices()
+    {
+        pricesText.text = string.Join(" ", prices.ConvertAll(price => price < 0 ? "x" : price + string.Empty));
     }
 
     public void DisablePricings()
@@ -71,13 +133,15 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
     }
 
     /// <summary>
-    /// Sends the shown prices as the seat's pricing, if pricing is open.
+    /// Sends the shown prices as the seat's pricing, if pricing is open; then the prices stay.
     /// </summary>
     public void ConfirmPricing()
     {
         if (pricingEnabled)
         {
+            pricingEnabled = false;
             MessageManager.Instance.RequestSetPrice(player.Id, prices);
+            sent?.Resolve();
         }
     }
 

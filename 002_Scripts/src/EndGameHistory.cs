@@ -33,9 +33,13 @@ public class EndGameHistory : MonoBehaviour {
         var playerOrder = gd.Data.PlayerGuidsSorted;
         List<Vector2> playerPositions = CalculatePositions(playerOrder.Count);
 
+        // A column that the pool hands out again still holds the rows of its last Setup; they go
+        // back to the pool first.
+        foreach (PlayerEndGameHistory old in GetComponentsInChildren<PlayerEndGameHistory>()) {
+            TrashMan.despawn(old.gameObject);
+        }
+
         for (int i = 0; i < playerOrder.Count; ++i) {
-            // Spawned through TrashMan and never removed here, so calling Setup again adds more
-            // rows.
             GameObject playerHistory = TrashMan.spawn(playerEndGameHistoryPrefab);
             playerHistory.transform.SetParent(transform);
             playerHistory.transform.localScale = Vector3.one;

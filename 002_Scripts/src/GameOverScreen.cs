@@ -76,7 +76,7 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
         if (gd.Data.MetaGameInfos.GameType == GameType.SinglePlayerHotseat) {
             zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
             var path = Application.persistentDataPath + "/games/";
-            // Hotseat games are kept as local files, so the saved file is deleted as well.
+            // Hotseat games are kept as local files, so the saved file is deleted as well, if any.
             File.Delete(path + gd.Data.Id + ".gam");
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model;
 using Promises;
 using UnityEngine;
@@ -21,6 +22,8 @@ public class MapController : zfMonoBehaviourSingleton<MapController>
     private RectTransform board;
     [SerializeField]
     private Text title;
+    [SerializeField]
+    private TileDropController slotPrefab;
 
     private readonly Dictionary<Guid, Transform> maps = new Dictionary<Guid, Transform>();
     private readonly List<TileDropController> slots = new List<TileDropController>();
@@ -94,7 +97,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController>
 
     private void ShowTitle()
     {
-        title.text = shown == null ? string.Empty : shown.Name + "'s map (tiles: " + maps[shown.Id].childCount + ")";
+        title.text = shown == null ? string.Empty : shown.Name + "'s map (tiles: " + maps[shown.Id].GetComponentsInChildren<TileDragController>().Length + ")";
     }
 
     /// <summary>
@@ -205,9 +208,37 @@ public class MapController : zfMonoBehaviourSingleton<MapController>
         SwitchAnimation(GameHolder.Instance.GetCurrentGameData().Data.Players[playerId], "scroll");
     }
 
+    /// <summary>
+    /// Lays a slot on each free cell next to the tiles of the dragged tile's player, on that
+    /// player's map, in place of the slots before; the slots where the tile fits light up.
+    /// </summary>
+    public void ShowSlots(TileDragController tile)
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        foreach (var slot in slots)
+        {
+            Destroy(slot.gameObject);
+        }
+        slots.Clear();
+        foreach (int cell in TileController.GetBuildableSpaces(game.Players[tile.PlayerID], game))
+        {
+            var slot = Instantiate(slotPrefab, maps[tile.PlayerID]);
+            var position = new Vector2(cell % 37 - 18, 18 - cell / 37);
+            slot.GetComponent<RectTransform>().anchoredPosition = position * TileSize;
+            slot.Setup(position, true);
+            slot.AcceptDrop = true;
+            slot.HighlightDrop(slot.SetLegalOrientations(tile));
+            slots.Add(slot);
+        }
+    }
+
+    /// <summary>
+    /// The slot that a tile was laid on goes away.
+    /// </summary>
     public void RemoveSlot(TileDropController slot)
     {
         slots.Remove(slot);
+        Destroy(slot.gameObject);
     }
 
     /// <summary>
@@ -216,7 +247,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController>
     public void SetupTile(GameObject tile, Vector2 position, bool instant)
     {
         tile.transform.SetParent(shown == null ? transform : maps[shown.Id], false);
-        tile.GetComponent<RectTransform>().anchoredPosition = position;
+        tile.GetComponent<RectTransform>().anchoredPosition = position * TileSize;
         ShowTitle();
     }
 }

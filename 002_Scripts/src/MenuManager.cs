@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Assets.Scripts.Commands.Display;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.MatchMaking;
+using garvoVo.Logic.Base.garvoVoMessaging;
 using garvoVo.Logic.IXS.AI;
 using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -22,13 +26,41 @@ public class MenuManager : MenuManagerBase
     /// Starts a game on this device, as the menu's start button does: one seat per name, in seat
     /// order; a seat given an AI is a computer seat that AI plays, the others are played here.
     /// With AIHolder.AlwaysAI on, every seat is played here and its AI plays it. Without scoring
-    /// tiles the game draws its cards from the seed.
+    /// tiles the game draws its cards from the seed. The game's save starts with what it is made
+    /// from.
     /// </summary>
     public void StartLocalGame(List<string> names, List<IAIObject<IIXSAI, Game>> ais, int seed, List<int> scoringTiles)
     {
         var seats = names.Select(name => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = name }).ToList();
         var game = GameLogicController.CreateNewGame(GameType.SinglePlayerHotseat, Guid.NewGuid(), 30, seats, false, scoringTiles, seed, false, false);
-        var gameData = new GameData<Game, Player, Statistics> { Data = game, IsLocal = true, AiPlayers = new List<Guid>(), LocalPlayers = new List<Guid>() };
+        var creation = new IXSAdditionalData { GameType = GameType.SinglePlayerHotseat, GameId = game.Id, TurnTimeInMinutes = 30, SortedPlayerNamePairs = seats, ScoringTiles = scoringTiles, RandomSeed = seed };
+        Directory.CreateDirectory(Path.GetDirectoryName(MessageManager.SavePath(game.Id)));
+        File.WriteAllText(MessageManager.SavePath(game.Id), JsonConvert.SerializeObject(creation) + "\n");
+        Seat(game.Id, seats, ais).Data = game;
+        AIHolder.Instance.InitAIs(game, true);
+        MessageManager.Instance.Enqueue(new DisplayReadyToPlayCommand(game.Id));
+    }
+
+    /// <summary>
+    /// Reopens a game saved on this device, as the menu's continue does: it is rebuilt from its
+    /// save, and the given AIs play their seats as at its start.
+    /// </summary>
+    public void ContinueLocalGame(Guid gameId, List<IAIObject<IIXSAI, Game>> ais)
+    {
+        var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
+        var creation = JsonConvert.DeserializeObject<IXSAdditionalData>(lines[0]);
+        Seat(gameId, creation.SortedPlayerNamePairs, ais);
+        var game = new Game { Id = gameId, NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = creation } };
+        var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
+        MessageManager.Instance.Enqueue(new DisplayReloadGameV2Command(game, true) { Messages = messages });
+    }
+
+    /// <summary>
+    /// Registers a local game's seats: the AI objects by seat number, and which seats the AI plays.
+    /// </summary>
+    private GameData<Game, Player, Statistics> Seat(Guid gameId, List<PlayerIdNamePic> seats, List<IAIObject<IIXSAI, Game>> ais)
+    {
+        var gameData = new GameData<Game, Player, Statistics> { IsLocal = true, AiPlayers = new List<Guid>(), LocalPlayers = new List<Guid>() };
         AIHolder.Instance.AIs.Clear();
         for (int i = 0; i < seats.Count; i++)
         {
@@ -38,8 +70,7 @@ public class MenuManager : MenuManagerBase
             }
             (ais[i] == null || AIHolder.Instance.AlwaysAI ? gameData.LocalPlayers : gameData.AiPlayers).Add(seats[i].Id);
         }
-        AIHolder.Instance.InitAIs(game, true);
-        GameHolder.Instance.Games[game.Id] = gameData;
-        MessageManager.Instance.Enqueue(new DisplayReadyToPlayCommand(game.Id));
+        GameHolder.Instance.Games[gameId] = gameData;
+        return gameData;
     }
 }

@@ -1,11 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
+using Assets.Scripts.Bridges;
 using Assets.Scripts.Commands;
 using Assets.Scripts.Commands.Display;
 using Assets.Scripts.IXSHubs;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.garvoVoMessaging;
+using garvoVo.BaseLogic.garvoVoMessaging.Messages;
+using garvoVo.BaseLogic.Tools;
 using garvoVo.Logic.Base.garvoVoMessaging;
+using garvoVo.Logic.IXS.Messages.Messages;
 using garvoVo.Logic.IXS.Model;
+using Newtonsoft.Json;
 using _GarvoVoLibs;
 
 /// <summary>
@@ -13,7 +21,7 @@ using _GarvoVoLibs;
 /// queued and run one at a time on the frame step; the next one starts when the last one's
 /// promise settles. Calls may come on any thread (the AI thinks on pool threads).
 /// </summary>
-public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMessageManager
+public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMessageManager, IReloadMessageManager
 {
     /// <summary>
     /// The game's server hub.
@@ -51,6 +59,11 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             ICommand command;
             lock (commands)
             {
+                if (!running && aiWork.Count == 0 && commands.Count == 0 && QueuedServerMessages.Count > 0)
+                {
+                    // The screen has shown everything before it: the stream's next message plays.
+                    Play(QueuedServerMessages.Dequeue());
+                }
                 if (running || aiWork.Count > 0 || commands.Count == 0)
                 {
                     return;
@@ -218,21 +231,25 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
 
     public void RequestEndTurn(Guid playerId)
     {
+        Record(new NotifyEndTurnMessage(playerId));
         Enqueue(new DisplayRequestEndTurnCommand(playerId));
     }
 
     public void RequestPlaceTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
     {
+        Record(new RequestPlaceTileMessage(playerId, tileId, xPos, yPos, orientation));
         Enqueue(new DisplayRequestPlaceTileCommand(playerId, tileId, xPos, yPos, orientation));
     }
 
     public void RequestPurchase(Guid playerId, Guid fromPlayer, int tileIndex)
     {
+        Record(new RequestPurchaseMessage(playerId, fromPlayer, tileIndex));
         Enqueue(new DisplayRequestPurchaseCommand(playerId, fromPlayer, tileIndex));
     }
 
     public void RequestSetPrice(Guid playerId, List<int> prices)
     {
+        Record(new RequestSetPriceMessage(playerId, new List<int>(prices)));
         Enqueue(new DisplayRequestSetPriceCommand(playerId, prices));
     }
 
@@ -299,6 +316,65 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     public void DisplayGoldToScoreEndgame(Guid playerId, int score)
     {
         Enqueue(new DisplayEarnScoreCommand(playerId, score));
+    }
+
+    /// <summary>
+    /// The save of a local game: its creation data on the first line, then its stream, one
+    /// message a line, each as JSON with its type.
+    /// </summary>
+    public static string SavePath(Guid gameId)
+    {
+        return UnityEngine.Application.persistentDataPath + "/games/" + gameId + ".gam";
+    }
+
+    public static readonly JsonSerializerSettings SaveFormat = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+
+    /// <summary>
+    /// Adds a request of a local game to its save, in the order the queue applies them.
+    /// </summary>
+    private void Record(garvoVoMessageBase message)
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        if (game.MetaGameInfos.GameType == GameType.SinglePlayerHotseat)
+        {
+            message.GameId = game.Id;
+            lock (SaveFormat)
+            {
+                File.AppendAllText(SavePath(game.Id), JsonConvert.SerializeObject(message, typeof(garvoVoMessageBase), SaveFormat) + "\n");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Starts a replay's game on screen.
+    /// </summary>
+    public void SetGame(IBaseGameBase game)
+    {
+        GameControllerBridge.StartGame((Game)game, this);
+    }
+
+    /// <summary>
+    /// Queues a message of a game's stream; it plays when the screen has shown all before it.
+    /// </summary>
+    public void HandleMessage(object concreteStreamMessage)
+    {
+        QueuedServerMessages.Enqueue((garvoVoMessageBase)concreteStreamMessage);
+    }
+
+    /// <summary>
+    /// A stream message goes on as the request or notice it records.
+    /// </summary>
+    private void Play(garvoVoMessageBase message)
+    {
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        new TypeSwitch()
+            .Case<RequestSetPriceMessage>(m => RequestSetPrice(m.PlayerId, m.Prices))
+            .Case<RequestPurchaseMessage>(m => RequestPurchase(m.PlayerId, m.FromPlayer, m.TileIndex))
+            .Case<RequestPlaceTileMessage>(m => RequestPlaceTile(m.PlayerId, m.TileId, m.XPos, m.YPos, m.Orientation))
+            .Case<NotifyEndTurnMessage>(m => RequestEndTurn(m.PlayerId))
+            .Case<NotifyAiTakeOverMessage>(m => GameControllerBridge.AiTakeOver(game, m.PlayerId, this))
+            .Case<NotifySurrenderActionStreamMessage>(m => GameControllerBridge.Surrender(game, m.SurrenderId, this))
+            .Switch(message);
     }
 
     // The calls below have no command: the screen has nothing that shows them.

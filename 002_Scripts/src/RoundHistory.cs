@@ -41,6 +41,12 @@ public class RoundHistory : MonoBehaviour {
 
         List<Vector2> playerPositions = CalculatePositions(playerOrder.Count);
 
+        // A column that the pool hands out again still holds the rows of its last Setup; they go
+        // back to the pool first.
+        foreach (PlayerRoundHistory old in GetComponentsInChildren<PlayerRoundHistory>()) {
+            TrashMan.despawn(old.gameObject);
+        }
+
         for (int i = 0; i < playerOrder.Count; ++i) {
             GameObject playerRoundHistory =
                 TrashMan.spawn(playerRoundHistoryPrefab);

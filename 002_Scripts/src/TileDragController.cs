@@ -1,12 +1,15 @@
 using System;
+using garvoVo.Logic.IXS.Model;
 using Promises;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// The drag behaviour of a tile: which tile of which player it is, its rotation, the slot it is
 /// snapped to, its board position once placed, and the shop slot it is bought from.
 /// </summary>
-public class TileDragController : MonoBehaviour
+public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     /// <summary>
     /// The tile dragged last; it stays set after the drop, so the end of the turn can buy it.
@@ -30,6 +33,68 @@ public class TileDragController : MonoBehaviour
     /// </summary>
     public int XPos { get; private set; }
     public int YPos { get; private set; }
+
+    /// <summary>
+    /// The tile's button turns it while it lies on a slot.
+    /// </summary>
+    private void Awake()
+    {
+        GetComponent<Button>().onClick.AddListener(Turn);
+    }
+
+    public void Turn()
+    {
+        if (snap != null && DragState == DragState.Idle)
+        {
+            snap.SetNextOrientation(this);
+        }
+    }
+
+    /// <summary>
+    /// A tile that may move starts to follow the pointer. A tile of the hand in the construction
+    /// phase first sends the tile waiting on a slot back and lights the slots where it fits.
+    /// </summary>
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (DragTriggerDir == DragTriggerDir.None)
+        {
+            return;
+        }
+        draggedObject = this;
+        DragState = DragState.Dragging;
+        if (GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.ConstructionPhase)
+        {
+            TileSlotController.Instance.ReturnAllTiles();
+            MapController.Instance.ShowSlots(this);
+        }
+    }
+
+    /// <summary>
+    /// The tile follows the pointer, or sits on the slot it is snapped to.
+    /// </summary>
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (DragState == DragState.Dragging)
+        {
+            transform.position = snap != null ? snap.transform.position : new Vector3(eventData.position.x, eventData.position.y, 0f);
+        }
+    }
+
+    /// <summary>
+    /// A tile that no drop took stays on the slot it is snapped to, or goes back to where it lay.
+    /// </summary>
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (DragState != DragState.Dragging)
+        {
+            return;
+        }
+        DragState = DragState.Idle;
+        if (snap == null)
+        {
+            GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+        }
+    }
 
     public int GetOrientation()
     {
@@ -97,6 +162,8 @@ public class TileDragController : MonoBehaviour
     {
         inShopDrop = true;
         shopSlot = slot;
+        // The buyer's entry shows the coin it would pay; the purchase flies that coin.
+        TurnOrderController.Instance.GetPlayerInfo(MainGameScreenManager.Instance.ActiveLocalPlayer).ShowShopPreview(purchaseSlot.Price);
         EndTurnButton.Instance.ActivatePurchase(MainGameScreenManager.Instance.ActiveLocalPlayer, PlayerID, TileID);
     }
 

@@ -41,16 +41,19 @@ namespace garvoVo.BaseLogic.garvoVoMessaging.Signals
 
 namespace garvoVo.BaseLogic.garvoVoMessaging.Signals.Games
 {
-    /// <summary>A player's finished turn, sent to the game's server.</summary>
+    /// <summary>A player's finished turn, sent to the game's server: the steps (signals of the game) in their order.</summary>
     [Serializable]
     public class EndTurnSignal : garvoVoBaseSignal<EndTurnSignal>
     {
+        public Guid PlayerId { get; set; }
+        public List<object> Steps { get; set; }
     }
 
-    /// <summary>The server's answer to a game command.</summary>
+    /// <summary>The server's answer to a game command: the game's recorded stream.</summary>
     [Serializable]
     public class GameCommandReplySignal
     {
+        public List<garvoVo.Logic.Base.garvoVoMessaging.garvoVoMessageBase> Messages { get; set; }
     }
 
     /// <summary>The server's answer carrying one game.</summary>

@@ -16,9 +16,9 @@ namespace IXS.Tests
 
         public PlayedGame()
         {
-            Game = Recorder.NewGame(2, 31, Mm);
+            Game = Recorder.NewGame(2, 28, Mm);
             var g = Game;
-            var rnd = new Random(31);
+            var rnd = new Random(28);
             for (int steps = 0; g.GamePhase != GamePhase.EndPhase && steps < 1000; steps++)
             {
                 if (g.AwaitingEndTurnFromPlayers.Count > 0)

@@ -55,15 +55,15 @@ namespace garvoVo.Logic.IXS.AI
         }
 
         /// <summary>
-        /// Ends the turn at once. Copies prompt nobody to build, so the next awaited builder is
-        /// asked here.
+        /// Ends the turn at once. Copies (but play-by-mail ones) prompt nobody to build, so the next
+        /// awaited builder is asked here.
         /// </summary>
         public override void InteractionEndTurn(Guid playerId)
         {
             if (game.StopContinuing) return;
             // Every awaited turn is ended, oldest first: on a copy nobody ends those it was made with.
             while (!game.StopContinuing && game.AwaitingEndTurnFromPlayers.Count > 0) RequestEndTurn(game.AwaitingEndTurnFromPlayers[0]);
-            if (game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Count > 0)
+            if (game.MetaGameInfos.GameType != garvoVo.BaseLogic.BaseModel.GameType.PlayByMail && game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Count > 0)
             {
                 Guid next = game.AwaitingInputFromPlayers[0];
                 InteractionConstructionPhase(next, new List<int>(game.Players[next].TilesToPlace), false);

@@ -1064,6 +1064,7 @@ namespace garvoVo.Logic.IXS.Controller {
                 int tileIndex = otherplayer.AvailableTiles[availableTilesIndex];
                 activeplayer.TilesToPlace.Remove(tileIndex);
                 activeplayer.Gold += purchasingPhaseAction.OldPrice;
+                activeplayer.Stats.BoughtTiles--;
                 otherplayer.TilePrices[availableTilesIndex] = purchasingPhaseAction.OldPrice;
                 otherplayer.Gold -= purchasingPhaseAction.OldPrice * 2;
             }
@@ -1227,8 +1228,8 @@ namespace garvoVo.Logic.IXS.Controller {
         private static void ExecuteIncomePhaseAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             IncomePhaseAction incomePhaseAction = (IncomePhaseAction) action;
             incomePhaseAction.OldGolds = new Dictionary<Guid, int>();
-            // If this round already has a stats entry, for instance because the round is being
-            // replayed after an undo, the last entry is removed so the round keeps a single entry.
+            // If this round already has a stats entry, the last entry is removed so the round
+            // keeps a single entry (an undo of income removes the entry it added).
             if (game.RoundStats.Count > game.CurrentRoundIndex)
                 game.RoundStats.RemoveAt(game.RoundStats.Count - 1);
             game.RoundStats.Add(new RoundStat { PlayerGolds = new Dictionary<Guid, int>(), PlayerScores = new Dictionary<Guid, float>(), TotalScrollScores = new Dictionary<Guid, float>(), ScoreStats = new Dictionary<int, ScoreStat>() });

@@ -18,13 +18,24 @@ public interface IAIObject<TAI, TGame>
 namespace Assets.Scripts.AIBehaveRuntime
 {
     /// <summary>The AI objects by seat number (the seat's index in the game's sorted players).</summary>
-    public class AIHolderBase<TAIObject, TAI, TGame> : zfMonoBehaviourSingleton<AIHolderBase<TAIObject, TAI, TGame>> where TAIObject : IAIObject<TAI, TGame>
+    public class AIHolderBase<TAIObject, TAI, TGame> : zfMonoBehaviourSingleton<AIHolderBase<TAIObject, TAI, TGame>>, IAIHolder where TAIObject : IAIObject<TAI, TGame>
     {
         /// <summary>Lets the AI play the local seats too.</summary>
         public bool AlwaysAI;
 
         /// <summary>The AI object of each seat, by seat number.</summary>
         public readonly Dictionary<int, TAIObject> AIs = new Dictionary<int, TAIObject>();
+
+        public IEnumerable<int> Seats
+        {
+            get { return AIs.Keys; }
+        }
+
+        protected override void Awake()
+        {
+            base.Awake();
+            IAIHolder.Current = this;
+        }
 
         /// <summary>The seat's AI object, made ready for the game if it is not yet.</summary>
         public TAIObject SelectedAI(int playernumber, TGame game)
@@ -45,5 +56,14 @@ namespace Assets.Scripts.AIBehaveRuntime
                 InitAI(seat, game, force);
             }
         }
+    }
+
+    /// <summary>The AI holder as code that knows no game types reaches it.</summary>
+    public interface IAIHolder
+    {
+        static IAIHolder Current { get; set; }
+
+        /// <summary>The seat numbers that have an AI object.</summary>
+        IEnumerable<int> Seats { get; }
     }
 }

@@ -6,6 +6,7 @@
 // the called members.
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.garvoVoMessaging;
 using garvoVo.Logic.Base.garvoVoMessaging;
@@ -145,6 +146,10 @@ namespace Assets.Scripts.Commands
                     HandleReloadMessageManagerMessage(message);
                 }
                 GameDataRegistry<TGame, TPlayer, TStats>.MakeCurrent(game, isLocal);
+                foreach (var seat in IAIHolder.Current.Seats)
+                {
+                    InitAI(seat);
+                }
                 AdditonalSetup();
                 AdditionalStartGameAnimations().Done(() =>
                 {
@@ -166,7 +171,10 @@ namespace Assets.Scripts.Commands
         }
     }
 
-    /// <summary>Builds a replay's game, registers it as the current one and shows it.</summary>
+    /// <summary>
+    /// Builds a replay's game, registers it as the current one, shows it, then hands it and its
+    /// recorded stream to the manager that plays them on screen.
+    /// </summary>
     public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : ICommand where TGame : IBaseGameBase
     {
         protected GameReplayData data;
@@ -175,6 +183,12 @@ namespace Assets.Scripts.Commands
         {
             this.data = data;
         }
+
+        /// <summary>The recorded stream of the game, in its order.</summary>
+        public List<garvoVoMessageBase> Messages { get; set; } = new List<garvoVoMessageBase>();
+
+        /// <summary>Starts the game it is given and plays the messages handed to it on screen.</summary>
+        public IReloadMessageManager ReplayMessageManager { get; set; }
 
         protected abstract Promise AdditionalStartGameAnimations();
 
@@ -189,7 +203,15 @@ namespace Assets.Scripts.Commands
                 var holder = GameHolderBase<TGame, TPlayer, TStats>.Instance;
                 holder.Games[gameData.Data.Id] = gameData;
                 holder.SetCurrentGame(gameData.Data.Id);
-                AdditionalStartGameAnimations().Done(() => def.Resolve());
+                AdditionalStartGameAnimations().Done(() =>
+                {
+                    ReplayMessageManager.SetGame(gameData.Data);
+                    foreach (var message in Messages)
+                    {
+                        ReplayMessageManager.HandleMessage(message);
+                    }
+                    def.Resolve();
+                });
             }
             catch (Exception e)
             {

@@ -6,7 +6,7 @@ namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
     /// The rules turn to one player: the scoring strip shows the round and the map switches to that
-    /// player; resolves when the map is shown.
+    /// player, whose scoring board opens in a round's scoring; resolves when both are shown.
     /// </summary>
     public class DisplayFocusPlayerCommand : ICommand
     {
@@ -28,7 +28,17 @@ namespace Assets.Scripts.Commands.Display
             try
             {
                 ScoringController.Instance.ShowRound(Round, Phase);
-                MapController.Instance.SwitchAnimation(GameHolder.Instance.GetCurrentGameData().Data.Players[PlayerId], "focus").Done(() => def.Resolve());
+                var map = MapController.Instance.SwitchAnimation(GameHolder.Instance.GetCurrentGameData().Data.Players[PlayerId], "focus");
+                if (Phase == GamePhase.ScoringPhase)
+                {
+                    // In a round's scoring the player's entry opens its board of the round's cards.
+                    var board = TurnOrderController.Instance.GetPlayerInfo(PlayerId).SetupScoreBoard(Round);
+                    map.Done(() => board.Done(() => def.Resolve()));
+                }
+                else
+                {
+                    map.Done(() => def.Resolve());
+                }
             }
             catch (Exception e)
             {

@@ -15,8 +15,11 @@ namespace Assets.Scripts.Commands.Display
         public DisplayPlayerTurnEndedCommand(Guid playerId)
         {
             PlayerId = playerId;
+            // The phase of the turn that ended: when the command runs, the rules may have moved on.
+            turnPhase = GameHolder.Instance.GetCurrentGameData().Data.GamePhase;
         }
         public Guid PlayerId { get; set; }
+        private readonly GamePhase turnPhase;
 
         /// <summary>
         /// The returned promise resolves only after the whole hand-over animation chain finishes,
@@ -44,7 +47,7 @@ namespace Assets.Scripts.Commands.Display
                 TurnOrderController.Instance.CheckReady(PlayerId);
                 // During price setting there is no hand-over yet, so the command finishes here
                 // without picking a next player.
-                if (game.Data.GamePhase == GamePhase.SetPricePhase)
+                if (turnPhase == GamePhase.SetPricePhase)
                 {
                     def.Resolve();
                     return def.Promise();
@@ -82,6 +85,8 @@ namespace Assets.Scripts.Commands.Display
                                         if (instantUpdate)
                                         {
                                             CommerceController.Instance.ShowPricingDisplay(nextPlayer.TilePrices, instantUpdate);
+                                            // The shops show the other seats' tiles, not this seat's.
+                                            PlayerShopController.Instance.UpdateShops(instantUpdate);
                                             // Starts at 1 to skip the next player, whose prices
                                             // were already shown in the commerce display.
                                             for (var i = 1; i < nextPlayerIds.Count; i++)
@@ -101,8 +106,11 @@ namespace Assets.Scripts.Commands.Display
                                 });
                                 break;
                             case GamePhase.ConstructionPhase:
+                                // The seat builds on its own map.
+                                MapController.Instance.SwitchAnimation(nextPlayer, "swap players");
                                 TileSlotController.Instance.SpawnTiles(nextPlayer, instantUpdate).Done(() =>
                                 {
+                                    TileSlotController.Instance.StartConstruction(true);
                                     CommerceController.Instance.UpdateData(nextPlayer);
                                     // Loops over every id and skips the next player by comparison,
                                     // unlike the purchasing branch, which skips by index.

@@ -149,6 +149,9 @@ namespace Assets.Scripts.Commands.Display
                         else
                         {
                             var player = game.Data.Players[this.PlayerId];
+                            // The next tile of the hand: if none fits any more, the end-turn
+                            // button discards them.
+                            TileSlotController.Instance.StartConstruction(true);
 
                             def.Resolve();
                         }

@@ -8,7 +8,8 @@ namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
     /// Starts a player's pricing: AI players decide on a pool thread, the active local player gets
-    /// the pricing display and the end-turn button, and anyone else resolves at once.
+    /// the pricing display and the end-turn button and resolves once it has sent its prices, and
+    /// anyone else resolves at once.
     /// </summary>
     public class InteractionSetPricePhaseCommand : ICommand
     {
@@ -59,7 +60,9 @@ namespace Assets.Scripts.Commands.Display
                         TurnOrderController.Instance.SetInteraction(true);
                         TurnOrderController.Instance.WaitForPlayers();
                         SoundManager.Instance.Play("TurnStart");
-                        def.Resolve();
+                        // The next prompt waits for these prices, so that a hot seat hands the
+                        // view on only after them.
+                        CommerceController.Instance.PricesSent().Done(() => def.Resolve());
                     });
                 }
                 else
