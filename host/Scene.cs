@@ -102,6 +102,25 @@ namespace IXS.Host
             over.AddComponent<GameOverScreen>();
             Label("title", over.transform, 0, 300, "Game over");
             Make("Movement", screen).AddComponent<MovementLayerManager>();
+            Screens(screen, menu.transform, game);
+        }
+
+        /// <summary>
+        /// The menu's intro and kraken scenes, the input blocker, the help layer, the tutorial's box,
+        /// the top bar, the question panel, the notifications and the achievements.
+        /// </summary>
+        private static void Screens(Transform screen, Transform menu, GameObject game)
+        {
+            Add<IntroAnimation>(Make("Intro", menu), "windSpeed", 1f);
+            Make("Kraken", menu).AddComponent<CanvasGroup>().gameObject.AddComponent<KrakenController>();
+            Make("InputBlock", screen).AddComponent<Image>().gameObject.AddComponent<InputBlock>();
+            Faded(Make("Help", screen).AddComponent<HelpLayer>());
+            Tweened(Make("Tutorial", screen, 0, -200), 0f).gameObject.AddComponent<TutorialScreenManager>();
+            Make("TopPanel", screen, 0, 340).AddComponent<UI.Resource.TopPanelManager>();
+            Make("Question", screen).AddComponent<UI.YesNoActionPanelManager>().gameObject.SetActive(false);
+            Make("Notification", screen, 0, 280).AddComponent<Assets.Scripts.UIScripts.NotificationsManager>();
+            game.AddComponent<Assets.Scripts.UIScripts.AchievementsDisplayManager>();
+            game.AddComponent<AchievementsManager>();
         }
 
         /// <summary>

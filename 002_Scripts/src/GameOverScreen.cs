@@ -77,7 +77,8 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
             zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
             var path = Application.persistentDataPath + "/games/";
             // Hotseat games are kept as local files, so the saved file is deleted as well, if any.
-            File.Delete(path + gd.Data.Id + ".gam");
+            if (File.Exists(path + gd.Data.Id + ".gam"))
+                File.Delete(path + gd.Data.Id + ".gam");
         }
 
         // Removes the replay only when the option was offered and the player left it unchecked.

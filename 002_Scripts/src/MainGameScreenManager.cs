@@ -21,6 +21,11 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
     public int TutorialStep;
 
     /// <summary>
+    /// The number of the tutorial's steps (its texts are the terms tut000, tut001, ...).
+    /// </summary>
+    public int TutorialSteps = 14;
+
+    /// <summary>
     /// The phase of the last snapshot.
     /// </summary>
     public GamePhase lastSave = GamePhase.None;
@@ -64,8 +69,8 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
 
     /// <summary>
     /// The first time the current game is shown, the menu leaves and the screen is set up for it:
-    /// no seat shown yet, the seats' entries, the shops, the scoring strip, the maps and the score
-    /// panel; resolves when the menu has left. Later calls change nothing, as the numbers on the
+    /// no seat shown yet, the seats' entries, the shops, the scoring strip, the maps, the score
+    /// panel, the help layer and, in a tutorial, its step; resolves when the menu has left. Later calls change nothing, as the numbers on the
     /// screen change through the commands that show them.
     /// </summary>
     public Promise UpdateHUDInfos()
@@ -86,13 +91,29 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
         MapController.Instance.Setup(game);
         ScoringHistoryController.Instance.Setup();
         CommerceController.Instance.Hide();
+        HelpLayer.Instance.Setup();
+        if (InTutorial)
+        {
+            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, true, true);
+        }
         MenuTweener.StartTransition("Exit", () => def.Resolve());
         return def.Promise();
     }
 
+    /// <summary>
+    /// The tutorial's next step shows; after its last step the tutorial's box leaves.
+    /// </summary>
     public void AdvanceTutorial()
     {
         TutorialStep++;
+        if (TutorialStep < TutorialSteps)
+        {
+            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, true, true);
+        }
+        else
+        {
+            TutorialScreenManager.Instance.Hide();
+        }
     }
 
     public void ToMainMenuClicked()

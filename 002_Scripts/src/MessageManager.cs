@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Assets.Scripts.Bridges;
 using Assets.Scripts.Commands;
@@ -9,9 +10,11 @@ using Assets.Scripts.IXSHubs;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.garvoVoMessaging;
 using garvoVo.BaseLogic.garvoVoMessaging.Messages;
+using garvoVo.BaseLogic.garvoVoMessaging.Signals.Games;
 using garvoVo.BaseLogic.Tools;
 using garvoVo.Logic.Base.garvoVoMessaging;
 using garvoVo.Logic.IXS.Messages.Messages;
+using garvoVo.Logic.IXS.Messages.Signals;
 using garvoVo.Logic.IXS.Model;
 using Newtonsoft.Json;
 using _GarvoVoLibs;
@@ -32,6 +35,13 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     /// Messages of the game's server that wait to be shown.
     /// </summary>
     public Queue<garvoVoMessageBase> QueuedServerMessages = new Queue<garvoVoMessageBase>();
+
+    /// <summary>
+    /// In a game that is not local: the steps of the turn of a seat played here, and the ids of the
+    /// server's messages received.
+    /// </summary>
+    private List<object> turn = new List<object>();
+    private readonly HashSet<Guid> received = new HashSet<Guid>();
 
     private readonly Queue<ICommand> commands = new Queue<ICommand>();
     private readonly Queue<WaitCallback> aiWork = new Queue<WaitCallback>();
@@ -231,25 +241,32 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
 
     public void RequestEndTurn(Guid playerId)
     {
-        Record(new NotifyEndTurnMessage(playerId));
+        if (SendTurn(playerId))
+        {
+            return;
+        }
+        Record(playerId, new NotifyEndTurnMessage(playerId));
         Enqueue(new DisplayRequestEndTurnCommand(playerId));
     }
 
     public void RequestPlaceTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
     {
-        Record(new RequestPlaceTileMessage(playerId, tileId, xPos, yPos, orientation));
+        Record(playerId, new RequestPlaceTileMessage(playerId, tileId, xPos, yPos, orientation));
+        Step(playerId, id => new RequestCompletePlacementSignal(id, playerId, tileId, xPos, yPos, orientation));
         Enqueue(new DisplayRequestPlaceTileCommand(playerId, tileId, xPos, yPos, orientation));
     }
 
     public void RequestPurchase(Guid playerId, Guid fromPlayer, int tileIndex)
     {
-        Record(new RequestPurchaseMessage(playerId, fromPlayer, tileIndex));
+        Record(playerId, new RequestPurchaseMessage(playerId, fromPlayer, tileIndex));
+        Step(playerId, id => new RequestPurchaseSignal(id, playerId, fromPlayer, tileIndex));
         Enqueue(new DisplayRequestPurchaseCommand(playerId, fromPlayer, tileIndex));
     }
 
     public void RequestSetPrice(Guid playerId, List<int> prices)
     {
-        Record(new RequestSetPriceMessage(playerId, new List<int>(prices)));
+        Record(playerId, new RequestSetPriceMessage(playerId, new List<int>(prices)));
+        Step(playerId, id => new RequestSetPriceSignal(id, playerId, new List<int>(prices)));
         Enqueue(new DisplayRequestSetPriceCommand(playerId, prices));
     }
 
@@ -329,18 +346,30 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
 
     public static readonly JsonSerializerSettings SaveFormat = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
 
+    private readonly Dictionary<Guid, List<garvoVoMessageBase>> saved = new Dictionary<Guid, List<garvoVoMessageBase>>();
+
     /// <summary>
-    /// Adds a request of a local game to its save, in the order the queue applies them.
+    /// Keeps a request of a local game for its save, which takes a seat's requests with the end of
+    /// its turn: a game reopens where its seats' turns ended.
     /// </summary>
-    private void Record(garvoVoMessageBase message)
+    private void Record(Guid playerId, garvoVoMessageBase message)
     {
         var game = GameHolder.Instance.GetCurrentGameData().Data;
         if (game.MetaGameInfos.GameType == GameType.SinglePlayerHotseat)
         {
             message.GameId = game.Id;
-            lock (SaveFormat)
+            lock (saved)
             {
-                File.AppendAllText(SavePath(game.Id), JsonConvert.SerializeObject(message, typeof(garvoVoMessageBase), SaveFormat) + "\n");
+                if (!saved.TryGetValue(playerId, out var turn))
+                {
+                    saved[playerId] = turn = new List<garvoVoMessageBase>();
+                }
+                turn.Add(message);
+                if (message is NotifyEndTurnMessage)
+                {
+                    File.AppendAllLines(SavePath(game.Id), turn.Select(m => JsonConvert.SerializeObject(m, typeof(garvoVoMessageBase), SaveFormat)));
+                    turn.Clear();
+                }
             }
         }
     }
@@ -367,6 +396,18 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     private void Play(garvoVoMessageBase message)
     {
         var game = GameHolder.Instance.GetCurrentGameData().Data;
+        var seat = message is RequestSetPriceMessage p ? p.PlayerId : message is RequestPurchaseMessage b ? b.PlayerId
+            : message is RequestPlaceTileMessage t ? t.PlayerId : message is NotifyEndTurnMessage e ? e.PlayerId : Guid.Empty;
+        if (PlayedHere(seat))
+        {
+            // From a game's server: the requests of a seat played here were shown when it made
+            // them; its end turn shows as the server applied it.
+            if (message is NotifyEndTurnMessage)
+            {
+                Enqueue(new DisplayRequestEndTurnCommand(seat));
+            }
+            return;
+        }
         new TypeSwitch()
             .Case<RequestSetPriceMessage>(m => RequestSetPrice(m.PlayerId, m.Prices))
             .Case<RequestPurchaseMessage>(m => RequestPurchase(m.PlayerId, m.FromPlayer, m.TileIndex))
@@ -375,6 +416,63 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             .Case<NotifyAiTakeOverMessage>(m => GameControllerBridge.AiTakeOver(game, m.PlayerId, this))
             .Case<NotifySurrenderActionStreamMessage>(m => GameControllerBridge.Surrender(game, m.SurrenderId, this))
             .Switch(message);
+    }
+
+    /// <summary>
+    /// Whether the seat is played here in a game that is not local.
+    /// </summary>
+    private bool PlayedHere(Guid playerId)
+    {
+        var gameData = GameHolder.Instance.GetCurrentGameData();
+        return !gameData.IsLocal && gameData.LocalPlayers.Contains(playerId);
+    }
+
+    /// <summary>
+    /// In a game that is not local, a request of a seat played here is also a step of its turn,
+    /// which goes to the game's server with the turn's end.
+    /// </summary>
+    private void Step(Guid playerId, Func<Guid, object> step)
+    {
+        if (PlayedHere(playerId))
+        {
+            lock (commands)
+            {
+                turn.Add(step(GameHolder.Instance.GetCurrentGameData().Data.Id));
+            }
+        }
+    }
+
+    /// <summary>
+    /// In a game that is not local, a seat played here ends its turn by sending the turn's steps to
+    /// the game's server through the hub; the messages of the server's stream in the reply that
+    /// were not received before wait to be shown. False for any other end turn.
+    /// </summary>
+    private bool SendTurn(Guid playerId)
+    {
+        if (!PlayedHere(playerId))
+        {
+            return false;
+        }
+        var signal = new EndTurnSignal { GameId = GameHolder.Instance.GetCurrentGameData().Data.Id, PlayerId = playerId };
+        lock (commands)
+        {
+            signal.Steps = turn;
+            turn = new List<object>();
+        }
+        GameHub.EndTurn(signal).Done(reply =>
+        {
+            lock (commands)
+            {
+                foreach (var message in reply.Messages)
+                {
+                    if (received.Add(message.MessageID))
+                    {
+                        QueuedServerMessages.Enqueue(message);
+                    }
+                }
+            }
+        }).Fail(e => Db.LogException(e.Message, e));
+        return true;
     }
 
     // The calls below have no command: the screen has nothing that shows them.

@@ -1,12 +1,15 @@
 // Plain stand-in of the game's server: it holds games by id, loads a game's rules only through the
 // hooks GameLogicControllerBase declares, applies each player's end turn, plays the AI seats and
-// records each game's stream. No network, no accounts, no storage.
+// records each game's stream; Answer takes the clients' hub calls. No network, no accounts, no storage.
 using System;
 using System.Collections.Generic;
 using garvoVo.BaseLogic.AI;
 using garvoVo.BaseLogic.BaseController;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.garvoVoMessaging.Messages;
+using garvoVo.BaseLogic.garvoVoMessaging.Signals;
+using garvoVo.BaseLogic.garvoVoMessaging.Signals.Games;
+using garvoVo.BaseLogic.Mechanics.Achievements;
 using garvoVo.Logic.Base.garvoVoMessaging;
 
 namespace garvoVo.Server
@@ -25,6 +28,9 @@ namespace garvoVo.Server
         /// are recorded; otherwise the end-turn type switch has applied them and they are only recorded.
         /// </summary>
         bool AIActing { get; set; }
+
+        /// <summary>Marks a seat that the server's AI plays from the start.</summary>
+        void SetAI(Guid playerId);
 
         /// <summary>An AI seat the game awaits input (or, with endTurn, an end turn) from; Guid.Empty if none.</summary>
         Guid AwaitedAI(bool endTurn);
@@ -55,11 +61,15 @@ namespace garvoVo.Server
             this.controller = controller;
         }
 
+        /// <summary>The player's achievements, as the achievements hub answers them (no accounts: one player).</summary>
+        public AchievementInfo Achievements = new AchievementInfo();
+
         /// <summary>
-        /// Creates and starts a game; the seats in casualAIs are handed to the AI through
-        /// SetCasualAIPlayers (recorded as take-overs). Returns the game's id.
+        /// Creates and starts a game; the seats in serverAIs are the server's AI from the start, the
+        /// seats in casualAIs are handed to the AI through SetCasualAIPlayers (recorded as
+        /// take-overs). Returns the game's id.
         /// </summary>
-        public Guid CreateGame(CustomGameDescription gd, List<Guid> casualAIs = null)
+        public Guid CreateGame(CustomGameDescription gd, List<Guid> casualAIs = null, List<Guid> serverAIs = null)
         {
             lock (gate)
             {
@@ -67,6 +77,7 @@ namespace garvoVo.Server
                 held.Game.NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = gd.AdditionalGameData };
                 held.Manager.Join(held.Game, m => Record(held, m));
                 games[held.Game.Id] = held;
+                foreach (var id in serverAIs ?? new List<Guid>()) held.Manager.SetAI(id);
                 controller.StartGame(held.Game, held.Manager);
                 if (casualAIs != null && casualAIs.Count > 0)
                 {
@@ -76,6 +87,19 @@ namespace garvoVo.Server
                 RunAIs(held);
                 return held.Game.Id;
             }
+        }
+
+        /// <summary>
+        /// Answers a client's hub call (what garvoVoSignalRHubRunner.Server takes): a game's EndTurn,
+        /// replied with the game's stream, and the player's achievements.
+        /// </summary>
+        public object Answer(string hub, string method, object signal)
+        {
+            if (method == "MyAchievementsForGame") return new MyAchievementsReplySignal { AchievementInfo = Achievements };
+            if (method != "EndTurn") throw new NotSupportedException(hub + "." + method);
+            var turn = (EndTurnSignal)signal;
+            EndTurn(turn.GameId, turn.PlayerId, turn.Steps);
+            return new GameCommandReplySignal { Messages = GetStream(turn.GameId) };
         }
 
         /// <summary>The live game. Callers that change it do so at their own risk.</summary>

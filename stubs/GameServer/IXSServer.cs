@@ -36,6 +36,11 @@ namespace garvoVo.Server
             this.record = record;
         }
 
+        public void SetAI(Guid playerId)
+        {
+            game.Players[playerId].IsAI = true;
+        }
+
         public Guid AwaitedAI(bool endTurn)
         {
             var awaited = endTurn ? game.AwaitingEndTurnFromPlayers : game.AwaitingInputFromPlayers;

@@ -2,164 +2,231 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Model.Actions;
 using IXS.Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 using Xunit;
-using Xunit.Abstractions;
+using static IXS.Tests.Boards;
+using Object = UnityEngine.Object;
 
 namespace IXS.Tests
 {
+    /// <summary>
+    /// Local human seats played through the client's UI as the engine's input drives it: a click
+    /// invokes a button, a drag calls the drag and drop handlers with pointer events.
+    /// </summary>
     [Collection("Client")]
     public class HumanSeatTests
     {
-        private readonly ITestOutputHelper output;
-        public HumanSeatTests(ITestOutputHelper output) { this.output = output; }
+        private Game game;
 
         [Fact]
-        public void Explore()
+        public void AHumanSeatPlaysARoundAgainstTheAIByClicksAndDrops()
         {
-            var names = new List<string> { "Ailsa", "Brodie" };
-            var scene = new Scene(names);
-            var ais = Scene.AddAIs(new[] { null, "easy" });
-            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, 7, null));
-            scene.StartButton.onClick.Invoke();
-            Step();
-            var game = GameHolder.Instance.GetCurrentGameData().Data;
-            var me = game.Players[game.PlayerGuidsSorted[0]];
+            Start(null, "easy");
+            Player me = game.Players[game.PlayerGuidsSorted[0]], ai = game.Players[game.PlayerGuidsSorted[1]];
+
+            // Pricing: the drafted tiles are in the hand; the prices stay within the gold.
             Until(() => EndTurnButton.Instance.Active);
-            Dump(game, "pricing open");
-            Click("up 1"); Click("discard 2");
-            output.WriteLine("prices text " + Object.FindObjectsOfType<Text>().Single(t => t.name == "pricesText").text);
-            EndTurnButton.Instance.EndTurn();
+            Assert.Equal(me.AvailableTiles, Hand().Select(t => t.TileID));
+            for (int i = 0; i < 4; i++) Click("up 1");
+            Assert.Equal($"{me.Gold - 1} 1 x", Text("Commerce/pricesText"));
+            Click("discard 2");
+            Click("down 1");
+            Click("down 1");
+            Assert.Equal("2 x 1", Text("Commerce/pricesText"));
+            // The second click finds the button off: the turn ends once.
+            Click("EndTurn");
+            Click("EndTurn");
+            Until(() => Decided<SetTileValuesAction>(me));
+            Assert.Equal(new[] { 2, -1, 1 }, Decision<SetTileValuesAction>(me).Prices);
+
+            // Purchasing: a tile beyond the gold is not offered; the end turn waits for a drag.
             Until(() => game.GamePhase == GamePhase.PurchasingPhase && game.AwaitingInputFromPlayers.Contains(me.Id) && EndTurnButton.Instance.Active);
             Step(10);
-            Dump(game, "purchase open");
-            var shopTiles = Object.FindObjectsOfType<TileDragController>().Where(t => t.gameObject.activeInHierarchy && t.PlayerID != me.Id && t.transform.parent != null && t.transform.parent.parent != null && t.transform.parent.parent.GetComponent<TilePurchaseController>() != null).ToList();
-            foreach (var t in shopTiles) output.WriteLine($"shop tile {t.TileID} of {game.Players[t.PlayerID].Name} dir {t.DragTriggerDir}");
-            var buy = shopTiles.First(t => t.DragTriggerDir == DragTriggerDir.Any);
-            DragTo(buy, () => Object.FindObjectOfType<TileShopDropController>());
+            var drop = Object.FindObjectOfType<TileShopDropController>();
+            var dear = Offers().First(o => o.Price > me.Gold);
+            DragTo(Tile(dear.Slot), () => drop);
+            Assert.False(Tile(dear.Slot).inShopDrop);
+            var buy = Offers().First(o => o.Price > 0 && o.Price <= me.Gold);
+            int tile = buy.TileIndex, gold = me.Gold;
+            DragTo(Tile(buy.Slot), () => drop, () => Click("EndTurn"));
             Step(5);
-            EndTurnButton.Instance.EndTurn();
-            Until(() => game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Contains(me.Id));
-            Step(10);
-            Dump(game, "construction");
+            Assert.Contains(me.Id, game.AwaitingInputFromPlayers);
+            Assert.Equal((gold - buy.Price).ToString(), TurnOrderController.Instance.GetPlayerInfo(me.Id).GetCoinTarget().GetComponent<Text>().text);
+            Click("EndTurn");
+            Until(() => Decided<PurchasingPhaseAction>(me));
+            Assert.Equal((ai.Id, tile), (Decision<PurchasingPhaseAction>(me).FromPlayer, Decision<PurchasingPhaseAction>(me).TileIndex));
+            Assert.Contains(tile, me.TilesToPlace);
+
+            // Construction: a slot where the tile does not fit keeps it out; each tile is dropped,
+            // turned and confirmed.
+            Until(() => game.GamePhase == GamePhase.ConstructionPhase && Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any));
+            var first = Hand().First();
+            DragTo(first, () => Slots().First(s => s.legalOrientations.Count == 0));
+            Assert.Equal(Vector2.zero, first.GetComponent<RectTransform>().anchoredPosition);
+            Assert.False(EndTurnButton.Instance.Active);
+            var placed = new List<(TileDragController tile, TileDropController slot, Vector2 at, int orientation)>();
             while (me.TilesToPlace.Count > 0)
             {
-                var hand = Object.FindObjectsOfType<TileDragController>().Where(t => t.transform.parent != null && t.transform.parent.name.StartsWith("slot") && t.transform.parent.parent.name == "Hand" && t.gameObject.activeInHierarchy).ToList();
-                output.WriteLine("hand " + string.Join(",", hand.Select(h => h.TileID + ":" + h.DragTriggerDir)));
-                var tile = hand.First();
-                DragTo(tile, () => Object.FindObjectsOfType<TileDropController>().First(s => s.legalOrientations != null && s.legalOrientations.Count > 0));
-                Step(1);
-                tile.GetComponent<Button>().onClick.Invoke();
-                output.WriteLine($"placed {tile.TileID} orientation {tile.GetOrientation()} active {EndTurnButton.Instance.Active}");
-                EndTurnButton.Instance.EndTurn();
-                Step(20);
-                Dump(game, "after confirm");
-                if (Engine.Exceptions.Count > 0) break;
+                var next = Hand().First();
+                TileDropController slot = null;
+                DragTo(next, () => slot = Slots().First(s => s.legalOrientations.Count > 0));
+                Click(next.GetComponent<Button>());
+                // The click turns a tile that has another legal rotation there.
+                Assert.Equal(slot.legalOrientations[slot.HasOrientationOptions() ? 1 : 0], next.GetOrientation());
+                placed.Add((next, slot, slot.GetComponent<RectTransform>().anchoredPosition, next.GetOrientation()));
+                Click("EndTurn");
+                Step(10);
             }
-            Until(() => game.CurrentRoundIndex == 1 && game.GamePhase == GamePhase.SetPricePhase && EndTurnButton.Instance.Active);
-            Dump(game, "round 2");
+
+            Until(() => game.CurrentRoundIndex == 1 && EndTurnButton.Instance.Active);
+            Assert.Empty(Engine.Exceptions);
+            Assert.Contains(placed, p => p.slot.HasOrientationOptions());
+            foreach (var p in placed)
+            {
+                // The rules hold the tile where it lies on the seat's map, turned as shown.
+                Assert.Equal(p.tile.TileID, me.Tiles[(18 - (int)p.slot.tilePosition.y) * 37 + (int)p.slot.tilePosition.x + 18]);
+                Assert.Equal(p.orientation, game.LandscapeTiles[p.tile.TileID].Orientation);
+                Assert.Equal((me.Name, p.at), (p.tile.transform.parent.name, p.tile.GetComponent<RectTransform>().anchoredPosition));
+            }
         }
 
         [Fact]
-        public void ExploreHotSeat()
+        public void TwoHotSeatHumansPlayARoundAndTheViewHandsOver()
         {
-            var names = new List<string> { "Ailsa", "Brodie" };
-            var scene = new Scene(names);
-            var ais = Scene.AddAIs(new string[] { null, null });
-            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, 7, null));
-            scene.StartButton.onClick.Invoke();
-            Step();
-            var game = GameHolder.Instance.GetCurrentGameData().Data;
-            for (int turn = 0; turn < 12 && game.CurrentRoundIndex == 0; turn++)
+            Start(null, null);
+            while (game.CurrentRoundIndex == 0)
             {
-                Until(() => EndTurnButton.Instance.Active || game.GamePhase == GamePhase.ConstructionPhase && game.AwaitingInputFromPlayers.Contains(MainGameScreenManager.Instance.ActiveLocalPlayer));
+                Until(() => EndTurnButton.Instance.Active || game.GamePhase == GamePhase.ConstructionPhase && Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any && game.AwaitingInputFromPlayers.Contains(t.PlayerID)));
                 Step(10);
-                var me = game.Players[MainGameScreenManager.Instance.ActiveLocalPlayer];
-                Dump(game, "turn of " + me.Name + " map " + Object.FindObjectsOfType<Text>().Single(t => t.name == "title" && t.transform.parent.name == "Map").text);
-                if (game.GamePhase == GamePhase.SetPricePhase) { Click("up 1"); EndTurnButton.Instance.EndTurn(); }
+                var seat = game.Players[MainGameScreenManager.Instance.ActiveLocalPlayer];
+                // The view shows the seat whose turn it is: its hand, its panel, its map.
+                Assert.Contains(seat.Id, game.AwaitingInputFromPlayers);
+                Assert.All(Hand(), t => Assert.Equal(seat.Id, t.PlayerID));
+                Assert.Equal(seat.Name, Text("Commerce/nameText"));
+                Assert.Equal(0f, Object.FindObjectOfType<HotSeatBlend>().GetComponent<CanvasGroup>().alpha);
+                if (game.GamePhase == GamePhase.SetPricePhase)
+                {
+                    Click("up 2");
+                }
                 else if (game.GamePhase == GamePhase.PurchasingPhase)
                 {
-                    var shopTiles = Object.FindObjectsOfType<TileDragController>().Where(t => t.gameObject.activeInHierarchy && t.transform.parent != null && t.transform.parent.parent != null && t.transform.parent.parent.GetComponent<TilePurchaseController>() != null).ToList();
-                    foreach (var t in shopTiles) output.WriteLine($"shop tile {t.TileID} of {t.transform.parent.parent.parent.name} dir {t.DragTriggerDir} alpha {t.transform.parent.parent.parent.GetComponent<CanvasGroup>().alpha}");
-                    var buy = shopTiles.FirstOrDefault(t => t.DragTriggerDir == DragTriggerDir.Any && t.transform.parent.parent.parent.GetComponent<CanvasGroup>().alpha > 0.9f);
-                    if (buy != null) { DragTo(buy, () => Object.FindObjectOfType<TileShopDropController>()); Step(5); }
-                    EndTurnButton.Instance.EndTurn();
+                    Assert.StartsWith(seat.Name, Text("Map/title"));
+                    Assert.DoesNotContain(Offers(), o => o.PlayerId == seat.Id);
+                    DragTo(Tile(Offers().First(o => o.Price > 0 && o.Price <= seat.Gold).Slot), () => Object.FindObjectOfType<TileShopDropController>());
                 }
                 else
                 {
-                    var hand = Object.FindObjectsOfType<TileDragController>().Where(t => t.transform.parent != null && t.transform.parent.name.StartsWith("slot") && t.transform.parent.parent.name == "Hand" && t.gameObject.activeInHierarchy).ToList();
-                    output.WriteLine("hand " + string.Join(",", hand.Select(h => h.TileID + ":" + h.DragTriggerDir + ":" + h.PlayerID.Equals(me.Id))));
-                    var tile = hand.First();
-                    DragTo(tile, () => Object.FindObjectsOfType<TileDropController>().First(s => s.legalOrientations != null && s.legalOrientations.Count > 0));
-                    Step(1);
-                    EndTurnButton.Instance.EndTurn();
+                    Assert.StartsWith(seat.Name, Text("Map/title"));
+                    DragTo(Hand().First(), () => Slots().First(s => s.legalOrientations.Count > 0));
                 }
-                Step(20);
-                if (Engine.Exceptions.Count > 0) break;
+                Click("EndTurn");
+                Step(10);
             }
-            Dump(game, "end");
+
+            Assert.Empty(Engine.Exceptions);
+            foreach (var seat in game.Players.Values)
+            {
+                Assert.Equal(new[] { 1, 2, -1 }, Decision<SetTileValuesAction>(seat).Prices);
+                Assert.NotEqual(Guid.Empty, Decision<PurchasingPhaseAction>(seat).FromPlayer);
+                Assert.Equal(seat.TileList.Count - 1, game.UndoActions.OfType<PlaceTileAction>().Count(a => a.UndoPlayer == seat.Id));
+            }
         }
 
         [Fact]
-        public void ExploreDiscard()
+        public void TilesThatFitNowhereAreDiscardedByTheEndTurnButton()
         {
+            // Round 1 of a hot-seat game whose boards are closed to the all-pasture tiles in hand.
             var mm = new Recorder();
             var g = Recorder.NewGame(2, 24, mm, new List<int> { 6, 0, 1, 2 });
-            Guid a = Boards.Seat(g, 0), b = Boards.Seat(g, 1);
-            Boards.ToConstruction(g, mm, Boards.Tiles(Boards.Closed), Boards.Tiles(Boards.Scroll));
-            Boards.Place(g, mm, a, Boards.Closed);
-            Boards.Place(g, mm, b, Boards.Scroll);
-            garvoVo.Logic.IXS.Controller.GameLogicController.RequestEndTurn(g, a, mm);
-            garvoVo.Logic.IXS.Controller.GameLogicController.RequestEndTurn(g, b, mm);
-            Boards.ToConstruction(g, mm, new[] { Boards.Pasture }, new[] { Boards.Pasture2 });
-            var scene = new Scene(new List<string> { "P0", "P1" });
+            Guid a = Seat(g, 0), b = Seat(g, 1);
+            ToConstruction(g, mm, Tiles(Closed), Tiles(Scroll));
+            Place(g, mm, a, Closed);
+            Place(g, mm, b, Scroll);
+            GameLogicController.RequestEndTurn(g, a, mm);
+            GameLogicController.RequestEndTurn(g, b, mm);
+            ToConstruction(g, mm, new[] { Pasture }, new[] { Pasture2 });
+            new Scene(new List<string> { "P0", "P1" });
             GameHolder.Instance.Games[g.Id] = new GameData<Game, Player, Statistics> { Data = g, IsLocal = true, AiPlayers = new List<Guid>(), LocalPlayers = new List<Guid> { a, b } };
             GameHolder.Instance.SetCurrentGame(g.Id);
             MainGameScreenManager.Instance.UpdateHUDInfos();
-            MainGameScreenManager.Instance.SetActiveLocalPlayer(a, true, "");
+            MainGameScreenManager.Instance.SetActiveLocalPlayer(a, true, string.Empty);
             MessageManager.Instance.InteractionConstructionPhase(a, new List<int>(g.Players[a].TilesToPlace), false);
-            Step(10);
-            Dump(g, "before");
-            EndTurnButton.Instance.EndTurn();
-            Step(10);
-            Dump(g, "after");
-            EndTurnButton.Instance.EndTurn();
-            Step(30);
-            Dump(g, "after b");
-            output.WriteLine("unplaced has pasture " + g.UnplacedTiles.Contains(Boards.Pasture) + g.UnplacedTiles.Contains(Boards.Pasture2));
+
+            // Each seat's button discards its tile; the second seat gets the view after the first.
+            foreach (var seat in new[] { a, b })
+            {
+                Until(() => EndTurnButton.Instance.Active && MainGameScreenManager.Instance.ActiveLocalPlayer == seat);
+                Click("EndTurn");
+            }
+            Until(() => g.CurrentRoundIndex == 2);
+            Assert.Empty(Engine.Exceptions);
+            Assert.Contains(Pasture, g.UnplacedTiles);
+            Assert.Contains(Pasture2, g.UnplacedTiles);
         }
 
-        private void Dump(Game game, string what)
+        private void Start(params string[] kinds)
         {
-            output.WriteLine($"--- {what}: phase {game.GamePhase} round {game.CurrentRoundIndex} active {EndTurnButton.Instance.Active} awaiting {string.Join(",", game.AwaitingInputFromPlayers.Select(id => game.Players[id].Name))}");
-            foreach (var p in game.Players.Values) output.WriteLine($"  {p.Name} gold {p.Gold} avail {string.Join(",", p.AvailableTiles)} prices {string.Join(",", p.TilePrices)} toplace {string.Join(",", p.TilesToPlace)} tiles {p.TileList.Count}");
-            foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
+            var names = new List<string> { "Ailsa", "Brodie" };
+            var scene = new Scene(names);
+            var ais = Scene.AddAIs(kinds);
+            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, 7, null));
+            scene.StartButton.onClick.Invoke();
+            Step();
+            game = GameHolder.Instance.GetCurrentGameData().Data;
         }
 
-        private void Until(Func<bool> condition)
-        {
-            for (int f = 0; f < 3000 && !condition(); f++) Step();
-            if (!condition()) output.WriteLine("TIMEOUT");
-        }
+        private bool Decided<T>(Player player) where T : IXSActionBase => game.UndoActions.OfType<T>().Any(a => a.UndoPlayer == player.Id);
 
-        private static void Click(string name) => Object.FindObjectsOfType<Button>().Single(b => b.name == name).onClick.Invoke();
+        private T Decision<T>(Player player) where T : IXSActionBase => game.UndoActions.OfType<T>().First(a => a.UndoPlayer == player.Id);
 
-        private static void DragTo(TileDragController tile, Func<Component> target)
+        /// <summary>The tiles in the hand, in slot order.</summary>
+        private static List<TileDragController> Hand() => TileSlotController.Instance.transform.Cast<Transform>().SelectMany(slot => slot.Cast<Transform>()).Select(t => t.GetComponent<TileDragController>()).ToList();
+
+        /// <summary>The filled slots of the shops on screen.</summary>
+        private static List<TilePurchaseController> Offers() => Object.FindObjectsOfType<TilePurchaseController>().Where(o => !o.IsEmpty && o.transform.parent.GetComponent<CanvasGroup>().alpha > 0.5f).ToList();
+
+        private static List<TileDropController> Slots() => Object.FindObjectsOfType<TileDropController>().ToList();
+
+        private static TileDragController Tile(Transform slot) => slot.GetChild(0).GetComponent<TileDragController>();
+
+        private static string Text(string path) => Object.FindObjectsOfType<Text>().Single(t => t.transform.parent.name + "/" + t.name == path).text;
+
+        private static void Click(string name) => Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name));
+
+        private static void Click(Button button) => button.onClick.Invoke();
+
+        /// <summary>
+        /// Drags the tile onto the target chosen once the drag has begun, as the event system calls
+        /// the handlers; during runs while the tile is held.
+        /// </summary>
+        private static void DragTo(TileDragController tile, Func<Component> target, Action during = null)
         {
-            var e = new PointerEventData();
-            tile.OnBeginDrag(e);
+            var pointer = new PointerEventData();
+            tile.OnBeginDrag(pointer);
+            during?.Invoke();
             var to = target();
-            e.position = new Vector2(to.transform.position.x, to.transform.position.y);
-            tile.OnDrag(e);
-            (to as IPointerEnterHandler)?.OnPointerEnter(e);
-            tile.OnDrag(e);
-            ((IDropHandler)to).OnDrop(e);
-            tile.OnEndDrag(e);
+            pointer.position = new Vector2(to.transform.position.x, to.transform.position.y);
+            tile.OnDrag(pointer);
+            (to as IPointerEnterHandler)?.OnPointerEnter(pointer);
+            tile.OnDrag(pointer);
+            ((IDropHandler)to).OnDrop(pointer);
+            tile.OnEndDrag(pointer);
+            Step(5);
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            for (int frame = 0; frame < 3000 && !condition(); frame++)
+            {
+                Step();
+            }
+            Assert.True(condition());
         }
 
         private static void Step(int frames = 1)
@@ -167,7 +234,10 @@ namespace IXS.Tests
             for (int i = 0; i < frames; i++)
             {
                 Engine.Step(0.1f);
-                while (MessageManager.Instance.AIThinking) Thread.Sleep(1);
+                while (MessageManager.Instance.AIThinking)
+                {
+                    Thread.Sleep(1);
+                }
             }
         }
     }

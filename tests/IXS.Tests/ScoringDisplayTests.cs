@@ -41,6 +41,8 @@ namespace IXS.Tests
                 foreach (var id in order)
                 {
                     var entry = TurnOrderController.Instance.GetPlayerInfo(id);
+                    // Its gold took in each round's income: the rank badge's part and the bag's.
+                    Assert.Equal(game.Players[id].Gold + "", entry.GetCoinTarget().GetComponent<Text>().text);
                     for (int i = 0; i < cards.Count; i++)
                     {
                         string slot = "board/card " + (4 - cards.Count + i) + "/";
@@ -72,6 +74,14 @@ namespace IXS.Tests
                 var profile = SmallProfileManager.Instance;
                 Assert.Equal(1f, profile.GetComponent<CanvasGroup>().alpha);
                 Assert.Equal(names[1] + " (AI)", profile.GetComponentsInChildren<Text>().Single().text);
+
+                // The rate prompt shows until the player rates once, then at no later game over.
+                var over = GameOverScreen.Instance;
+                Assert.True(over.RateButton.gameObject.activeSelf);
+                over.RateButton.onClick.Invoke();
+                over.GameOver(order.ToList());
+                Step(10);
+                Assert.False(over.RateButton.gameObject.activeSelf);
 
                 // Quit removes the local game and its save, and the menu comes back.
                 string save = Path.Combine(data, "games", game.Id + ".gam");

@@ -120,10 +120,14 @@ namespace Assets.Scripts.Commands.Display
                 }
                 else
                 {
-                    // Assumes at least one awaited player; an empty list throws here.
-                    MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[0]);
-                    MessageManager._.InteractionConstructionPhase(this.game.AwaitingInputFromPlayers[0],
-                                                                  this.game.Players[this.game.AwaitingInputFromPlayers[0]].TilesToPlace, true);
+                    // Every awaited player is prompted again, in the order the rules prompt them (a
+                    // local game awaits each of its seats here).
+                    for (int i = this.game.AwaitingInputFromPlayers.Count - 1; i >= 0; i--)
+                    {
+                        MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[i]);
+                        MessageManager._.InteractionConstructionPhase(this.game.AwaitingInputFromPlayers[i],
+                                                                      this.game.Players[this.game.AwaitingInputFromPlayers[i]].TilesToPlace, true);
+                    }
                 }
             }
             else if(this.game.GamePhase == GamePhase.SetPricePhase)
@@ -135,8 +139,11 @@ namespace Assets.Scripts.Commands.Display
                 }
                 else
                 {
-                    MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[0]);
-                    MessageManager._.InteractionSetPricePhase(this.game.AwaitingInputFromPlayers[0]);
+                    for (int i = this.game.AwaitingInputFromPlayers.Count - 1; i >= 0; i--)
+                    {
+                        MessageManager._.InteractionPlayerTurn(this.game.AwaitingInputFromPlayers[i]);
+                        MessageManager._.InteractionSetPricePhase(this.game.AwaitingInputFromPlayers[i]);
+                    }
                 }
             }
             else if(this.game.GamePhase == GamePhase.PurchasingPhase)

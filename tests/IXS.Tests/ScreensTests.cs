@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Assets._GarvoVoLibs.Net.SignalRHubs;
+using Assets.Scripts.UIScripts;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.Mechanics.Achievements;
+using garvoVo.Logic.IXS.Controller;
+using garvoVo.Logic.IXS.Messages.Messages;
+using garvoVo.Logic.IXS.Model;
+using garvoVo.Server;
+using I2.Loc;
+using IXS.Host;
+using UI;
+using UI.Resource;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace IXS.Tests
+{
+    /// <summary>The client's other screens: prompt, help, tutorial, menu scenes, a game on the server and its achievements.</summary>
+    [Collection("Client")]
+    public class ScreensTests
+    {
+        private static readonly List<string> Names = new List<string> { "Ailsa", "Brodie" };
+
+        /// <summary>Starts a local game, the first seat played here, and steps until its pricing opens.</summary>
+        private static Game StartUntilPricing(Scene scene)
+        {
+            var ais = Scene.AddAIs(new[] { null, "easy" });
+            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(Names, ais, 5, null));
+            scene.StartButton.onClick.Invoke();
+            for (int frame = 0; frame < 300 && !EndTurnButton.Instance.Active; frame++) Step();
+            Assert.True(EndTurnButton.Instance.Active);
+            return GameHolder.Instance.GetCurrentGameData().Data;
+        }
+
+        [Fact]
+        public void ThePhasePromptSlidesInLocalizedAndOutQueuedAndTheHelpShowsThePhasesPanel()
+        {
+            var game = StartUntilPricing(new Scene(Names));
+            var prompt = ActionPromptController.Instance.GetComponent<RectTransform>();
+            Assert.Equal(LocalizationManager.GetTranslation("actionPromptSetPrice"), ActionPromptController.Instance.GetComponentInChildren<Text>().text);
+            Assert.NotEqual("actionPromptSetPrice", ActionPromptController.Instance.GetComponentInChildren<Text>().text);
+
+            HelpLayer.Instance.ShowHelp();
+            var panels = new[] { GamePhase.SetPricePhase, GamePhase.PurchasingPhase, GamePhase.ConstructionPhase };
+            var shown = panels.Select(p => Child(HelpLayer.Instance, p == GamePhase.SetPricePhase ? "pricingHelp" : p == GamePhase.PurchasingPhase ? "purchaseHelp" : "constructionHelp").gameObject.activeSelf);
+            Assert.Equal(panels.Select(p => p == game.GamePhase), shown);
+            // Ended while the prompt still slides in: it slides out once it is in.
+            EndTurnButton.Instance.GetComponent<Button>().onClick.Invoke();
+            var heights = new List<float>();
+            for (int frame = 0; frame < 12; frame++)
+            {
+                Step();
+                heights.Add(prompt.anchoredPosition.y);
+            }
+            int inAt = heights.IndexOf(22f);
+            Assert.True(inAt >= 0 && heights.IndexOf(62f) > inAt, string.Join(" ", heights));
+            var help = HelpLayer.Instance.GetComponent<CanvasGroup>();
+            Assert.True(help.alpha == 1f && help.interactable && help.blocksRaycasts);
+            HelpLayer.Instance.Hide();
+            for (int frame = 0; frame < 5; frame++) Step();
+            Assert.True(help.alpha == 0f && !help.interactable && !help.blocksRaycasts);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheTutorialShowsEachStepAdvancesOnClicksAndItsGatesAndLeavesWhenConfirmed()
+        {
+            var scene = new Scene(Names);
+            var manager = MainGameScreenManager.Instance;
+            manager.Tutorial = (int)TutorialType.Tutorial;
+            var game = StartUntilPricing(scene);
+            Guid here = game.PlayerGuidsSorted[0], other = game.PlayerGuidsSorted[1];
+            var tutorial = TutorialScreenManager.Instance;
+            AssertStep(0);
+            tutorial.ShowTooltip(1);                      // no hints during the tutorial
+            Assert.False(PlayerPrefs.HasKey("Tooltip_ExtraCat"));
+
+            EndTurnButton.Instance.EndTurn();              // pricing ends only at step 13
+            TurnOrderController.Instance.GetPlayerInfo(other).ShowPlayerMap();   // maps switch only at steps 6 and 7
+            Step();
+            Assert.True(EndTurnButton.Instance.Active);
+            tutorial.Clicked();
+            tutorial.Clicked();                            // a second click within a second counts once
+            AssertStep(1);
+            while (manager.TutorialStep < 6) Click(tutorial);
+            TurnOrderController.Instance.GetPlayerInfo(other).ShowPlayerMap();
+            AssertStep(7);
+            while (manager.TutorialStep < 13) Click(tutorial);
+            AssertStep(13);
+            EndTurnButton.Instance.EndTurn();
+            for (int frame = 0; frame < 10; frame++) Step();
+            Assert.Equal(14, manager.TutorialStep);
+            Assert.False(tutorial.Shown);
+            // The tutorial's end turn moved no money: the seat still prices.
+            Assert.Equal(GamePhase.SetPricePhase, game.GamePhase);
+            Assert.Contains(here, game.AwaitingInputFromPlayers);
+
+            tutorial.ExitClicked();
+            var question = YesNoActionPanelManager.Instance;
+            Assert.True(question.gameObject.activeSelf);
+            Assert.Equal(LocalizationManager.GetTranslation("EndTutorialText"), question.GetComponentInChildren<Text>().text);
+            question.YesClicked();
+            for (int frame = 0; frame < 5; frame++) Step();
+            Assert.Equal(1f, MenuManager.Instance.GetComponent<CanvasGroup>().alpha);
+
+            // In a free game each hint shows once on this device.
+            manager.Tutorial = -1;
+            tutorial.ShowTooltip(0);
+            for (int frame = 0; frame < 11; frame++) Step();
+            Assert.True(tutorial.Shown);
+            Assert.Equal(LocalizationManager.GetTranslation("tut400"), tutorial.Content.text);
+            tutorial.Clicked();
+            Assert.False(tutorial.Shown);
+            tutorial.ShowTooltip(0);
+            for (int frame = 0; frame < 5; frame++) Step();
+            Assert.False(tutorial.Shown);
+            Assert.Equal(1, PlayerPrefs.GetInt("Tooltip_GainCat"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        private static void AssertStep(int step)
+        {
+            for (int frame = 0; frame < 5; frame++) Step();
+            Assert.Equal(step, MainGameScreenManager.Instance.TutorialStep);
+            Assert.Equal(LocalizationManager.GetTranslation("tut" + step.ToString("000")), TutorialScreenManager.Instance.Content.text);
+            Assert.Equal(step + 1 + "/" + MainGameScreenManager.Instance.TutorialSteps, TopPanelManager.Instance.GetComponentInChildren<Text>().text);
+        }
+
+        private static void Click(TutorialScreenManager tutorial)
+        {
+            for (int frame = 0; frame < 11; frame++) Step();
+            tutorial.Clicked();
+        }
+
+        [Fact]
+        public void TheMenusIntroLoopsTheKrakenStrikesOnSpaceOrInRangeAndTheInputBlockSwitches()
+        {
+            new Scene(Names);
+            var intro = UnityEngine.Object.FindObjectOfType<IntroAnimation>();
+            var nessie = Child(intro, "nessie");
+            for (int frame = 0; frame < 105; frame++) Step();
+            Assert.True(nessie.anchoredPosition.y >= 0f && Child(intro, "banner").sizeDelta.x > 19f);
+            // Enabled again, the loops start over from the bottom, the old ones gone.
+            intro.gameObject.SetActive(false);
+            Step();
+            intro.gameObject.SetActive(true);
+            for (int frame = 0; frame < 20; frame++) Step();
+            Assert.Equal(-102f, nessie.anchoredPosition.y);
+
+            var kraken = KrakenController.Instance;
+            var group = kraken.GetComponent<CanvasGroup>();
+            kraken.Setup();
+            for (int frame = 0; frame < 30; frame++) Step();
+            Assert.Equal(1f, group.alpha);
+            Input.PressKey(KeyCode.Space);
+            for (int frame = 0; frame < 70; frame++) Step();
+            Assert.True(group.alpha <= 0f);
+            Assert.Equal(-480f, Child(kraken, "pull").anchoredPosition.y);
+            kraken.Setup();
+            kraken.CheckRange(new Vector2(600f, 0f));
+            for (int frame = 0; frame < 70; frame++) Step();
+            Assert.Equal(1f, group.alpha);
+            kraken.CheckRange(new Vector2(100f, 100f));
+            for (int frame = 0; frame < 70; frame++) Step();
+            Assert.True(group.alpha <= 0f);
+
+            InputBlock.Instance.Block(false);
+            Assert.False(InputBlock.Instance.GetComponent<Image>().raycastTarget);
+            InputBlock.Instance.Block(true);
+            Assert.True(InputBlock.Instance.GetComponent<Image>().raycastTarget);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AGameOnTheServerPlaysARoundThroughTheHubAndItsAchievementsComeFromTheServer()
+        {
+            new Scene(Names);
+            var server = new IXSGameServer();
+            garvoVoSignalRHubRunner.Server = server.Answer;
+            try
+            {
+                var seats = Names.Select(name => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = name }).ToList();
+                var gd = new CustomGameDescription
+                {
+                    GameId = Guid.NewGuid(), GameType = GameType.MultiplayerAsynchrounous, TurnTimeInMinutes = 5, SortedPlayerNamePairs = seats,
+                    AdditionalGameData = new IXSAdditionalData { RandomSeed = 11, ScoringTiles = new List<int>() }
+                };
+                Guid here = seats[0].Id, ai = seats[1].Id;
+                var id = server.CreateGame(gd, null, new List<Guid> { ai });
+                var live = server.GetGame(id);
+                // Opened here as the game list does: this client plays the first seat (its AI plays it for the test).
+                var game = new GameLogicController().CreateNewGame(gd);
+                game.Players[ai].IsAI = true;
+                GameHolder.Instance.Games[id] = new GameData<Game, Player, Statistics> { Data = game, IsLocal = false, LocalPlayers = new List<Guid> { here }, AiPlayers = new List<Guid>() };
+                AIHolder.Instance.AlwaysAI = true;
+                AIHolder.Instance.AIs[0] = Scene.AddAIs(new[] { "easy" })[0];
+                AIHolder.Instance.InitAIs(game, true);
+                MessageManager.Instance.Enqueue(new DisplayReadyToPlayCommand(id));
+                for (int frame = 0; frame < 2000 && game.CurrentRoundIndex < 1; frame++) Step();
+                AIHolder.Instance.AlwaysAI = false;
+                for (int frame = 0; frame < 300; frame++) Step();
+
+                Assert.Equal(1, live.CurrentRoundIndex);
+                var stream = server.GetStream(id);
+                Assert.Contains(stream, m => m is RequestSetPriceMessage p && p.PlayerId == here);
+                Assert.Contains(stream, m => m is RequestPlaceTileMessage p && p.PlayerId == here);
+                Assert.Contains(stream, m => m is RequestPlaceTileMessage p && p.PlayerId == ai);
+                // The screen's game went as the server's did, and shows it.
+                Assert.Equal(live.GamePhase, game.GamePhase);
+                Assert.Equal(live.AwaitingInputFromPlayers, game.AwaitingInputFromPlayers);
+                foreach (var seat in seats.Select(s => s.Id))
+                {
+                    Assert.Equal(live.Players[seat].Tiles, game.Players[seat].Tiles);
+                    Assert.Equal(live.Players[seat].Gold, game.Players[seat].Gold);
+                    Assert.Equal(live.Players[seat].Score + "", TurnOrderController.Instance.GetPlayerInfo(seat).GetScoreTarget().GetComponent<Text>().text);
+                }
+
+                // The server holds Landlord already; Noob unlocks for the seat played here only.
+                server.Achievements.TriggeredAchievements["ixs"] = new Dictionary<string, AchievementTuple> { { "Landlord", new AchievementTuple { Unlocked = true } } };
+                IIXSAchievementsManager achievements = AchievementsManager.Instance;
+                achievements.UnlockLandlord(here);
+                achievements.UnlockNoob(ai);
+                AchievementsManager.Instance.UnlockQueuedAchievements(true, true);
+                Assert.Equal("", NotificationsManager.Instance.GetComponentInChildren<Text>().text);
+                achievements.UnlockNoob(here);
+                AchievementsManager.Instance.UnlockQueuedAchievements(true, true);
+                Assert.Equal(string.Format(LocalizationManager.GetTranslation("NotificationAchievement"), LocalizationManager.GetTranslation("Noob")), NotificationsManager.Instance.GetComponentInChildren<Text>().text);
+                Assert.True(AchievementsDisplayManager.Instance.AchievementSet("Noob"));
+                Assert.False(AchievementsDisplayManager.Instance.AchievementSet("Landlord"));
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                garvoVoSignalRHubRunner.Server = null;
+                AIHolder.Instance.AlwaysAI = false;
+            }
+        }
+
+        private static RectTransform Child(Component parent, string name)
+        {
+            return parent.GetComponentsInChildren<RectTransform>(true).Single(t => t.name == name);
+        }
+
+        private static void Step()
+        {
+            Engine.Step(0.1f);
+            while (MessageManager.Instance.AIThinking) Thread.Sleep(1);
+        }
+    }
+}
