@@ -369,6 +369,8 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
                     {
                         draggedObject.SetOrientation(legalOrientations[i + 1]);
                     }
+                    // One step: the new rotation would match again further on in the list.
+                    break;
                 }
             }
         }

@@ -20,7 +20,7 @@ namespace IXS.Tests
     /// Seats played as the client plays them: each Interaction* is queued, then the seat's AI answers
     /// it with Do*, whose Request* runs the rules at once; DoEndTurn answers InteractionEndTurn.
     /// </summary>
-    public class Client : IXSDummyMessageManager
+    public class AISeats : IXSDummyMessageManager
     {
         public Game G;
         public readonly Dictionary<Guid, IIXSAI> Ais = new Dictionary<Guid, IIXSAI>();
@@ -29,7 +29,7 @@ namespace IXS.Tests
         public readonly List<(Action<Game, IIXSMessageManager> Run, CoreClrRandom Rng)> Sent = new List<(Action<Game, IIXSMessageManager>, CoreClrRandom)>();
         public List<Guid> Victory;
 
-        public Client(int seats, int seed, Func<Game, int, IIXSAI> ai)
+        public AISeats(int seats, int seed, Func<Game, int, IIXSAI> ai)
         {
             var pairs = Enumerable.Range(0, seats).Select(i => new PlayerIdNamePic { Id = new Guid(i + 1, 0, 0, new byte[8]), Name = "P" + i }).ToList();
             G = GameLogicController.CreateNewGame(GameType.SinglePlayerHotseat, Guid.NewGuid(), 5, pairs, false, null, seed, false, false);
@@ -153,7 +153,7 @@ namespace IXS.Tests
         [Fact]
         public void ARandomAnEasyAndATestAISeatPlayAWholeGameAndEachDecisionChangesTheGameOnlyByItsRequest()
         {
-            var c = new Client(3, 7, (g, i) => i == 0 ? new IXSRandomAI() : i == 1 ? (IIXSAI)new IXSEasyAI(g, 4) : new IXSTestAI());
+            var c = new AISeats(3, 7, (g, i) => i == 0 ? new IXSRandomAI() : i == 1 ? (IIXSAI)new IXSEasyAI(g, 4) : new IXSTestAI());
             var easy = c.G.PlayerGuidsSorted[1];
             for (int steps = 0; c.Todo.Count > 0; steps++)
             {
@@ -175,7 +175,7 @@ namespace IXS.Tests
         [Fact]
         public void TheEasyAndTheHardAIDecidePricesPurchasesAndPlacementsOnCopiesAndChangeTheGameOnlyByTheirRequests()
         {
-            var c = new Client(3, 5, (g, i) => i == 0 ? new IXSHardAI(g) : i == 1 ? (IIXSAI)new IXSEasyAI(g, 0) : new IXSRandomAI());
+            var c = new AISeats(3, 5, (g, i) => i == 0 ? new IXSHardAI(g) : i == 1 ? (IIXSAI)new IXSEasyAI(g, 0) : new IXSRandomAI());
             var done = new HashSet<string>();
             while (c.G.CurrentRoundIndex < 2)
             {
@@ -190,7 +190,7 @@ namespace IXS.Tests
 
         private static Game Played(int seats, int seed, Func<Game, bool> until)
         {
-            var c = new Client(seats, seed, (g, i) => new IXSRandomAI());
+            var c = new AISeats(seats, seed, (g, i) => new IXSRandomAI());
             while (!until(c.G)) c.Step(false);
             return c.G;
         }
@@ -200,31 +200,31 @@ namespace IXS.Tests
         {
             var g = Played(3, 11, x => x.CurrentRoundIndex == 5 && x.GamePhase == GamePhase.PurchasingPhase);
             Assert.Contains(g.Players.Values, p => p.RoundScoringActions.Count > 0);   // scrolls are scored at the end
-            var before = Client.Dump(g);
+            var before = AISeats.Dump(g);
             var copy = new Game(g);
             var buyer = copy.AwaitingInputFromPlayers.Single();
             var aimm = new AIMessageManager { game = copy, Ai = new IXSRandomAI() };
             int undos = copy.UndoActions.Count;
 
             aimm.RequestAIStopContinuing();
-            var start = Client.Dump(copy);
+            var start = AISeats.Dump(copy);
             aimm.InteractionPurchasingPhase(buyer, false);           // held: the AI is not asked
-            Client.AssertSame(start, Client.Dump(copy));
+            AISeats.AssertSame(start, AISeats.Dump(copy));
             aimm.RequestAIResumeContinuing();
             aimm.InteractionPurchasingPhase(buyer, false);           // the copy plays itself to its end
             Assert.True(copy.MetaGameInfos.GameEnded);
             Assert.Equal(GamePhase.EndPhase, copy.GamePhase);
-            Client.AssertSame(before, Client.Dump(g));
+            AISeats.AssertSame(before, AISeats.Dump(g));
 
             while (copy.UndoActions.Count > undos) aimm.RequestUndo();
             Assert.Equal(GamePhase.PurchasingPhase, copy.GamePhase);
             Assert.Equal(new[] { buyer }, copy.AwaitingInputFromPlayers);
             Assert.Equal(g.Players.Values.Select(p => p.Score), copy.Players.Values.Select(p => p.Score));
             Assert.Equal(g.Players.Values.Select(p => p.Tiles), copy.Players.Values.Select(p => p.Tiles));
-            Client.AssertSame(before, Client.Dump(g));
+            AISeats.AssertSame(before, AISeats.Dump(g));
 
             g.ValueCopy(copy);
-            Client.AssertSame(Client.Dump(new Game(g)), Client.Dump(copy));
+            AISeats.AssertSame(AISeats.Dump(new Game(g)), AISeats.Dump(copy));
         }
 
         [Fact]
@@ -238,7 +238,7 @@ namespace IXS.Tests
             TileController.PlacePiece(copy, p, first.TileId, first.XPos, first.YPos, first.Orientation, false);
             int cell = first.YPos * 37 + first.XPos;
             var second = TileController.GetAllChoices(copy, p.Id, new List<int> { p.TilesToPlace[0] })[0];
-            var pending = Client.Dump(copy);
+            var pending = AISeats.Dump(copy);
 
             aimm.PlacePriorConstructionOrders(p.Id);
             Assert.Equal(first.TileId, p.Tiles[cell]);
@@ -246,13 +246,13 @@ namespace IXS.Tests
             Assert.Contains(first.TileId, p.TileList);
             Assert.True(copy.LandscapeTiles[first.TileId].RegionIds.All(r => r >= 0));
             TileController.PlacePiece(copy, p, second.TileId, second.XPos, second.YPos, second.Orientation, false);
-            var inner = Client.Dump(copy);
+            var inner = AISeats.Dump(copy);
             aimm.PlacePriorConstructionOrders(p.Id);
             Assert.Equal(second.TileId, p.Tiles[second.YPos * 37 + second.XPos]);
             aimm.UndoPriorConstructionOrders();
-            Client.AssertSame(inner, Client.Dump(copy));
+            AISeats.AssertSame(inner, AISeats.Dump(copy));
             aimm.UndoPriorConstructionOrders();
-            Client.AssertSame(pending, Client.Dump(copy));
+            AISeats.AssertSame(pending, AISeats.Dump(copy));
             Assert.Equal(255, p.Tiles[cell]);
         }
     }

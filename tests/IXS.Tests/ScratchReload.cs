@@ -18,8 +18,7 @@ namespace IXS.Tests
 
         [Theory]
         [InlineData("easy,easy,easy")]
-        [InlineData("easy,random,easy")]
-        public void Scratch(string k)
+                public void Scratch(string k)
         {
             var names = new List<string> { "Ailsa", "Brodie", "Callum" };
             var kinds = k.Split(',');
@@ -30,7 +29,7 @@ namespace IXS.Tests
             for (int f = 0; f < 3000 && !full.MetaGameInfos.GameEnded; f++) Step();
             var expect = string.Join(",", full.PlayerGuidsSorted.Select(id => full.Players[id].Score));
             output.WriteLine(k + " full: " + expect);
-            foreach (int stop in new[] { 100, 250, 400, 550, 700, 850, 1000, 1150, 1300 })
+            foreach (int stop in new[] { 100, 550, 1000 })
             {
                 new Scene(names);
                 ais = Scene.AddAIs(kinds);
@@ -46,7 +45,7 @@ namespace IXS.Tests
                 var game = GameHolder.Instance.GetCurrentGameData().Data;
                 for (int f = 0; f < 3000 && !game.MetaGameInfos.GameEnded; f++) Step();
                 var got = string.Join(",", game.PlayerGuidsSorted.Select(id => game.Players[id].Score));
-                output.WriteLine($"stop {stop} at {at}: {got} {(got == expect ? "same" : "DIFF")} exc {Engine.Exceptions.Count} {Engine.Exceptions.FirstOrDefault()?.InnerException?.Message}");
+                output.WriteLine($"stop {stop} at {at}: {got} {(got == expect ? "same" : "DIFF")} exc {Engine.Exceptions.Count} {Engine.Exceptions.FirstOrDefault()}");
             }
         }
 

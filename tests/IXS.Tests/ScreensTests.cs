@@ -5,6 +5,7 @@ using System.Threading;
 using Assets._GarvoVoLibs.Net.SignalRHubs;
 using Assets.Scripts.UIScripts;
 using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.MatchMaking;
 using garvoVo.BaseLogic.Mechanics.Achievements;
 using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Messages.Messages;
@@ -205,6 +206,7 @@ namespace IXS.Tests
                 AIHolder.Instance.AlwaysAI = false;
                 for (int frame = 0; frame < 300; frame++) Step();
 
+                Console.WriteLine("DBG queue " + MessageManager.Instance.QueuedServerMessages.Count + " " + string.Join(" | ", server.GetStream(id).Select(m => m.GetType().Name + ":" + (m is RequestSetPriceMessage q ? (q.PlayerId == here ? "H" : "A") : m is garvoVo.BaseLogic.garvoVoMessaging.Messages.NotifyEndTurnMessage n ? (n.PlayerId == here ? "H" : "A") : ""))));
                 Assert.Equal(1, live.CurrentRoundIndex);
                 var stream = server.GetStream(id);
                 Assert.Contains(stream, m => m is RequestSetPriceMessage p && p.PlayerId == here);
