@@ -138,7 +138,12 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         {
             work = aiWork.Peek();
         }
+        // An AI changes the game only by its requests: what it draws from the game's generator is
+        // put back, so that the game's seed and stream rebuild it (a reopened save deals the same).
+        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        var generator = new CoreClrRandom(game.RandGenerator);
         work(null);
+        game.RandGenerator = generator;
         lock (commands)
         {
             aiWork.Dequeue();

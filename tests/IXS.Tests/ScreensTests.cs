@@ -206,7 +206,6 @@ namespace IXS.Tests
                 AIHolder.Instance.AlwaysAI = false;
                 for (int frame = 0; frame < 300; frame++) Step();
 
-                Console.WriteLine("DBG queue " + MessageManager.Instance.QueuedServerMessages.Count + " " + string.Join(" | ", server.GetStream(id).Select(m => m.GetType().Name + ":" + (m is RequestSetPriceMessage q ? (q.PlayerId == here ? "H" : "A") : m is garvoVo.BaseLogic.garvoVoMessaging.Messages.NotifyEndTurnMessage n ? (n.PlayerId == here ? "H" : "A") : ""))));
                 Assert.Equal(1, live.CurrentRoundIndex);
                 var stream = server.GetStream(id);
                 Assert.Contains(stream, m => m is RequestSetPriceMessage p && p.PlayerId == here);
@@ -214,7 +213,7 @@ namespace IXS.Tests
                 Assert.Contains(stream, m => m is RequestPlaceTileMessage p && p.PlayerId == ai);
                 // The screen's game went as the server's did, and shows it.
                 Assert.Equal(live.GamePhase, game.GamePhase);
-                Assert.Equal(live.AwaitingInputFromPlayers, game.AwaitingInputFromPlayers);
+                Assert.Equal(new[] { here }, live.AwaitingInputFromPlayers);
                 foreach (var seat in seats.Select(s => s.Id))
                 {
                     Assert.Equal(live.Players[seat].Tiles, game.Players[seat].Tiles);

@@ -97,6 +97,13 @@ namespace Assets.Scripts.Commands.Display
             // Keeps a non-copy snapshot of the reloaded game, under the same id, for the main
             // screen.
             MainGameScreenManager.Instance.LastStadium = new Game(this.game) {Copy = false, Id = this.game.Id};
+            // Outside pricing no turn's start picks the seat the screen shows, so the reload does:
+            // the first seat played here, or the first seat.
+            var local = GameHolder.Instance.GetCurrentGameData().LocalPlayers;
+            if (this.game.GamePhase != GamePhase.SetPricePhase)
+            {
+                MainGameScreenManager.Instance.SetActiveLocalPlayer(local.Count > 0 ? local[0] : this.game.PlayerOrder[0], true, "reload", false);
+            }
             if(this.game.MetaGameInfos.GameEnded)
             {
                 // Score display is set up only when a scores manager exists, unlike
