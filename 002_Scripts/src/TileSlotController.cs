@@ -79,12 +79,14 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
     }
 
     /// <summary>
-    /// The tile waiting on a slot goes back to the hand.
+    /// The tile waiting on a slot goes back to the hand, and the end-turn button has nothing to
+    /// confirm.
     /// </summary>
     public void ReturnAllTiles()
     {
         if (currentTile != null)
         {
+            EndTurnButton.Instance.Deactivate();
             currentTile.ClearSnap(currentSlot);
             currentTile.SetOrientation(0);
             currentTile.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;

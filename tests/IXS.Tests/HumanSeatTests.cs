@@ -45,7 +45,8 @@ namespace IXS.Tests
             Until(() => Decided<SetTileValuesAction>(me));
             Assert.Equal(new[] { 2, -1, 1 }, Decision<SetTileValuesAction>(me).Prices);
 
-            // Purchasing: a tile beyond the gold is not offered; the end turn waits for a drag.
+            // Purchasing: a tile beyond the gold is not offered; a click while a tile is held does
+            // nothing; the dropped tile's price shows on the seat's entry, and the end turn buys it.
             Until(() => game.GamePhase == GamePhase.PurchasingPhase && game.AwaitingInputFromPlayers.Contains(me.Id) && EndTurnButton.Instance.Active);
             Step(10);
             var drop = Object.FindObjectOfType<TileShopDropController>();
@@ -63,15 +64,18 @@ namespace IXS.Tests
             Assert.Equal((ai.Id, tile), (Decision<PurchasingPhaseAction>(me).FromPlayer, Decision<PurchasingPhaseAction>(me).TileIndex));
             Assert.Contains(tile, me.TilesToPlace);
 
-            // Construction: a slot where the tile does not fit keeps it out; each tile is dropped,
-            // turned and confirmed.
+            // Construction: a tile dropped where it fits waits there; another tile picked up sends it
+            // back; a slot where a tile does not fit keeps it out. Each tile is then dropped, turned
+            // and confirmed.
             Until(() => game.GamePhase == GamePhase.ConstructionPhase && Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any));
-            var first = Hand().First();
-            DragTo(first, () => Slots().First(s => s.legalOrientations.Count == 0));
-            Assert.Equal(Vector2.zero, first.GetComponent<RectTransform>().anchoredPosition);
+            var waiting = Hand().Last();
+            DragTo(waiting, () => Slots().First(s => s.legalOrientations.Count > 0));
+            Assert.True(EndTurnButton.Instance.Active);
+            DragTo(Hand().First(), () => Slots().First(s => s.legalOrientations.Count == 0));
+            Assert.All(Hand(), t => Assert.Equal(Vector2.zero, t.GetComponent<RectTransform>().anchoredPosition));
             Assert.False(EndTurnButton.Instance.Active);
             var placed = new List<(TileDragController tile, TileDropController slot, Vector2 at, int orientation)>();
-            while (me.TilesToPlace.Count > 0)
+            for (int n = 0; n < 4 && me.TilesToPlace.Count > 0; n++)
             {
                 var next = Hand().First();
                 TileDropController slot = null;
@@ -100,7 +104,7 @@ namespace IXS.Tests
         public void TwoHotSeatHumansPlayARoundAndTheViewHandsOver()
         {
             Start(null, null);
-            while (game.CurrentRoundIndex == 0)
+            for (int turn = 0; turn < 20 && game.CurrentRoundIndex == 0; turn++)
             {
                 Until(() => EndTurnButton.Instance.Active || game.GamePhase == GamePhase.ConstructionPhase && Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any && game.AwaitingInputFromPlayers.Contains(t.PlayerID)));
                 Step(10);
@@ -130,6 +134,7 @@ namespace IXS.Tests
             }
 
             Assert.Empty(Engine.Exceptions);
+            Assert.Equal(1, game.CurrentRoundIndex);
             foreach (var seat in game.Players.Values)
             {
                 Assert.Equal(new[] { 1, 2, -1 }, Decision<SetTileValuesAction>(seat).Prices);
@@ -141,7 +146,8 @@ namespace IXS.Tests
         [Fact]
         public void TilesThatFitNowhereAreDiscardedByTheEndTurnButton()
         {
-            // Round 1 of a hot-seat game whose boards are closed to the all-pasture tiles in hand.
+            // Round 1 of a hot-seat game whose boards are closed to the all-pasture tiles in hand,
+            // taken up by the client as a reload would.
             var mm = new Recorder();
             var g = Recorder.NewGame(2, 24, mm, new List<int> { 6, 0, 1, 2 });
             Guid a = Seat(g, 0), b = Seat(g, 1);

@@ -80,7 +80,6 @@ namespace IXS.Tests
             var replay = GameHolder.Instance.GetCurrentGameData().Data;
             Assert.Empty(Engine.Exceptions);
             Assert.Equal(GameType.Replay, replay.MetaGameInfos.GameType);
-            Assert.Equal("dbg", replay.CurrentRoundIndex + " " + replay.GamePhase + " q" + MessageManager.Instance.QueuedServerMessages.Count + " aw" + replay.AwaitingInputFromPlayers.Count + " et" + replay.AwaitingEndTurnFromPlayers.Count);
             Assert.Equal(1f, scene.GameOver.alpha);
             Assert.Equal(standings, Scores());
             Assert.Equal(finished.PlayerGuidsSorted.Select(id => finished.Players[id].Score), replay.PlayerGuidsSorted.Select(id => replay.Players[id].Score));

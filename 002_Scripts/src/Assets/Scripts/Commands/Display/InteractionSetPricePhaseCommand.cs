@@ -48,7 +48,7 @@ namespace Assets.Scripts.Commands.Display
                     });
                     def.Resolve();
                 }
-                else if (this.playerId == MainGameScreenManager.Instance.ActiveLocalPlayer)
+                else if (this.playerId == MainGameScreenManager.Instance.ActiveLocalPlayer && game.LocalPlayers.Contains(this.playerId))
                 {
                     // The pricing opens with the first two tiles at 1 gold and the third discarded,
                     // which every player can afford at the start of a round.
