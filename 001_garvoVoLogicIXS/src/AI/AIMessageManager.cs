@@ -12,9 +12,8 @@ namespace garvoVo.Logic.IXS.AI
     /// at once, and each decision the copy asks for goes back to the thinking AI when one is set.
     /// Nothing is prompted while the copy is stopped.
     /// </summary>
-    public class AIMessageManager : IXSDummyMessageManager
+    public class AIMessageManager : AITestMessageManager
     {
-        public Game game;
         public IIXSAI Ai;
 
         private readonly Stack<PriorOrdersSnapshot> priorOrders = new Stack<PriorOrdersSnapshot>();
@@ -32,26 +31,6 @@ namespace garvoVo.Logic.IXS.AI
         public override void RequestEndTurn(Guid playerId)
         {
             GameLogicController.RequestEndTurn(game, playerId, this);
-        }
-
-        public override void RequestSetPrice(Guid playerId, List<int> prices)
-        {
-            GameLogicController.RequestSetPrice(game, playerId, this, prices);
-        }
-
-        public override void RequestPurchase(Guid playerId, Guid fromPlayer, int tileIndex)
-        {
-            GameLogicController.RequestPurchase(game, playerId, this, fromPlayer, tileIndex);
-        }
-
-        public override void RequestPlaceTile(Guid playerId, int tileId, int xPos, int yPos, int orientation)
-        {
-            GameLogicController.RequestPlaceTile(game, playerId, this, tileId, xPos, yPos, orientation);
-        }
-
-        public override void RequestUndo()
-        {
-            GameLogicController.RequestUndo(game);
         }
 
         /// <summary>
