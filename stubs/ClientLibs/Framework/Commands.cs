@@ -22,8 +22,36 @@ namespace Assets.Scripts.Commands
         string MessageAsString();
     }
 
+    /// <summary>
+    /// A command that opens a game: its flow runs in Open and settles the command when it calls
+    /// done; a fault on the way rejects it.
+    /// </summary>
+    public abstract class GameOpeningCommand : ICommand
+    {
+        protected abstract void Open(Action done);
+
+        public Promise<Exception> Execute()
+        {
+            var def = new Deferred<Exception>();
+            try
+            {
+                Open(() => def.Resolve());
+            }
+            catch (Exception e)
+            {
+                def.Reject(e);
+            }
+            return def.Promise();
+        }
+
+        public string MessageAsString()
+        {
+            return string.Empty;
+        }
+    }
+
     /// <summary>Starts a registered game: makes it current, then setup, animation and start.</summary>
-    public abstract class DisplayReadyToPlayCommandBase : ICommand
+    public abstract class DisplayReadyToPlayCommandBase : GameOpeningCommand
     {
         protected Guid gameId;
 
@@ -38,30 +66,16 @@ namespace Assets.Scripts.Commands
 
         protected abstract Promise StartGame();
 
-        public Promise<Exception> Execute()
+        protected override void Open(Action done)
         {
-            var def = new Deferred<Exception>();
-            try
-            {
-                IGameHolder.Current.SetCurrentGame(gameId);
-                AdditionalSetup();
-                StartGameAnimation().Done(() => StartGame().Done(() => def.Resolve()));
-            }
-            catch (Exception e)
-            {
-                def.Reject(e);
-            }
-            return def.Promise();
-        }
-
-        public string MessageAsString()
-        {
-            return string.Empty;
+            IGameHolder.Current.SetCurrentGame(gameId);
+            AdditionalSetup();
+            StartGameAnimation().Done(() => StartGame().Done(() => done()));
         }
     }
 
     /// <summary>Registers a given game as the current one and shows it.</summary>
-    public abstract class DisplayReloadGameCommandBase<TGame, TPlayer, TStats> : ICommand where TGame : IBaseGameBase
+    public abstract class DisplayReloadGameCommandBase<TGame, TPlayer, TStats> : GameOpeningCommand where TGame : IBaseGameBase
     {
         protected TGame game;
         protected bool isLocal;
@@ -76,25 +90,11 @@ namespace Assets.Scripts.Commands
 
         protected abstract Promise AdditionalStartGameAnimations();
 
-        public Promise<Exception> Execute()
+        protected override void Open(Action done)
         {
-            var def = new Deferred<Exception>();
-            try
-            {
-                GameDataRegistry<TGame, TPlayer, TStats>.MakeCurrent(game, isLocal);
-                AdditonalSetup();
-                AdditionalStartGameAnimations().Done(() => def.Resolve());
-            }
-            catch (Exception e)
-            {
-                def.Reject(e);
-            }
-            return def.Promise();
-        }
-
-        public string MessageAsString()
-        {
-            return string.Empty;
+            GameDataRegistry<TGame, TPlayer, TStats>.MakeCurrent(game, isLocal);
+            AdditonalSetup();
+            AdditionalStartGameAnimations().Done(() => done());
         }
     }
 
@@ -102,7 +102,7 @@ namespace Assets.Scripts.Commands
     /// Rebuilds a game from its creation data, replays its recorded stream on it, registers it as
     /// the current one and shows it where it stands.
     /// </summary>
-    public abstract class DisplayReloadGameV2CommandBase<TGame, TPlayer, TStats> : ICommand where TGame : IBaseGameBase
+    public abstract class DisplayReloadGameV2CommandBase<TGame, TPlayer, TStats> : GameOpeningCommand where TGame : IBaseGameBase
     {
         protected TGame game;
         protected bool isLocal;
@@ -134,40 +134,26 @@ namespace Assets.Scripts.Commands
 
         protected abstract void DisplayEndGame();
 
-        public Promise<Exception> Execute()
+        protected override void Open(Action done)
         {
-            var def = new Deferred<Exception>();
-            try
+            game = CreateGameFromAddtionalData(game);
+            StartGame(game);
+            foreach (var message in Messages)
             {
-                game = CreateGameFromAddtionalData(game);
-                StartGame(game);
-                foreach (var message in Messages)
-                {
-                    HandleReloadMessageManagerMessage(message);
-                }
-                GameDataRegistry<TGame, TPlayer, TStats>.MakeCurrent(game, isLocal);
-                foreach (var seat in IAIHolder.Current.Seats)
-                {
-                    InitAI(seat);
-                }
-                AdditonalSetup();
-                AdditionalStartGameAnimations().Done(() =>
-                {
-                    if (game.MetaGameInfos.GameEnded) DisplayEndGame();
-                    else DisplayReloadedGame();
-                    def.Resolve();
-                });
+                HandleReloadMessageManagerMessage(message);
             }
-            catch (Exception e)
+            GameDataRegistry<TGame, TPlayer, TStats>.MakeCurrent(game, isLocal);
+            foreach (var seat in IAIHolder.Current.Seats)
             {
-                def.Reject(e);
+                InitAI(seat);
             }
-            return def.Promise();
-        }
-
-        public string MessageAsString()
-        {
-            return string.Empty;
+            AdditonalSetup();
+            AdditionalStartGameAnimations().Done(() =>
+            {
+                if (game.MetaGameInfos.GameEnded) DisplayEndGame();
+                else DisplayReloadedGame();
+                done();
+            });
         }
     }
 
@@ -175,7 +161,7 @@ namespace Assets.Scripts.Commands
     /// Builds a replay's game, registers it as the current one, shows it, then hands it and its
     /// recorded stream to the manager that plays them on screen.
     /// </summary>
-    public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : ICommand where TGame : IBaseGameBase
+    public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : GameOpeningCommand where TGame : IBaseGameBase
     {
         protected GameReplayData data;
 
@@ -194,35 +180,21 @@ namespace Assets.Scripts.Commands
 
         protected abstract GameData<TGame, TPlayer, TStats> CreateGameData();
 
-        public Promise<Exception> Execute()
+        protected override void Open(Action done)
         {
-            var def = new Deferred<Exception>();
-            try
+            var gameData = CreateGameData();
+            var holder = GameHolderBase<TGame, TPlayer, TStats>.Instance;
+            holder.Games[gameData.Data.Id] = gameData;
+            holder.SetCurrentGame(gameData.Data.Id);
+            AdditionalStartGameAnimations().Done(() =>
             {
-                var gameData = CreateGameData();
-                var holder = GameHolderBase<TGame, TPlayer, TStats>.Instance;
-                holder.Games[gameData.Data.Id] = gameData;
-                holder.SetCurrentGame(gameData.Data.Id);
-                AdditionalStartGameAnimations().Done(() =>
+                ReplayMessageManager.SetGame(gameData.Data);
+                foreach (var message in Messages)
                 {
-                    ReplayMessageManager.SetGame(gameData.Data);
-                    foreach (var message in Messages)
-                    {
-                        ReplayMessageManager.HandleMessage(message);
-                    }
-                    def.Resolve();
-                });
-            }
-            catch (Exception e)
-            {
-                def.Reject(e);
-            }
-            return def.Promise();
-        }
-
-        public string MessageAsString()
-        {
-            return string.Empty;
+                    ReplayMessageManager.HandleMessage(message);
+                }
+                done();
+            });
         }
     }
 
