@@ -89,5 +89,22 @@ namespace IXS.Tests
             GameLogicController.RequestEndTurn(g, Seat(g, 0), mm);
             GameLogicController.RequestEndTurn(g, Seat(g, 1), mm);
         }
+
+        /// <summary>
+        /// A 2-player game (seed 24, cards whisky then squares) brought to round 1's construction:
+        /// seat 0 built Closed and seat 1 Scroll in round 0; now each holds an all-pasture tile
+        /// (Pasture, Pasture2) that fits nowhere.
+        /// </summary>
+        public static Game ClosedInRound1(Recorder mm)
+        {
+            var g = Recorder.NewGame(2, 24, mm, new List<int> { 6, 0, 1, 2 });
+            ToConstruction(g, mm, Tiles(Closed), Tiles(Scroll));
+            Place(g, mm, Seat(g, 0), Closed);
+            Place(g, mm, Seat(g, 1), Scroll);
+            GameLogicController.RequestEndTurn(g, Seat(g, 0), mm);
+            GameLogicController.RequestEndTurn(g, Seat(g, 1), mm);
+            ToConstruction(g, mm, new[] { Pasture }, new[] { Pasture2 });
+            return g;
+        }
     }
 }

@@ -149,14 +149,8 @@ namespace IXS.Tests
             // Round 1 of a hot-seat game whose boards are closed to the all-pasture tiles in hand,
             // taken up by the client as a reload would.
             var mm = new Recorder();
-            var g = Recorder.NewGame(2, 24, mm, new List<int> { 6, 0, 1, 2 });
+            var g = ClosedInRound1(mm);
             Guid a = Seat(g, 0), b = Seat(g, 1);
-            ToConstruction(g, mm, Tiles(Closed), Tiles(Scroll));
-            Place(g, mm, a, Closed);
-            Place(g, mm, b, Scroll);
-            GameLogicController.RequestEndTurn(g, a, mm);
-            GameLogicController.RequestEndTurn(g, b, mm);
-            ToConstruction(g, mm, new[] { Pasture }, new[] { Pasture2 });
             new Scene(new List<string> { "P0", "P1" });
             GameHolder.Instance.Games[g.Id] = new GameData<Game, Player, Statistics> { Data = g, IsLocal = true, AiPlayers = new List<Guid>(), LocalPlayers = new List<Guid> { a, b } };
             GameHolder.Instance.SetCurrentGame(g.Id);

@@ -98,15 +98,8 @@ namespace IXS.Tests
         public void UndoAcrossTheRoundsEndRestoresGoldTilesScoresAndPhase()
         {
             // Round 0 scores whisky (seat 1: 5, seat 0: 2); round 1 scores squares (none).
-            var g = Recorder.NewGame(2, 24, mm, new List<int> { 6, 0, 1, 2 });
+            var g = ClosedInRound1(mm);
             Guid a = Seat(g, 0), b = Seat(g, 1);
-            ToConstruction(g, mm, Tiles(Closed), Tiles(Scroll));
-            Place(g, mm, a, Closed);
-            Place(g, mm, b, Scroll);
-            GameLogicController.RequestEndTurn(g, a, mm);
-            GameLogicController.RequestEndTurn(g, b, mm);
-
-            ToConstruction(g, mm, new[] { Pasture }, new[] { Pasture2 });
             Discard(g, mm, b, Pasture2);
             GameLogicController.RequestEndTurn(g, b, mm);
             var before = Snapshot(g);
