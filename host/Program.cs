@@ -41,6 +41,11 @@ namespace IXS.Host
                             continued = Latest();
                             i--;
                         }
+                        if (!File.Exists(MessageManager.SavePath(continued)))
+                        {
+                            Console.Error.WriteLine("No saved game " + (continued == Guid.Empty ? "on this device" : continued.ToString()) + " to continue.");
+                            return 1;
+                        }
                         break;
                     default:
                         Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]]");
@@ -103,11 +108,12 @@ namespace IXS.Host
             return menu.Count > 0 && Engine.Exceptions.Count == 0 ? 0 : 1;
         }
 
-        /// <summary>The id of the game saved last on this device.</summary>
+        /// <summary>The id of the game saved last on this device, or none.</summary>
         private static Guid Latest()
         {
-            var saves = new DirectoryInfo(Application.persistentDataPath + "/games").GetFiles("*.gam");
-            return Guid.Parse(Path.GetFileNameWithoutExtension(saves.OrderBy(f => f.LastWriteTimeUtc).Last().Name));
+            var folder = new DirectoryInfo(Application.persistentDataPath + "/games");
+            var saves = folder.Exists ? folder.GetFiles("*.gam") : new FileInfo[0];
+            return saves.Length == 0 ? Guid.Empty : Guid.Parse(Path.GetFileNameWithoutExtension(saves.OrderBy(f => f.LastWriteTimeUtc).Last().Name));
         }
 
         /// <summary>

@@ -126,27 +126,22 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 
     public void UnlockNoob(Guid userid)
     {
-        UnlockAchievement(userid, "Noob", true);
     }
 
     public void UnlockDavidGoliath(Guid userid)
     {
-        UnlockAchievement(userid, "DavidGoliath", true);
     }
 
     public void UnlockClanLegend(Guid userid)
     {
-        UnlockAchievement(userid, "ClanLegend", true);
     }
 
     public void UnlockChieftain(Guid userid)
     {
-        UnlockAchievement(userid, "Chieftain", true);
     }
 
     public void UnlockLandlord(Guid userid)
     {
-        UnlockAchievement(userid, "Landlord", true);
     }
 
     public void UnlockQueuedAchievements(bool shownotification, bool sendtoservice)

@@ -42,7 +42,7 @@ public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
     }
 
     /// <summary>
-    /// Shows the current game's four scoring cards, each in its colour.
+    /// Shows the current game's four scoring cards, each in its colour, and the round it is in.
     /// </summary>
     public void Setup()
     {
@@ -52,7 +52,7 @@ public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
             cardTexts[i].text = (char)('A' + i) + " " + (ScoringType)game.RoundScorings[i].Id;
             cardTexts[i].color = scoringColors[i];
         }
-        ShowRound(0, GamePhase.IncomePhase);
+        ShowRound(game.CurrentRoundIndex, game.GamePhase);
     }
 
     /// <summary>

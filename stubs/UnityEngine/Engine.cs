@@ -13,7 +13,7 @@
 //   or an engine component (Transform, Text, Image, CanvasGroup ...) gets a blank child object
 //   named after the field, holding that component; an array of objects gets an empty array; an
 //   AnimationCurve a new curve. Fields typed as scripts are left null. The host overwrites what it
-//   needs, or sets FillPlaceholders = false.
+//   needs.
 // - Reset() forgets every object and coroutine, the clock, pressed keys and PlayerPrefs.
 using System;
 using System.Collections;
@@ -24,7 +24,6 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public static bool FillPlaceholders = true;
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -350,7 +349,7 @@ namespace UnityEngine
         internal static void Fill(Component c)
         {
             Assembly engine = typeof(Engine).Assembly;
-            if (!FillPlaceholders || c.GetType().Assembly == engine)
+            if (c.GetType().Assembly == engine)
             {
                 return;
             }

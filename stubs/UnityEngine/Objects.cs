@@ -344,21 +344,6 @@ namespace UnityEngine
             Engine.Advance(c);
             return c;
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.Stop(routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.Stop(Engine.coroutines.Find(c => c.routine == routine));
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopAll(this);
-        }
     }
 
     public class YieldInstruction

@@ -35,6 +35,8 @@ namespace IXS.Tests
             Assert.False(stopped.MetaGameInfos.GameEnded);
             Assert.InRange(stopped.CurrentRoundIndex, 1, 5);
 
+            Play(stopped.Id, 10);
+            Assert.Equal(stopped.CurrentRoundIndex, ScoringController.Instance.GetRound());
             var reopened = Play(stopped.Id, 3000);
             Assert.Empty(Engine.Exceptions);
             Assert.Equal(1f, scene.GameOver.alpha);

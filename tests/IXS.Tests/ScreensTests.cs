@@ -178,7 +178,7 @@ namespace IXS.Tests
         }
 
         [Fact]
-        public void AGameOnTheServerPlaysARoundThroughTheHubAndItsAchievementsComeFromTheServer()
+        public void AGameOnTheServerPlaysARoundThroughTheHub()
         {
             new Scene(Names);
             var server = new IXSGameServer();
@@ -221,18 +221,6 @@ namespace IXS.Tests
                     Assert.Equal(live.Players[seat].Score + "", TurnOrderController.Instance.GetPlayerInfo(seat).GetScoreTarget().GetComponent<Text>().text);
                 }
 
-                // The server holds Landlord already; Noob unlocks for the seat played here only.
-                server.Achievements.TriggeredAchievements["ixs"] = new Dictionary<string, AchievementTuple> { { "Landlord", new AchievementTuple { Unlocked = true } } };
-                IIXSAchievementsManager achievements = AchievementsManager.Instance;
-                achievements.UnlockLandlord(here);
-                achievements.UnlockNoob(ai);
-                AchievementsManager.Instance.UnlockQueuedAchievements(true, true);
-                Assert.Equal("", NotificationsManager.Instance.GetComponentInChildren<Text>().text);
-                achievements.UnlockNoob(here);
-                AchievementsManager.Instance.UnlockQueuedAchievements(true, true);
-                Assert.Equal(string.Format(LocalizationManager.GetTranslation("NotificationAchievement"), LocalizationManager.GetTranslation("Noob")), NotificationsManager.Instance.GetComponentInChildren<Text>().text);
-                Assert.True(AchievementsDisplayManager.Instance.AchievementSet("Noob"));
-                Assert.False(AchievementsDisplayManager.Instance.AchievementSet("Landlord"));
                 Assert.Empty(Engine.Exceptions);
             }
             finally

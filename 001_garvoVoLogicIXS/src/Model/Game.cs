@@ -169,7 +169,7 @@ namespace garvoVo.Logic.IXS.Model
 				Stats = new Statistics(p.Stats)
 				{
 					TilesPlaced = p.Stats.TilesPlaced,
-					GamesWithTiles = (int[])p.Stats.GamesWithTiles?.Clone(),
+					GamesWithTiles = (int[])p.Stats.GamesWithTiles.Clone(),
 					GoldEarned = p.Stats.GoldEarned,
 					BoughtTiles = p.Stats.BoughtTiles,
 					LargestAreaBuilt = p.Stats.LargestAreaBuilt

@@ -1,8 +1,8 @@
 // Stand-in of the Google Play Games plug-in (GooglePlayGames, GooglePlayGames.BasicApi): a plain
-// sign-in and achievements service that never signs in. Authenticate reports failure; unlocking an
-// achievement does nothing and reports failure to its callback, if any.
+// sign-in and achievements service that never signs in: unlocking an achievement does nothing and
+// reports failure to its callback, if any. SignInStatus only keeps the namespace that the client's
+// using names.
 using System;
-using GooglePlayGames.BasicApi;
 
 namespace GooglePlayGames.BasicApi
 {
@@ -19,11 +19,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform
     {
         public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
-
-        public void Authenticate(Action<SignInStatus> callback)
-        {
-            callback?.Invoke(SignInStatus.Canceled);
-        }
 
         public void UnlockAchievement(string achievementID, Action<bool> callback)
         {

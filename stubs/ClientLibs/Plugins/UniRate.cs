@@ -1,6 +1,5 @@
-// Replacement of the UniRate rating-prompt plug-in: small working replacement with the members that
-// the client scripts call. There is no store and no network here, so, as UniRate does offline,
-// RateIfNetworkAvailable shows nothing.
+// Stand-in of the UniRate rating-prompt plug-in: a plain stand-in with the member that the client
+// scripts call. Offline, it never rates: RateIfNetworkAvailable shows nothing.
 public class UniRate
 {
     public static UniRate Instance { get; } = new UniRate();
