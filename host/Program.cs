@@ -14,7 +14,9 @@ namespace IXS.Host
     /// appears or changes, then the standings on the game-over screen; then it presses Quit.
     /// Options: --seats 2..5 (3), --ai kinds of seats 1, 2, ... (easy, hard or random; seats past
     /// the list are played here, and this host gives them no input), --seed n (1), --frames n (20000),
-    /// --continue [game id] (reopens that saved game, or the latest save, instead of a new one).
+    /// --continue [game id] (reopens that saved game, or the latest save, instead of a new one),
+    /// --tutorial (presses the menu's tutorial instead: seat 1 is played here and clicks through its
+    /// steps as its player would, until the menu is back).
     /// </summary>
     public static class Program
     {
@@ -25,6 +27,7 @@ namespace IXS.Host
         {
             int seats = 3, seed = 1, frames = 20000;
             Guid continued = Guid.Empty;
+            bool tutorial = false;
             string[] ai = { "easy", "random", "easy", "random", "easy" };
             for (int i = 0; i < args.Length; i += 2)
             {
@@ -42,21 +45,23 @@ namespace IXS.Host
                             i--;
                         }
                         break;
+                    case "--tutorial": tutorial = true; i--; break;
                     default:
-                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]]");
+                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]] [--tutorial]");
                         return 2;
                 }
             }
             var names = Names.Take(seats).ToList();
-            var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length ? ai[i] : null).ToList();
+            var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length && !(tutorial && i == 0) ? ai[i] : null).ToList();
             var scene = new Scene(names);
             var ais = Scene.AddAIs(kinds);
             scene.StartButton.onClick.AddListener(() =>
             {
-                if (continued == Guid.Empty) ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null);
+                if (tutorial) ((MenuManager)MenuManager.Instance).StartTutorial(names, ais, seed);
+                else if (continued == Guid.Empty) ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null);
                 else ((MenuManager)MenuManager.Instance).ContinueLocalGame(continued, ais);
             });
-            Console.WriteLine(continued == Guid.Empty ? "IXS local game, seed " + seed + ":" : "IXS local game " + continued + ", continued from its save:");
+            Console.WriteLine(tutorial ? "IXS tutorial, seed " + seed + ":" : continued == Guid.Empty ? "IXS local game, seed " + seed + ":" : "IXS local game " + continued + ", continued from its save:");
             for (int i = 0; i < seats; i++)
             {
                 Console.WriteLine("  seat " + (i + 1) + "  " + names[i] + "  " + (ais[i] != null ? kinds[i] + " AI" : "played here"));
@@ -64,11 +69,15 @@ namespace IXS.Host
 
             var shown = new Dictionary<string, string>();
             int frame = 0;
-            while (scene.GameOver.alpha < 1f && frame < frames)
+            while ((tutorial ? frame < 2 || MainGameScreenManager.Instance.InTutorial : scene.GameOver.alpha < 1f) && frame < frames)
             {
                 if (++frame == 2)
                 {
                     scene.StartButton.onClick.Invoke();
+                }
+                else if (tutorial && frame % 20 == 0)
+                {
+                    Tutor();
                 }
                 Engine.Step(Dt);
                 while (MessageManager.Instance.AIThinking)
@@ -82,23 +91,45 @@ namespace IXS.Host
                 }
                 shown = visible;
             }
-            int result = Report(scene, names, frame);
-            return result != 0 ? result : Quit();
+            int result = tutorial ? 0 : Report(scene, names, frame);
+            return result != 0 ? result : Quit(tutorial);
         }
 
         /// <summary>
-        /// Presses Quit on the game-over screen as its player would, steps until the menu is back
-        /// and prints the menu's texts; fails if the menu does not show or a script threw.
+        /// Does what the tutorial's step asks once its box is in, as its player would after reading
+        /// it: at step 6 clicks another seat's entry, at step 7 their own, at step 13 End Turn, and
+        /// the box at the others.
         /// </summary>
-        private static int Quit()
+        private static void Tutor()
         {
-            GameOverScreen.Instance.QuitButton.onClick.Invoke();
+            var box = TutorialScreenManager.Instance;
+            int step = MainGameScreenManager.Instance.TutorialStep;
+            var seat = GameHolder.Instance.GetCurrentGameData().Data.PlayerGuidsSorted[step == 6 ? 1 : 0];
+            var button = step == 6 || step == 7 ? TurnOrderController.Instance.GetPlayerInfo(seat).GetComponent<Button>()
+                : step == 13 ? EndTurnButton.Instance.GetComponent<Button>() : box.GetComponent<Button>();
+            if (box.GetComponent<CanvasGroup>().alpha >= 1f && button.interactable)
+            {
+                button.onClick.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Presses Quit on the game-over screen as its player would (after a tutorial, the menu is
+        /// already on its way back), steps until the menu is back and prints the menu's texts; fails
+        /// if the menu does not show or a script threw.
+        /// </summary>
+        private static int Quit(bool tutorial)
+        {
+            if (!tutorial)
+            {
+                GameOverScreen.Instance.QuitButton.onClick.Invoke();
+            }
             for (int i = 0; i < 10; i++)
             {
                 Engine.Step(Dt);
             }
             var menu = Visible().Where(t => t.Key.StartsWith("Menu/")).Select(t => t.Key + ": " + t.Value).ToList();
-            Console.WriteLine("Quit: " + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
+            Console.WriteLine((tutorial ? "Tutorial done: " : "Quit: ") + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
                 + "; exceptions in the scripts: " + Engine.Exceptions.Count);
             return menu.Count > 0 && Engine.Exceptions.Count == 0 ? 0 : 1;
         }

@@ -115,7 +115,8 @@ namespace IXS.Host
             Make("Kraken", menu).AddComponent<CanvasGroup>().gameObject.AddComponent<KrakenController>();
             Make("InputBlock", screen).AddComponent<Image>().gameObject.AddComponent<InputBlock>();
             Faded(Make("Help", screen).AddComponent<HelpLayer>());
-            Tweened(Make("Tutorial", screen, 0, -200), 0f).gameObject.AddComponent<TutorialScreenManager>();
+            var tutorial = Tweened(Make("Tutorial", screen, 0, -200), 0f).gameObject.AddComponent<TutorialScreenManager>();
+            tutorial.gameObject.AddComponent<Button>().onClick.AddListener(tutorial.Clicked);
             Make("TopPanel", screen, 0, 340).AddComponent<UI.Resource.TopPanelManager>();
             Make("Question", screen).AddComponent<UI.YesNoActionPanelManager>().gameObject.SetActive(false);
             Make("Notification", screen, 0, 280).AddComponent<Assets.Scripts.UIScripts.NotificationsManager>();
@@ -224,17 +225,22 @@ namespace IXS.Host
             return token;
         }
 
-        /// <summary>A seat's entry in the player list: gold, score, and its board of three card slots.</summary>
+        /// <summary>
+        /// A seat's entry in the player list: gold, score, and its board of three card slots; a click
+        /// on it shows the seat's land.
+        /// </summary>
         private static PlayerStatsController Entry(Transform hud, string name, float y)
         {
             var entry = Make(name, hud, 0, y);
             var board = Make("board", entry.transform, 60, 0);
             var slots = Enumerable.Range(0, 3).Select(i => Make("card " + (i + 1), board.transform, 25 * i, 0)).ToArray();
             var badge = Make("badge", entry.transform, -40, 0).AddComponent<Image>();
-            return Add<PlayerStatsController>(entry, "goldText", Label("gold", entry.transform, 0, 20), "scoreText", Label("score", entry.transform, 0, -20),
+            var stats = Add<PlayerStatsController>(entry, "goldText", Label("gold", entry.transform, 0, 20), "scoreText", Label("score", entry.transform, 0, -20),
                 "scoreBoard", board.GetComponent<RectTransform>(), "scoreCardBanner", slots.Select(s => s.AddComponent<Image>()).ToArray(),
                 "scoreCardTitles", slots.Select(s => Label("title", s.transform, 0, 10)).ToArray(), "scoreCardScores", slots.Select(s => Label("score", s.transform, 0, -10)).ToArray(),
                 "badgeImage", badge, "badgeRank", Label("rank", badge.transform, 0, 0));
+            entry.AddComponent<Button>().onClick.AddListener(stats.ShowPlayerMap);
+            return stats;
         }
 
         /// <summary>A seat's shop: three slots, each with its tile, its price marker and its discard marker.</summary>

@@ -26,6 +26,12 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
     public int TutorialSteps = 14;
 
     /// <summary>
+    /// The tutorial's steps that wait for a click in the game (a player's entry, End Turn), not on
+    /// its box: the box does not block the game then.
+    /// </summary>
+    private static readonly int[] TutorialActionSteps = { 6, 7, 13 };
+
+    /// <summary>
     /// The phase of the last snapshot.
     /// </summary>
     public GamePhase lastSave = GamePhase.None;
@@ -94,30 +100,36 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
         HelpLayer.Instance.Setup();
         if (InTutorial)
         {
-            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, true, true);
+            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, !TutorialActionSteps.Contains(TutorialStep), true);
         }
         MenuTweener.StartTransition("Exit", () => def.Resolve());
         return def.Promise();
     }
 
     /// <summary>
-    /// The tutorial's next step shows; after its last step the tutorial's box leaves.
+    /// The tutorial's next step shows; after its last step the tutorial's box leaves and the
+    /// tutorial ends as its exit does, back in the menu.
     /// </summary>
     public void AdvanceTutorial()
     {
         TutorialStep++;
         if (TutorialStep < TutorialSteps)
         {
-            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, true, true);
+            TutorialScreenManager.Instance.Show(TutorialStep, TutorialSteps, !TutorialActionSteps.Contains(TutorialStep), true);
         }
         else
         {
             TutorialScreenManager.Instance.Hide();
+            ToMainMenuClicked();
         }
     }
 
+    /// <summary>
+    /// Back to the menu; a tutorial ends there.
+    /// </summary>
     public void ToMainMenuClicked()
     {
+        Tutorial = -1;
         MenuTweener.StartTransition("Enter");
     }
 

@@ -42,6 +42,17 @@ public class MenuManager : MenuManagerBase
     }
 
     /// <summary>
+    /// Starts the tutorial, as the menu's tutorial button does: a local game as StartLocalGame
+    /// starts it, in tutorial mode from its first step.
+    /// </summary>
+    public void StartTutorial(List<string> names, List<IAIObject<IIXSAI, Game>> ais, int seed)
+    {
+        MainGameScreenManager.Instance.Tutorial = (int)TutorialType.Tutorial;
+        MainGameScreenManager.Instance.TutorialStep = 0;
+        StartLocalGame(names, ais, seed, null);
+    }
+
+    /// <summary>
     /// Reopens a game saved on this device, as the menu's continue does: it is rebuilt from its
     /// save, and the given AIs play their seats as at its start.
     /// </summary>
