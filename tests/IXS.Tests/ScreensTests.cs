@@ -27,11 +27,12 @@ namespace IXS.Tests
     {
         private static readonly List<string> Names = new List<string> { "Ailsa", "Brodie" };
 
-        /// <summary>Starts a local game, the first seat played here, and steps until its pricing opens.</summary>
-        private static Game StartUntilPricing(Scene scene)
+        /// <summary>Starts a local game (or the tutorial), the first seat played here, and steps until its pricing opens.</summary>
+        private static Game StartUntilPricing(Scene scene, bool tutorial = false)
         {
             var ais = Scene.AddAIs(new[] { null, "easy" });
-            scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(Names, ais, 5, null));
+            var menu = (MenuManager)MenuManager.Instance;
+            scene.StartButton.onClick.AddListener(() => { if (tutorial) menu.StartTutorial(Names, ais, 5); else menu.StartLocalGame(Names, ais, 5, null); });
             scene.StartButton.onClick.Invoke();
             for (int frame = 0; frame < 300 && !EndTurnButton.Instance.Active; frame++) Step();
             Assert.True(EndTurnButton.Instance.Active);
@@ -69,12 +70,11 @@ namespace IXS.Tests
         }
 
         [Fact]
-        public void TheTutorialShowsEachStepAdvancesOnClicksAndItsGatesAndLeavesWhenConfirmed()
+        public void TheMenusTutorialShowsEachStepAdvancesOnClicksAndItsGatesAsksBeforeLeavingAndEndsInTheMenu()
         {
             var scene = new Scene(Names);
             var manager = MainGameScreenManager.Instance;
-            manager.Tutorial = (int)TutorialType.Tutorial;
-            var game = StartUntilPricing(scene);
+            var game = StartUntilPricing(scene, true);
             Guid here = game.PlayerGuidsSorted[0], other = game.PlayerGuidsSorted[1];
             var tutorial = TutorialScreenManager.Instance;
             AssertStep(0);
@@ -88,29 +88,30 @@ namespace IXS.Tests
             tutorial.Clicked();
             tutorial.Clicked();                            // a second click within a second counts once
             AssertStep(1);
+            Assert.True(tutorial.Blocker.activeSelf);
             while (manager.TutorialStep < 6) Click(tutorial);
             TurnOrderController.Instance.GetPlayerInfo(other).ShowPlayerMap();
+            // Steps 6, 7 and 13 wait for a click in the game: no blocker, and a click on the box skips nothing.
+            Click(tutorial);
             AssertStep(7);
+            Assert.False(tutorial.Blocker.activeSelf);
+            TurnOrderController.Instance.GetPlayerInfo(here).ShowPlayerMap();
             while (manager.TutorialStep < 13) Click(tutorial);
             AssertStep(13);
-            EndTurnButton.Instance.EndTurn();
-            for (int frame = 0; frame < 10; frame++) Step();
-            Assert.Equal(14, manager.TutorialStep);
-            Assert.False(tutorial.Shown);
-            // The tutorial's end turn moved no money: the seat still prices.
-            Assert.Equal(GamePhase.SetPricePhase, game.GamePhase);
-            Assert.Contains(here, game.AwaitingInputFromPlayers);
-
             tutorial.ExitClicked();
             var question = YesNoActionPanelManager.Instance;
             Assert.True(question.gameObject.activeSelf);
             Assert.Equal(LocalizationManager.GetTranslation("EndTutorialText"), question.GetComponentInChildren<Text>().text);
-            question.YesClicked();
-            for (int frame = 0; frame < 5; frame++) Step();
+            question.NoClicked();
+            EndTurnButton.Instance.EndTurn();
+            for (int frame = 0; frame < 10; frame++) Step();
+            // After its last step the tutorial ends in the menu, as its exit would, having moved no money.
             Assert.Equal(1f, MenuManager.Instance.GetComponent<CanvasGroup>().alpha);
+            Assert.False(tutorial.Shown || manager.InTutorial);
+            Assert.Equal(GamePhase.SetPricePhase, game.GamePhase);
+            Assert.Contains(here, game.AwaitingInputFromPlayers);
 
             // In a free game each hint shows once on this device.
-            manager.Tutorial = -1;
             tutorial.ShowTooltip(0);
             for (int frame = 0; frame < 11; frame++) Step();
             Assert.True(tutorial.Shown);
