@@ -129,7 +129,7 @@ namespace IXS.Host
                 Engine.Step(Dt);
             }
             var menu = Visible().Where(t => t.Key.StartsWith("Menu/")).Select(t => t.Key + ": " + t.Value).ToList();
-            Console.WriteLine((tutorial ? "Tutorial done: " : "Quit: ") + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
+            Console.WriteLine((tutorial ? "Tutorial: " : "Quit: ") + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
                 + "; exceptions in the scripts: " + Engine.Exceptions.Count);
             return menu.Count > 0 && Engine.Exceptions.Count == 0 ? 0 : 1;
         }
