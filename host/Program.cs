@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Assets._GarvoVoLibs.Net.SignalRHubs;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.MatchMaking;
+using garvoVo.Logic.IXS.Model;
+using garvoVo.Server;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,7 +19,11 @@ namespace IXS.Host
     /// appears or changes, then the standings on the game-over screen; then it presses Quit.
     /// Options: --seats 2..5 (3), --ai kinds of seats 1, 2, ... (easy, hard or random; seats past
     /// the list are played here, and this host gives them no input), --seed n (1), --frames n (20000),
-    /// --continue [game id] (reopens that saved game, or the latest save, instead of a new one).
+    /// --continue [game id] (reopens that saved game, or the latest save, instead of a new one),
+    /// --server (the game is held by the game's server, made here, whose AI plays the seats given
+    /// an AI; the menu opens it), --replay [game id] (the menu replays a finished game: with
+    /// --server, once the game is over and quit, this one or the given one from the server's
+    /// archive; else, instead of a new game, that game's save or the latest save).
     /// </summary>
     public static class Program
     {
@@ -24,7 +33,9 @@ namespace IXS.Host
         public static int Main(string[] args)
         {
             int seats = 3, seed = 1, frames = 20000;
-            Guid continued = Guid.Empty;
+            Guid continued = Guid.Empty, replayed = Guid.Empty;
+            IXSGameServer server = null;
+            bool replaying = false;
             string[] ai = { "easy", "random", "easy", "random", "easy" };
             for (int i = 0; i < args.Length; i += 2)
             {
@@ -42,8 +53,16 @@ namespace IXS.Host
                             i--;
                         }
                         break;
+                    case "--server":
+                        server = new IXSGameServer();
+                        i--;
+                        break;
+                    case "--replay":
+                        replaying = true;
+                        if (!Guid.TryParse(value, out replayed)) i--;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]]");
+                        Console.Error.WriteLine("usage: host [--seats 2..5] [--ai easy,random,...] [--seed n] [--frames n] [--continue [game id]] [--server] [--replay [game id]]");
                         return 2;
                 }
             }
@@ -51,17 +70,59 @@ namespace IXS.Host
             var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length ? ai[i] : null).ToList();
             var scene = new Scene(names);
             var ais = Scene.AddAIs(kinds);
+            var menu = (MenuManager)MenuManager.Instance;
+            Guid served = Guid.Empty;
+            var here = new List<Guid>();
+            if (server != null)
+            {
+                garvoVoSignalRHubRunner.Server = server.Answer;
+                var pairs = names.Select(name => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = name }).ToList();
+                var gd = new CustomGameDescription
+                {
+                    GameId = Guid.NewGuid(), GameType = GameType.MultiplayerAsynchrounous, TurnTimeInMinutes = 30, SortedPlayerNamePairs = pairs,
+                    AdditionalGameData = new IXSAdditionalData { RandomSeed = seed }
+                };
+                served = server.CreateGame(gd, null, pairs.Where((pair, i) => ais[i] != null).Select(pair => pair.Id).ToList());
+                here = pairs.Where((pair, i) => ais[i] == null).Select(pair => pair.Id).ToList();
+            }
             scene.StartButton.onClick.AddListener(() =>
             {
-                if (continued == Guid.Empty) ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, seed, null);
-                else ((MenuManager)MenuManager.Instance).ContinueLocalGame(continued, ais);
+                if (server != null) menu.OpenServerGame(served, here);
+                else if (replaying) menu.ReplayGame(replayed == Guid.Empty ? Latest() : replayed);
+                else if (continued == Guid.Empty) menu.StartLocalGame(names, ais, seed, null);
+                else menu.ContinueLocalGame(continued, ais);
             });
-            Console.WriteLine(continued == Guid.Empty ? "IXS local game, seed " + seed + ":" : "IXS local game " + continued + ", continued from its save:");
+            Console.WriteLine(server != null ? "IXS game " + served + " held by the server, seed " + seed + ":" : replaying ? "IXS replay of a saved game:"
+                : continued == Guid.Empty ? "IXS local game, seed " + seed + ":" : "IXS local game " + continued + ", continued from its save:");
             for (int i = 0; i < seats; i++)
             {
-                Console.WriteLine("  seat " + (i + 1) + "  " + names[i] + "  " + (ais[i] != null ? kinds[i] + " AI" : "played here"));
+                Console.WriteLine("  seat " + (i + 1) + "  " + names[i] + "  " + (ais[i] == null ? "played here" : server != null ? "the server's AI" : kinds[i] + " AI"));
             }
 
+            int result = Report(scene, names, Play(scene, frames));
+            var standings = scene.Ranks.Zip(scene.Scores, (rank, score) => rank.text + " " + score.text).ToList();
+            if (result != 0 || (result = Quit()) != 0 || server == null || !replaying)
+            {
+                return result;
+            }
+            // The player has quit keeping the game's replay (the game-over screen's toggle is on);
+            // the menu replays it, or the given game, from the server's archive.
+            Console.WriteLine("Replay of game " + (replayed == Guid.Empty ? served : replayed) + " from the server's archive:");
+            scene.StartButton.onClick.RemoveAllListeners();
+            scene.StartButton.onClick.AddListener(() => menu.ReplayGame(replayed == Guid.Empty ? served : replayed));
+            result = Report(scene, names, Play(scene, frames));
+            bool same = standings.SequenceEqual(scene.Ranks.Zip(scene.Scores, (rank, score) => rank.text + " " + score.text));
+            Console.WriteLine(same ? "The replay ends with the standings of the game it replays." : "The replay ends with other standings.");
+            return result != 0 ? result : !same ? 1 : Quit();
+        }
+
+        /// <summary>
+        /// Presses the menu's start button on the second frame and steps until the game-over screen
+        /// shows or the frame limit, printing each visible text when it appears or changes; returns
+        /// the frame reached.
+        /// </summary>
+        private static int Play(Scene scene, int frames)
+        {
             var shown = new Dictionary<string, string>();
             int frame = 0;
             while (scene.GameOver.alpha < 1f && frame < frames)
@@ -82,8 +143,7 @@ namespace IXS.Host
                 }
                 shown = visible;
             }
-            int result = Report(scene, names, frame);
-            return result != 0 ? result : Quit();
+            return frame;
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Commands.Display;
 using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.garvoVoMessaging.Signals;
 using garvoVo.BaseLogic.MatchMaking;
 using garvoVo.Logic.Base.garvoVoMessaging;
 using garvoVo.Logic.IXS.AI;
@@ -53,6 +54,59 @@ public class MenuManager : MenuManagerBase
         var game = new Game { Id = gameId, NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = creation } };
         var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
         MessageManager.Instance.Enqueue(new DisplayReloadGameV2Command(game, true) { Messages = messages });
+    }
+
+    /// <summary>
+    /// Opens a game that the game's server holds, as the menu's game list does: the server's copy
+    /// for this client comes through the hub and shows where it stands. The given seats are played
+    /// here, each prompted if the game awaits it; the server plays the others.
+    /// </summary>
+    public void OpenServerGame(Guid gameId, List<Guid> seats)
+    {
+        MessageManager.GameHub.GetGame(new GuidSignal(gameId)).Done(reply =>
+        {
+            var game = reply.Game;
+            var mm = MessageManager.Instance;
+            GameHolder.Instance.Games[gameId] = new GameData<Game, Player, Statistics> { AiPlayers = new List<Guid>(), LocalPlayers = seats };
+            mm.Received(reply.Messages);
+            mm.Enqueue(new DisplayReloadGameCommand(game, false));
+            if (game.MetaGameInfos.GameEnded)
+            {
+                mm.DisplayVictory(game.PlayerGuidsSorted.OrderByDescending(id => game.Players[id].Score).ToList());
+            }
+            foreach (var id in game.AwaitingInputFromPlayers.Where(seats.Contains))
+            {
+                mm.InteractionPlayerTurn(id);
+                if (game.GamePhase == GamePhase.SetPricePhase) mm.InteractionSetPricePhase(id);
+                else if (game.GamePhase == GamePhase.PurchasingPhase) mm.InteractionPurchasingPhase(id, true);
+                else mm.InteractionConstructionPhase(id, new List<int>(game.Players[id].TilesToPlace), true);
+            }
+        });
+    }
+
+    /// <summary>
+    /// Replays a finished game, as the menu's replays do: what it is built from and its recorded
+    /// stream come from its save on this device, or else from the server's archive, and play on
+    /// screen to the game-over screen.
+    /// </summary>
+    public void ReplayGame(Guid gameId)
+    {
+        var mm = MessageManager.Instance;
+        if (!File.Exists(MessageManager.SavePath(gameId)))
+        {
+            MessageManager.GameHub.GetReplay(new GuidSignal(gameId)).Done(reply =>
+                mm.Enqueue(new DisplayReplayGameCommand(reply.Data) { Messages = reply.Messages, ReplayMessageManager = mm }));
+            return;
+        }
+        var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
+        var creation = JsonConvert.DeserializeObject<IXSAdditionalData>(lines[0]);
+        var data = new GameReplayData
+        {
+            GameId = gameId, PlayerOrder = creation.SortedPlayerNamePairs.Select(p => p.Id).ToList(), AdditionalGameData = creation,
+            PlayerDict = creation.SortedPlayerNamePairs.ToDictionary(p => p.Id, p => new ReplayPlayerInfo { Name = p.Name, ProfilePic = p.ImageUrl })
+        };
+        var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
+        mm.Enqueue(new DisplayReplayGameCommand(data) { Messages = messages, ReplayMessageManager = mm });
     }
 
     /// <summary>

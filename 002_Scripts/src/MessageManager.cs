@@ -480,6 +480,18 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         return true;
     }
 
+    /// <summary>
+    /// In a game that is not local: marks the messages of its stream that the copy opened here
+    /// already holds, so that a reply that brings them again does not show them.
+    /// </summary>
+    public void Received(IEnumerable<garvoVoMessageBase> messages)
+    {
+        lock (commands)
+        {
+            received.UnionWith(messages.Select(m => m.MessageID));
+        }
+    }
+
     // The calls below have no command: the screen has nothing that shows them.
 
     public void DisplayAITakeOver(Guid userId)

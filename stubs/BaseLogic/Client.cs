@@ -56,10 +56,20 @@ namespace garvoVo.BaseLogic.garvoVoMessaging.Signals.Games
         public List<garvoVo.Logic.Base.garvoVoMessaging.garvoVoMessageBase> Messages { get; set; }
     }
 
-    /// <summary>The server's answer carrying one game.</summary>
+    /// <summary>The server's answer carrying one game: its copy for this client and the stream it stands at.</summary>
     [Serializable]
     public class GameReplySignal<TGame>
     {
+        public TGame Game { get; set; }
+        public List<garvoVo.Logic.Base.garvoVoMessaging.garvoVoMessageBase> Messages { get; set; }
+    }
+
+    /// <summary>The server's answer carrying an archived game: what its replay is built from and its recorded stream.</summary>
+    [Serializable]
+    public class ReplayReplySignal
+    {
+        public garvoVo.BaseLogic.BaseModel.GameReplayData Data { get; set; }
+        public List<garvoVo.Logic.Base.garvoVoMessaging.garvoVoMessageBase> Messages { get; set; }
     }
 
     /// <summary>The server's answer carrying the player's games.</summary>

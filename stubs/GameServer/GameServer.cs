@@ -3,6 +3,7 @@
 // records each game's stream; Answer takes the clients' hub calls. No network, no accounts, no storage.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using garvoVo.BaseLogic.AI;
 using garvoVo.BaseLogic.BaseController;
 using garvoVo.BaseLogic.BaseModel;
@@ -40,7 +41,7 @@ namespace garvoVo.Server
 
     /// <summary>Holds games and calls the server hooks of their rules as the game's server does.</summary>
     public class GameServer<TGame, TPlayer, TStats, TMessageManager>
-        where TGame : IBaseGameBase
+        where TGame : IBaseGameBase, new()
         where TMessageManager : IServerMessageManager<TGame>, new()
     {
         private class Held
@@ -53,12 +54,16 @@ namespace garvoVo.Server
         }
 
         private readonly GameLogicControllerBase<TGame, TPlayer, TStats> controller;
+        private readonly Action<TGame, TGame> copy;
         private readonly Dictionary<Guid, Held> games = new Dictionary<Guid, Held>();
+        private readonly HashSet<Guid> archive = new HashSet<Guid>();
         private readonly object gate = new object();
 
-        public GameServer(GameLogicControllerBase<TGame, TPlayer, TStats> controller)
+        /// <summary>The server of the given rules; copy overwrites its second game with a copy of its first.</summary>
+        public GameServer(GameLogicControllerBase<TGame, TPlayer, TStats> controller, Action<TGame, TGame> copy)
         {
             this.controller = controller;
+            this.copy = copy;
         }
 
         /// <summary>The player's achievements, as the achievements hub answers them (no accounts: one player).</summary>
@@ -91,15 +96,48 @@ namespace garvoVo.Server
 
         /// <summary>
         /// Answers a client's hub call (what garvoVoSignalRHubRunner.Server takes): a game's EndTurn,
-        /// replied with the game's stream, and the player's achievements.
+        /// replied with the game's stream; the player's achievements; a game for this client (its
+        /// copy with the clients' additional data, and its stream); a game archived, or its replay
+        /// dropped from the account; and an archived game's replay data and stream.
         /// </summary>
         public object Answer(string hub, string method, object signal)
         {
-            if (method == "MyAchievementsForGame") return new MyAchievementsReplySignal { AchievementInfo = Achievements };
-            if (method != "EndTurn") throw new NotSupportedException(hub + "." + method);
-            var turn = (EndTurnSignal)signal;
-            EndTurn(turn.GameId, turn.PlayerId, turn.Steps);
-            return new GameCommandReplySignal { Messages = GetStream(turn.GameId) };
+            lock (gate)
+            {
+                var id = signal is GuidSignal guid ? guid.Id : Guid.Empty;
+                switch (method)
+                {
+                    case "MyAchievementsForGame":
+                        return new MyAchievementsReplySignal { AchievementInfo = Achievements };
+                    case "EndTurn":
+                        var turn = (EndTurnSignal)signal;
+                        EndTurn(turn.GameId, turn.PlayerId, turn.Steps);
+                        return new GameCommandReplySignal { Messages = GetStream(turn.GameId) };
+                    case "GetGame":
+                        var game = new TGame();
+                        copy(games[id].Game, game);
+                        game.NetworkGameInfos = new NetworkGameInfos { Version = game.NetworkGameInfos.Version, AdditionalGameData = GetAdditionalGameData(id) };
+                        return new GameReplySignal<TGame> { Game = game, Messages = GetStream(id) };
+                    case "ArchiveGame":
+                        archive.Add(id);
+                        return new GameCommandReplySignal();
+                    case "RemoveReplayFromAccount":
+                        archive.Remove(((RemoveReplayFromAccountSignal)signal).GameId);
+                        return new GameCommandReplySignal();
+                    case "GetReplay":
+                        if (!archive.Contains(id)) throw new KeyNotFoundException("No archived game " + id);
+                        var pairs = games[id].Description.SortedPlayerNamePairs;
+                        var data = new GameReplayData
+                        {
+                            GameId = id, Version = games[id].Game.NetworkGameInfos.Version, PlayerOrder = pairs.Select(p => p.Id).ToList(),
+                            PlayerDict = pairs.ToDictionary(p => p.Id, p => new ReplayPlayerInfo { Name = p.Name, ProfilePic = p.ImageUrl }),
+                            AdditionalGameData = games[id].Description.AdditionalGameData
+                        };
+                        return new ReplayReplySignal { Data = data, Messages = GetStream(id) };
+                    default:
+                        throw new NotSupportedException(hub + "." + method);
+                }
+            }
         }
 
         /// <summary>The live game. Callers that change it do so at their own risk.</summary>

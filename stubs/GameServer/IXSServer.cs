@@ -14,7 +14,11 @@ namespace garvoVo.Server
     /// <summary>The server of IXS games.</summary>
     public class IXSGameServer : GameServer<Game, Player, Statistics, IXSServerMessageManager>
     {
-        public IXSGameServer() : base(new GameLogicController())
+        public IXSGameServer() : base(new GameLogicController(), (from, to) =>
+        {
+            from.ValueCopy(to);
+            to.Copy = false;
+        })
         {
         }
     }

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using garvoVo.BaseLogic.BaseModel;
-using garvoVo.Logic.Base.garvoVoMessaging;
 using garvoVo.Logic.IXS.Model;
 using IXS.Host;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -55,23 +52,8 @@ namespace IXS.Tests
         {
             var finished = Play(Guid.Empty, 3000);
             var standings = Scores();
-            var lines = File.ReadAllLines(MessageManager.SavePath(finished.Id));
-            var creation = JsonConvert.DeserializeObject<IXSAdditionalData>(lines[0]);
-            var data = new GameReplayData
-            {
-                GameId = creation.GameId,
-                PlayerOrder = creation.SortedPlayerNamePairs.Select(p => p.Id).ToList(),
-                PlayerDict = creation.SortedPlayerNamePairs.ToDictionary(p => p.Id, p => new ReplayPlayerInfo { Name = p.Name }),
-                AdditionalGameData = creation
-            };
-
             scene = new Scene(Names);
-            var command = new DisplayReplayGameCommand(data)
-            {
-                Messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList(),
-                ReplayMessageManager = MessageManager.Instance
-            };
-            MessageManager.Instance.Enqueue(command);
+            ((MenuManager)MenuManager.Instance).ReplayGame(finished.Id);
             for (int frame = 0; frame < 3000 && scene.GameOver.alpha < 1f; frame++)
             {
                 Step();

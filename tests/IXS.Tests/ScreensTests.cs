@@ -7,7 +7,6 @@ using Assets.Scripts.UIScripts;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.MatchMaking;
 using garvoVo.BaseLogic.Mechanics.Achievements;
-using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Messages.Messages;
 using garvoVo.Logic.IXS.Model;
 using garvoVo.Server;
@@ -178,9 +177,9 @@ namespace IXS.Tests
         }
 
         [Fact]
-        public void AGameOnTheServerPlaysARoundThroughTheHubAndItsAchievementsComeFromTheServer()
+        public void AGameOnTheServerOpensFromTheMenuPlaysARoundThroughTheHubAndItsAchievementsComeFromTheServer()
         {
-            new Scene(Names);
+            var scene = new Scene(Names);
             var server = new IXSGameServer();
             garvoVoSignalRHubRunner.Server = server.Answer;
             try
@@ -194,21 +193,22 @@ namespace IXS.Tests
                 Guid here = seats[0].Id, ai = seats[1].Id;
                 var id = server.CreateGame(gd, null, new List<Guid> { ai });
                 var live = server.GetGame(id);
-                // Opened here as the game list does: this client plays the first seat (its AI plays it for the test).
-                var game = new GameLogicController().CreateNewGame(gd);
-                game.Players[ai].IsAI = true;
-                GameHolder.Instance.Games[id] = new GameData<Game, Player, Statistics> { Data = game, IsLocal = false, LocalPlayers = new List<Guid> { here }, AiPlayers = new List<Guid>() };
+                scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).OpenServerGame(id, new List<Guid> { here }));
+                scene.StartButton.onClick.Invoke();
+                for (int frame = 0; frame < 300 && !EndTurnButton.Instance.Active; frame++) Step();
+                var game = GameHolder.Instance.GetCurrentGameData().Data;
+                // The seat played here prices by clicks, and its end turn goes through the hub; its AI plays it on.
+                foreach (var button in new[] { "up 1", "EndTurn" }) UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == button).onClick.Invoke();
                 AIHolder.Instance.AlwaysAI = true;
                 AIHolder.Instance.AIs[0] = Scene.AddAIs(new[] { "easy" })[0];
                 AIHolder.Instance.InitAIs(game, true);
-                MessageManager.Instance.Enqueue(new DisplayReadyToPlayCommand(id));
                 for (int frame = 0; frame < 2000 && game.CurrentRoundIndex < 1; frame++) Step();
                 AIHolder.Instance.AlwaysAI = false;
                 for (int frame = 0; frame < 300; frame++) Step();
 
                 Assert.Equal(1, live.CurrentRoundIndex);
                 var stream = server.GetStream(id);
-                Assert.Contains(stream, m => m is RequestSetPriceMessage p && p.PlayerId == here);
+                Assert.Equal(new[] { 2, 1, -1 }, stream.OfType<RequestSetPriceMessage>().First(p => p.PlayerId == here).Prices);
                 Assert.Contains(stream, m => m is RequestPlaceTileMessage p && p.PlayerId == here);
                 Assert.Contains(stream, m => m is RequestPlaceTileMessage p && p.PlayerId == ai);
                 // The screen's game went as the server's did, and shows it.

@@ -52,6 +52,16 @@ namespace Assets._GarvoVoLibs.Net.SignalRHubs
         {
             return garvoVoSignalRHubRunner.Execute<GameCommandReplySignal, GuidSignal>(this, "ArchiveGame", signal, Guid.NewGuid(), false, false);
         }
+
+        public Promise<TGameReply> GetGame(GuidSignal signal)
+        {
+            return garvoVoSignalRHubRunner.Execute<TGameReply, GuidSignal>(this, "GetGame", signal, Guid.NewGuid(), false, false);
+        }
+
+        public Promise<ReplayReplySignal> GetReplay(GuidSignal signal)
+        {
+            return garvoVoSignalRHubRunner.Execute<ReplayReplySignal, GuidSignal>(this, "GetReplay", signal, Guid.NewGuid(), false, false);
+        }
     }
 }
 
