@@ -50,8 +50,7 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
                 return p.Promise();
             }
 
-            // The Players indexer may throw before the null check is reached.
-            var player = game.Data.Players[userid];
+            game.Data.Players.TryGetValue(userid, out var player);
 
             if (player == null || !game.LocalPlayers.Contains(player.Id))
             {

@@ -28,7 +28,7 @@ public class MenuManager : MenuManagerBase
     /// order; a seat given an AI is a computer seat that AI plays, the others are played here.
     /// With AIHolder.AlwaysAI on, every seat is played here and its AI plays it. Without scoring
     /// tiles the game draws its cards from the seed. The game's save starts with what it is made
-    /// from.
+    /// from: its rules version and creation data.
     /// </summary>
     public void StartLocalGame(List<string> names, List<IAIObject<IIXSAI, Game>> ais, int seed, List<int> scoringTiles)
     {
@@ -36,7 +36,8 @@ public class MenuManager : MenuManagerBase
         var game = GameLogicController.CreateNewGame(GameType.SinglePlayerHotseat, Guid.NewGuid(), 30, seats, false, scoringTiles, seed, false, false);
         var creation = new IXSAdditionalData { GameType = GameType.SinglePlayerHotseat, GameId = game.Id, TurnTimeInMinutes = 30, SortedPlayerNamePairs = seats, ScoringTiles = scoringTiles, RandomSeed = seed };
         Directory.CreateDirectory(Path.GetDirectoryName(MessageManager.SavePath(game.Id)));
-        File.WriteAllText(MessageManager.SavePath(game.Id), JsonConvert.SerializeObject(creation) + "\n");
+        game.NetworkGameInfos.AdditionalGameData = creation;
+        File.WriteAllText(MessageManager.SavePath(game.Id), JsonConvert.SerializeObject(game.NetworkGameInfos, MessageManager.SaveFormat) + "\n");
         Seat(game.Id, seats, ais).Data = game;
         AIHolder.Instance.InitAIs(game, true);
         MessageManager.Instance.Enqueue(new DisplayReadyToPlayCommand(game.Id));
@@ -49,9 +50,10 @@ public class MenuManager : MenuManagerBase
     public void ContinueLocalGame(Guid gameId, List<IAIObject<IIXSAI, Game>> ais)
     {
         var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
-        var creation = JsonConvert.DeserializeObject<IXSAdditionalData>(lines[0]);
+        var infos = JsonConvert.DeserializeObject<NetworkGameInfos>(lines[0], MessageManager.SaveFormat);
+        var creation = (IXSAdditionalData)infos.AdditionalGameData;
         Seat(gameId, creation.SortedPlayerNamePairs, ais);
-        var game = new Game { Id = gameId, NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = creation } };
+        var game = new Game { Id = gameId, NetworkGameInfos = infos };
         var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
         MessageManager.Instance.Enqueue(new DisplayReloadGameV2Command(game, true) { Messages = messages });
     }
@@ -99,10 +101,11 @@ public class MenuManager : MenuManagerBase
             return;
         }
         var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
-        var creation = JsonConvert.DeserializeObject<IXSAdditionalData>(lines[0]);
+        var infos = JsonConvert.DeserializeObject<NetworkGameInfos>(lines[0], MessageManager.SaveFormat);
+        var creation = (IXSAdditionalData)infos.AdditionalGameData;
         var data = new GameReplayData
         {
-            GameId = gameId, PlayerOrder = creation.SortedPlayerNamePairs.Select(p => p.Id).ToList(), AdditionalGameData = creation,
+            GameId = gameId, Version = infos.Version, PlayerOrder = creation.SortedPlayerNamePairs.Select(p => p.Id).ToList(), AdditionalGameData = creation,
             PlayerDict = creation.SortedPlayerNamePairs.ToDictionary(p => p.Id, p => new ReplayPlayerInfo { Name = p.Name, ProfilePic = p.ImageUrl })
         };
         var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();

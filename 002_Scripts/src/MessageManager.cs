@@ -341,8 +341,8 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     }
 
     /// <summary>
-    /// The save of a local game: its creation data on the first line, then its stream, one
-    /// message a line, each as JSON with its type.
+    /// The save of a local game: its network infos (rules version and creation data) on the first
+    /// line, then its stream, one message a line, each as JSON with its type.
     /// </summary>
     public static string SavePath(Guid gameId)
     {
@@ -419,6 +419,7 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             .Case<RequestPlaceTileMessage>(m => RequestPlaceTile(m.PlayerId, m.TileId, m.XPos, m.YPos, m.Orientation))
             .Case<NotifyEndTurnMessage>(m => RequestEndTurn(m.PlayerId))
             .Case<NotifyAiTakeOverMessage>(m => GameControllerBridge.AiTakeOver(game, m.PlayerId, this))
+            .Case<NotifyAISeatMessage>(m => game.Players[m.PlayerId].IsAI = true)
             .Case<NotifySurrenderActionStreamMessage>(m => GameControllerBridge.Surrender(game, m.SurrenderId, this))
             .Switch(message);
     }

@@ -30,7 +30,7 @@ namespace garvoVo.Server
         /// </summary>
         bool AIActing { get; set; }
 
-        /// <summary>Marks a seat that the server's AI plays from the start.</summary>
+        /// <summary>Marks a seat that the server's AI plays from the start, and records it in the stream.</summary>
         void SetAI(Guid playerId);
 
         /// <summary>An AI seat the game awaits input (or, with endTurn, an end turn) from; Guid.Empty if none.</summary>
@@ -79,7 +79,7 @@ namespace garvoVo.Server
             lock (gate)
             {
                 var held = new Held { Description = gd, Game = controller.CreateNewGame(gd), Manager = new TMessageManager() };
-                held.Game.NetworkGameInfos = new NetworkGameInfos { AdditionalGameData = gd.AdditionalGameData };
+                held.Game.NetworkGameInfos.AdditionalGameData = gd.AdditionalGameData;
                 held.Manager.Join(held.Game, m => Record(held, m));
                 games[held.Game.Id] = held;
                 foreach (var id in serverAIs ?? new List<Guid>()) held.Manager.SetAI(id);
@@ -166,16 +166,29 @@ namespace garvoVo.Server
 
         /// <summary>
         /// A player's end turn: each step (a signal of the game) goes through the end-turn type
-        /// switch, then the turn ends; then the AI seats play until a human is awaited.
+        /// switch, then the turn ends; then the AI seats play until a human is awaited. A turn that
+        /// is refused on the way is taken back whole: the game and its stream stay as before it.
         /// </summary>
         public void EndTurn(Guid gameId, Guid playerId, IEnumerable<object> steps)
         {
             lock (gate)
             {
                 var held = games[gameId];
-                foreach (var step in steps)
-                    controller.CreateServerEndTurnTypeSwitch(held.Game, playerId, held.Manager).Switch(step);
-                EndTurnOf(held, playerId);
+                var before = new TGame();
+                copy(held.Game, before);
+                int recorded = held.Stream.Count;
+                try
+                {
+                    foreach (var step in steps)
+                        controller.CreateServerEndTurnTypeSwitch(held.Game, playerId, held.Manager).Switch(step);
+                    EndTurnOf(held, playerId);
+                }
+                catch
+                {
+                    copy(before, held.Game);
+                    held.Stream.RemoveRange(recorded, held.Stream.Count - recorded);
+                    throw;
+                }
                 RunAIs(held);
             }
         }

@@ -43,6 +43,7 @@ namespace garvoVo.Server
         public void SetAI(Guid playerId)
         {
             game.Players[playerId].IsAI = true;
+            record(new NotifyAISeatMessage(playerId));
         }
 
         public Guid AwaitedAI(bool endTurn)

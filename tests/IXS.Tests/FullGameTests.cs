@@ -94,11 +94,13 @@ namespace IXS.Tests
             Assert.Equal((a.TilesPlaced + b.TilesPlaced, a.BoughtTiles + b.BoughtTiles, a.GoldEarned + b.GoldEarned), (both.TilesPlaced, both.BoughtTiles, both.GoldEarned));
             Assert.Equal(Math.Max(a.LargestAreaBuilt, b.LargestAreaBuilt), both.LargestAreaBuilt);
 
-            // A copy keeps only the match and rating counters, so it adds nothing else.
-            var stored = new Statistics(b) { PlayedMatches = 3 };
-            var total = (Statistics)stored.Combine(stored, a);
+            // A copy keeps only the match and rating counters, so it adds nothing else; the newer
+            // (second) one's current rating is the current one.
+            var stored = new Statistics(b) { PlayedMatches = 3, CurrentELOScore = 1210, HighestELOScore = 1300 };
+            var total = (Statistics)stored.Combine(a, stored);
             Assert.Equal(a.GamesWithTiles, total.GamesWithTiles);
             Assert.Equal((3 + a.PlayedMatches, a.TilesPlaced), (total.PlayedMatches, total.TilesPlaced));
+            Assert.Equal((1210, Math.Max(a.HighestELOScore, 1300)), (total.CurrentELOScore, total.HighestELOScore));
         }
     }
 }

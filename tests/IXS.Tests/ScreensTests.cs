@@ -226,6 +226,7 @@ namespace IXS.Tests
                 IIXSAchievementsManager achievements = AchievementsManager.Instance;
                 achievements.UnlockLandlord(here);
                 achievements.UnlockNoob(ai);
+                achievements.UnlockNoob(Guid.NewGuid());
                 AchievementsManager.Instance.UnlockQueuedAchievements(true, true);
                 Assert.Equal("", NotificationsManager.Instance.GetComponentInChildren<Text>().text);
                 achievements.UnlockNoob(here);

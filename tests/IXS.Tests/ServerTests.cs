@@ -75,19 +75,24 @@ namespace IXS.Tests
         {
             var server = new IXSGameServer();
             var gd = Description(2, 4711);
-            var id = server.CreateGame(gd);
+            Guid human = gd.SortedPlayerNamePairs[0].Id, ai = gd.SortedPlayerNamePairs[1].Id;
+            var id = server.CreateGame(gd, null, new List<Guid> { ai });
             var game = server.GetGame(id);
-            Guid human = game.PlayerGuidsSorted[0], ai = game.PlayerGuidsSorted[1];
-            // The server's AI seat. SetCasualAIPlayers hands a seat over through AITakeOver, which
-            // ends a game left with fewer than two humans, so the seat is flagged here instead.
-            game.Players[ai].IsAI = true;
 
-            int turns = 0;
+            int turns = 0, refused = 0;
             while (game.CurrentRoundIndex < 2)
             {
                 Assert.True(turns++ < 30, "the game stalls in " + game.GamePhase);
                 Assert.Contains(human, game.AwaitingInputFromPlayers);
-                server.EndTurn(id, human, Steps(game, human));
+                var steps = Steps(game, human);
+                if (game.GamePhase == GamePhase.ConstructionPhase && refused++ == 0)
+                {
+                    // A turn whose second step is refused is taken back whole: its first step goes again.
+                    var place = steps.First();
+                    Assert.ThrowsAny<Exception>(() => server.EndTurn(id, human, new[] { place, place }));
+                    steps = new[] { place }.Concat(Steps(game, human));
+                }
+                server.EndTurn(id, human, steps);
             }
             Assert.Equal(GamePhase.SetPricePhase, game.GamePhase);
             var stream = server.GetStream(id);
@@ -110,6 +115,7 @@ namespace IXS.Tests
             }
             var replay = Replay(server.GetDescription(id), server.GetStream(id));
             AssertSameState(game, replay);
+            Assert.True(replay.Players[ai].IsAI && !replay.Players[ai].DroppedOut);
             Assert.Equal(GamePhase.EndPhase, replay.GamePhase);
             Assert.Equal(game.MetaGameInfos.WinnerId, replay.MetaGameInfos.WinnerId);
         }

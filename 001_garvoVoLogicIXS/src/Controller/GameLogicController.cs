@@ -165,6 +165,9 @@ namespace garvoVo.Logic.IXS.Controller
                 NextRegionId = 0,
                 UndoActions = new List<IXSActionBase>(),
                 RandomSeed = randSeed,
+                // The current version of these rules: above 6, tiles joined to the castle road later
+                // pay their whisky income.
+                NetworkGameInfos = new NetworkGameInfos { Version = 7 },
                 Copy = false,
                 RoundStats = new List<RoundStat>(),
                 AsyncAIPriceing = asyncaipricing,

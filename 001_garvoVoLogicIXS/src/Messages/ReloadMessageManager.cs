@@ -27,6 +27,7 @@ namespace garvoVo.Logic.IXS.Messages{
 				.Case<RequestPurchaseMessage>(step=>RequestPurchase(step.PlayerId, step.FromPlayer, step.TileIndex))
 				.Case<RequestSetPriceMessage>(step=>RequestSetPrice(step.PlayerId, step.Prices))
 				.Case<NotifyAiTakeOverMessage>(step => RequestAITakeOver(step.PlayerId))
+				.Case<NotifyAISeatMessage>(step => Game.Players[step.PlayerId].IsAI = true)
 				.Case<NotifyEndTurnMessage>(step => RequestEndTurn(step.PlayerId))
 				.Case<NotifySurrenderActionStreamMessage>(step=>RequestSurrender(step.SurrenderId));
 		}

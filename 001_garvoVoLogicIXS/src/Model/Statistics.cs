@@ -51,11 +51,9 @@ namespace garvoVo.Logic.IXS.Model
 		{
 			var one = (Statistics)first;
 			var two = (Statistics)second;
-			// The current rating is taken from the second operand's highest rating, not from
-			// either current rating.
 			var result = new Statistics
 			                    	{
-			                    		CurrentELOScore = two.HighestELOScore,
+			                    		CurrentELOScore = two.CurrentELOScore,
 			                    		HighestELOScore = one.HighestELOScore > two.HighestELOScore ? one.HighestELOScore : two.HighestELOScore,
 			                    		LostMatches = one.LostMatches + two.LostMatches,
 			                    		PlayedMatches = one.PlayedMatches + two.PlayedMatches,

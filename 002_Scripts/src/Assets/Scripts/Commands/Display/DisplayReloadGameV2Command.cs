@@ -52,6 +52,7 @@ namespace Assets.Scripts.Commands.Display
                                                                 additionalGameData.AsyncAIPriceing,
                                                                 additionalGameData.AsyncAIConstruction,
                                                                 false);
+            currentGame.NetworkGameInfos = game.NetworkGameInfos;
             return currentGame;
         }
 
