@@ -341,8 +341,8 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     }
 
     /// <summary>
-    /// The save of a local game: its creation data on the first line, then its stream, one
-    /// message a line, each as JSON with its type.
+    /// The save of a local game: its network infos (rules version and creation data) on the first
+    /// line, then its stream, one message a line, each as JSON with its type.
     /// </summary>
     public static string SavePath(Guid gameId)
     {
@@ -419,6 +419,7 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             .Case<RequestPlaceTileMessage>(m => RequestPlaceTile(m.PlayerId, m.TileId, m.XPos, m.YPos, m.Orientation))
             .Case<NotifyEndTurnMessage>(m => RequestEndTurn(m.PlayerId))
             .Case<NotifyAiTakeOverMessage>(m => GameControllerBridge.AiTakeOver(game, m.PlayerId, this))
+            .Case<NotifyAISeatMessage>(m => game.Players[m.PlayerId].IsAI = true)
             .Case<NotifySurrenderActionStreamMessage>(m => GameControllerBridge.Surrender(game, m.SurrenderId, this))
             .Switch(message);
     }
@@ -478,6 +479,18 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             }
         }).Fail(e => Db.LogException(e.Message, e));
         return true;
+    }
+
+    /// <summary>
+    /// In a game that is not local: marks the messages of its stream that the copy opened here
+    /// already holds, so that a reply that brings them again does not show them.
+    /// </summary>
+    public void Received(IEnumerable<garvoVoMessageBase> messages)
+    {
+        lock (commands)
+        {
+            received.UnionWith(messages.Select(m => m.MessageID));
+        }
     }
 
     // The calls below have no command: the screen has nothing that shows them.

@@ -14,7 +14,11 @@ namespace garvoVo.Server
     /// <summary>The server of IXS games.</summary>
     public class IXSGameServer : GameServer<Game, Player, Statistics, IXSServerMessageManager>
     {
-        public IXSGameServer() : base(new GameLogicController())
+        public IXSGameServer() : base(new GameLogicController(), (from, to) =>
+        {
+            from.ValueCopy(to);
+            to.Copy = false;
+        })
         {
         }
     }
@@ -39,6 +43,7 @@ namespace garvoVo.Server
         public void SetAI(Guid playerId)
         {
             game.Players[playerId].IsAI = true;
+            record(new NotifyAISeatMessage(playerId));
         }
 
         public Guid AwaitedAI(bool endTurn)
