@@ -152,8 +152,8 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
                 purchase = false;
                 Db.Log("Purchase: " + currentPlayer + " " + otherPlayer + " " + purchaseTileID);
                 if (purchaseTileID != -1) {
-                    // Uses the currently dragged tile's Purchase promise, so a tile must be in
-                    // drag state here; the requests run only after it completes.
+                    // Buys the tile waiting in the shop drop, whichever tile was dragged last;
+                    // the requests run only after it completes.
                     TileDragController.draggedObject.Purchase().Done(() => {
 
                         /*  In tutorial mode players don't actually want to gain/lose money, so cancel this action and go to next tutorial step   */

@@ -12,9 +12,14 @@ using UnityEngine.UI;
 public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     /// <summary>
-    /// The tile dragged last; it stays set after the drop, so the end of the turn can buy it.
+    /// The tile dragged last; it stays set after the drop.
     /// </summary>
     public static TileDragController draggedObject;
+
+    /// <summary>
+    /// The tile waiting in the shop drop, which the end of the turn buys.
+    /// </summary>
+    private static TileDragController shopDropTile;
 
     public int TileID;
     public Guid PlayerID;
@@ -161,15 +166,19 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
     public void PlaceInShopDrop(int slot)
     {
         inShopDrop = true;
+        shopDropTile = this;
         shopSlot = slot;
         // The buyer's entry shows the coin it would pay; the purchase flies that coin.
         TurnOrderController.Instance.GetPlayerInfo(MainGameScreenManager.Instance.ActiveLocalPlayer).ShowShopPreview(purchaseSlot.Price);
         EndTurnButton.Instance.ActivatePurchase(MainGameScreenManager.Instance.ActiveLocalPlayer, PlayerID, TileID);
     }
 
+    /// <summary>
+    /// Buys the tile waiting in the shop drop, whichever tile was dragged last.
+    /// </summary>
     public Promise Purchase()
     {
-        return purchaseSlot.Purchase(shopSlot);
+        return shopDropTile.purchaseSlot.Purchase(shopDropTile.shopSlot);
     }
 
     public void SetupPurchase(int tileIndex, Guid owner, bool purchasable, TilePurchaseController slot)
