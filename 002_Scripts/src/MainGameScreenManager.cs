@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using garvoVo.Logic.IXS.Model;
 using Promises;
@@ -32,7 +33,7 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
     public Game LastStadium;
     public string End_Reason;
 
-    private GamePhase shownPhase = GamePhase.None;
+    private GamePhase shownPhase = GamePhase.None, phaseShownBefore = GamePhase.None;
     private Game shownGame;
 
     public Guid ActiveLocalPlayer { get; private set; }
@@ -51,18 +52,37 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
         var local = GameHolder.Instance.GetCurrentGameData().LocalPlayers;
         if (local.Count > 0 ? playerId == ActiveLocalPlayer || !local.Contains(playerId) : ActiveLocalPlayer != Guid.Empty)
         {
+            // A refused hand-over shows nothing: the phase checked for it is not used up.
+            shownPhase = phaseShownBefore;
             return false;
         }
         ActiveLocalPlayer = playerId;
+        phaseShownBefore = shownPhase;
         return true;
     }
 
     /// <summary>
-    /// Whether the screen already shows the phase; from now on it does.
+    /// The seats in turn from the one the screen goes to after a seat's turn ended: the next seat
+    /// played here that the rules await, unless they still await the shown seat's construction;
+    /// else the shown seat.
+    /// </summary>
+    public List<Guid> NextSeats(Guid ended)
+    {
+        var gameData = GameHolder.Instance.GetCurrentGameData();
+        var game = gameData.Data;
+        var awaited = game.GetNextPlayerOrder(ended).Where(id => gameData.LocalPlayers.Contains(id) && game.AwaitingInputFromPlayers.Contains(id)).ToList();
+        var next = awaited.Count == 0 || game.GamePhase == GamePhase.ConstructionPhase && awaited.Contains(ActiveLocalPlayer) ? ActiveLocalPlayer : awaited[0];
+        return game.GetNextPlayerOrder(game.GetPriorPlayerOrder(next)[0]);
+    }
+
+    /// <summary>
+    /// Whether the screen already shows the phase; from now on it does, unless the hand-over it is
+    /// checked for is refused.
     /// </summary>
     public bool CheckGamePhase(GamePhase phase)
     {
         bool shown = shownPhase == phase;
+        phaseShownBefore = shownPhase;
         shownPhase = phase;
         return shown;
     }

@@ -53,9 +53,9 @@ namespace Assets.Scripts.Commands.Display
                     return def.Promise();
                 }
 
-                // Index 0 of the returned order is the player who acts next; the rest are used to
-                // refresh the other players' shops.
-                var nextPlayerIds = game.Data.GetNextPlayerOrder(PlayerId);
+                // Index 0 of the returned order is the player the screen goes to; the rest are used
+                // to refresh the other players' shops.
+                var nextPlayerIds = MainGameScreenManager.Instance.NextSeats(PlayerId);
                 var nextPlayer = game.Data.Players[nextPlayerIds[0]];
                 Db.Log($"<<<<<<< Next Player: {nextPlayerIds[0]} {game.Data.GamePhase}");
                 // When the screen is not yet showing the current phase, the follow-up steps are
