@@ -57,6 +57,14 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     }
 
     /// <summary>
+    /// True while a command runs or waits to run: what the screen shows may still change.
+    /// </summary>
+    public bool Busy
+    {
+        get { lock (commands) return running || commands.Count > 0; }
+    }
+
+    /// <summary>
     /// Runs queued commands until one is still busy or one hands a decision to an AI, which ends
     /// the frame's run however fast the AI is; a command that fails at once is reported as this
     /// frame's exception.

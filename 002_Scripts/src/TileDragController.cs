@@ -29,9 +29,19 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
     private TileDropController snap;
     private TilePurchaseController purchaseSlot;
     private int shopSlot;
+    private DragTriggerDir dragTriggerDir;
 
     public DragState DragState { get; private set; }
-    public DragTriggerDir DragTriggerDir { get; set; }
+
+    /// <summary>
+    /// How the tile may be dragged: a drag starts only once the screen has settled, so that a seat
+    /// plays its hand once a hand-over has shown it.
+    /// </summary>
+    public DragTriggerDir DragTriggerDir
+    {
+        get { return DragState == DragState.Idle && MessageManager.Instance.Busy ? DragTriggerDir.None : dragTriggerDir; }
+        set { dragTriggerDir = value; }
+    }
 
     /// <summary>
     /// The board position the tile was placed at (the slot position offset by 18, y flipped).
