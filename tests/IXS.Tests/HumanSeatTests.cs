@@ -23,6 +23,7 @@ namespace IXS.Tests
     public class HumanSeatTests
     {
         private Game game;
+        private Scene scene;
 
         [Fact]
         public void AHumanSeatPlaysARoundAgainstTheAIByClicksAndDrops()
@@ -143,6 +144,63 @@ namespace IXS.Tests
             }
         }
 
+        [Theory]
+        [InlineData(null, "easy", null, "easy")]
+        [InlineData(null, null, "easy")]
+        public void HumanSeatsBesideAISeatsPlayToTheGameOverByClicksAndDrops(params string[] kinds)
+        {
+            Start(kinds);
+            // Every seat's entry shows the gold that the rules hold.
+            void Golds() => Assert.All(game.Players.Values, p => Assert.Equal(p.Gold + "", TurnOrderController.Instance.GetPlayerInfo(p.Id).GetCoinTarget().GetComponent<Text>().text));
+            while (true)
+            {
+                Until(() => scene.GameOver.alpha == 1f || EndTurnButton.Instance.Active || Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any));
+                Golds();
+                if (scene.GameOver.alpha == 1f) break;
+                // The construction hand is played at once; the shops open a moment after the turn.
+                if (game.GamePhase != GamePhase.ConstructionPhase) Step(10);
+                // The screen shows a seat played here that the rules await: its hand, its name, its
+                // map and, in the purchase, every other seat's offers.
+                var seat = game.Players[MainGameScreenManager.Instance.ActiveLocalPlayer];
+                Assert.Null(kinds[game.PlayerGuidsSorted.IndexOf(seat.Id)]);
+                Assert.Contains(seat.Id, game.AwaitingInputFromPlayers);
+                Assert.Equal(game.GamePhase == GamePhase.ConstructionPhase ? seat.TilesToPlace : seat.AvailableTiles, Hand().Select(t => t.TileID));
+                Assert.Equal(seat.Name, Text("Commerce/nameText"));
+                Assert.True(game.GamePhase == GamePhase.SetPricePhase || Text("Map/title").StartsWith(seat.Name));
+                int done = game.UndoActions.Count(a => a.UndoPlayer == seat.Id);
+                var phase = game.GamePhase;
+                if (phase == GamePhase.SetPricePhase)
+                {
+                    Click("up 2");
+                }
+                else if (phase == GamePhase.PurchasingPhase)
+                {
+                    var offers = Offers().Where(o => o.Price >= 0).ToList();
+                    Assert.Equal(game.Players.Values.Where(p => p != seat).SelectMany(p => p.AvailableTiles.Select((t, i) => (p.Id, t, p.TilePrices[i]))).Where(o => o.Item3 >= 0).OrderBy(o => o.t),
+                        offers.Select(o => (o.PlayerId, o.TileIndex, o.Price)).OrderBy(o => o.TileIndex));
+                    // A tile waits in the drop while another seat's tile is picked up and let go
+                    // over nothing: the end of the turn buys the tile in the drop.
+                    var buy = offers.FirstOrDefault(o => o.Price > 0 && o.Price <= seat.Gold);
+                    if (buy != null)
+                    {
+                        DragTo(Tile(buy.Slot), () => Object.FindObjectOfType<TileShopDropController>());
+                        var other = offers.FirstOrDefault(o => o.PlayerId != buy.PlayerId && o.Price > 0 && o.Price != buy.Price);
+                        if (other != null) DragTo(Tile(other.Slot), () => Tile(other.Slot));
+                    }
+                }
+                else if (!EndTurnButton.Instance.Active)
+                {
+                    DragTo(Hand().First(), () => Slots().First(s => s.legalOrientations.Count > 0));
+                }
+                Click("EndTurn");
+                // The turn reaches the rules (a hot seat's prices go with the next seat's): the tile
+                // confirmed is placed, and the purchase shown is the one made.
+                Until(() => phase == GamePhase.SetPricePhase || game.UndoActions.Count(a => a.UndoPlayer == seat.Id) > done);
+                if (phase == GamePhase.PurchasingPhase) Golds();
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void TilesThatFitNowhereAreDiscardedByTheEndTurnButton()
         {
@@ -172,8 +230,8 @@ namespace IXS.Tests
 
         private void Start(params string[] kinds)
         {
-            var names = new List<string> { "Ailsa", "Brodie" };
-            var scene = new Scene(names);
+            var names = new List<string> { "Ailsa", "Brodie", "Callum", "Dougie" }.Take(kinds.Length).ToList();
+            scene = new Scene(names);
             var ais = Scene.AddAIs(kinds);
             scene.StartButton.onClick.AddListener(() => ((MenuManager)MenuManager.Instance).StartLocalGame(names, ais, 7, null));
             scene.StartButton.onClick.Invoke();
@@ -202,8 +260,8 @@ namespace IXS.Tests
         private static void Click(Button button) => button.onClick.Invoke();
 
         /// <summary>
-        /// Drags the tile onto the target chosen once the drag has begun, as the event system calls
-        /// the handlers; during runs while the tile is held.
+        /// Drags the tile onto the target chosen once the drag has begun and lets it go there, as
+        /// the event system calls the handlers; during runs while the tile is held.
         /// </summary>
         private static void DragTo(TileDragController tile, Func<Component> target, Action during = null)
         {
@@ -215,7 +273,7 @@ namespace IXS.Tests
             tile.OnDrag(pointer);
             (to as IPointerEnterHandler)?.OnPointerEnter(pointer);
             tile.OnDrag(pointer);
-            ((IDropHandler)to).OnDrop(pointer);
+            (to as IDropHandler)?.OnDrop(pointer);
             tile.OnEndDrag(pointer);
             Step(5);
         }
