@@ -12,9 +12,14 @@ using UnityEngine.UI;
 public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     /// <summary>
-    /// The tile dragged last; it stays set after the drop, so the end of the turn can buy it.
+    /// The tile dragged last; it stays set after the drop.
     /// </summary>
     public static TileDragController draggedObject;
+
+    /// <summary>
+    /// The tile waiting in the shop drop, which the end of the turn buys.
+    /// </summary>
+    private static TileDragController shopDropTile;
 
     public int TileID;
     public Guid PlayerID;
@@ -24,9 +29,19 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
     private TileDropController snap;
     private TilePurchaseController purchaseSlot;
     private int shopSlot;
+    private DragTriggerDir dragTriggerDir;
 
     public DragState DragState { get; private set; }
-    public DragTriggerDir DragTriggerDir { get; set; }
+
+    /// <summary>
+    /// How the tile may be dragged: a drag starts only once the screen has settled, so that a seat
+    /// plays its hand once a hand-over has shown it.
+    /// </summary>
+    public DragTriggerDir DragTriggerDir
+    {
+        get { return DragState == DragState.Idle && MessageManager.Instance.Busy ? DragTriggerDir.None : dragTriggerDir; }
+        set { dragTriggerDir = value; }
+    }
 
     /// <summary>
     /// The board position the tile was placed at (the slot position offset by 18, y flipped).
@@ -161,15 +176,19 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
     public void PlaceInShopDrop(int slot)
     {
         inShopDrop = true;
+        shopDropTile = this;
         shopSlot = slot;
         // The buyer's entry shows the coin it would pay; the purchase flies that coin.
         TurnOrderController.Instance.GetPlayerInfo(MainGameScreenManager.Instance.ActiveLocalPlayer).ShowShopPreview(purchaseSlot.Price);
         EndTurnButton.Instance.ActivatePurchase(MainGameScreenManager.Instance.ActiveLocalPlayer, PlayerID, TileID);
     }
 
+    /// <summary>
+    /// Buys the tile waiting in the shop drop, whichever tile was dragged last.
+    /// </summary>
     public Promise Purchase()
     {
-        return purchaseSlot.Purchase(shopSlot);
+        return shopDropTile.purchaseSlot.Purchase(shopDropTile.shopSlot);
     }
 
     public void SetupPurchase(int tileIndex, Guid owner, bool purchasable, TilePurchaseController slot)
