@@ -95,21 +95,23 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
 
     /// <summary>
     /// The first time the current game is shown, the menu leaves and the screen is set up for it:
-    /// no seat shown yet, the seats' entries, the shops, the scoring strip, the maps, the score
+    /// no seat shown yet (outside pricing, where no turn's start picks it, a game held by the server
+    /// shows its first seat played here), the seats' entries, the shops, the scoring strip, the maps, the score
     /// panel, the help layer and, in a tutorial, its step; resolves when the menu has left. Later calls change nothing, as the numbers on the
     /// screen change through the commands that show them.
     /// </summary>
     public Promise UpdateHUDInfos()
     {
         var def = new Deferred();
-        var game = GameHolder.Instance.GetCurrentGameData().Data;
+        var gameData = GameHolder.Instance.GetCurrentGameData();
+        var game = gameData.Data;
         if (game == shownGame)
         {
             def.Resolve();
             return def.Promise();
         }
         shownGame = game;
-        ActiveLocalPlayer = Guid.Empty;
+        ActiveLocalPlayer = !gameData.IsLocal && game.GamePhase != GamePhase.SetPricePhase ? gameData.LocalPlayers.FirstOrDefault() : Guid.Empty;
         shownPhase = lastSave = GamePhase.None;
         TurnOrderController.Instance.Setup();
         PlayerShopController.Instance.Setup();

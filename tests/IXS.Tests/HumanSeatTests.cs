@@ -2,9 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Assets._GarvoVoLibs.Net.SignalRHubs;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.BaseLogic.MatchMaking;
+using garvoVo.Logic.IXS.AI;
 using garvoVo.Logic.IXS.Controller;
+using garvoVo.Logic.IXS.Messages.Messages;
+using garvoVo.Logic.IXS.Messages.Signals;
 using garvoVo.Logic.IXS.Model;
 using garvoVo.Logic.IXS.Model.Actions;
+using garvoVo.Server;
 using IXS.Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -199,6 +206,45 @@ namespace IXS.Tests
                 if (phase == GamePhase.PurchasingPhase) Golds();
             }
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AServerGamesSeatOpenedInTheConstructionPlacesItsHandThroughTheHub()
+        {
+            var server = new IXSGameServer();
+            var seats = new[] { "Ailsa", "Brodie", "Callum" }.Select(name => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = name }).ToList();
+            var gd = new CustomGameDescription { GameId = Guid.NewGuid(), GameType = GameType.MultiplayerAsynchrounous, TurnTimeInMinutes = 5, SortedPlayerNamePairs = seats, AdditionalGameData = new IXSAdditionalData { RandomSeed = 7 } };
+            var id = server.CreateGame(gd, null, seats.Skip(1).Select(p => p.Id).ToList());
+            var live = server.GetGame(id);
+            var here = live.Players[seats[0].Id];
+            // The seat played here prices and buys elsewhere; it is opened here in its construction.
+            while (live.GamePhase != GamePhase.ConstructionPhase)
+            {
+                var prices = IXSBaseAI.GetAllSetPricePhaseChoices(live, here.Id);
+                var buy = live.GamePhase == GamePhase.PurchasingPhase ? IXSBaseAI.GetAllPurchasingPhaseChoices(live, here.Id)[0] : default;
+                server.EndTurn(id, here.Id, new object[] { live.GamePhase == GamePhase.SetPricePhase ? new RequestSetPriceSignal(id, here.Id, prices[0]) : new RequestPurchaseSignal(id, here.Id, buy.Key, buy.Value) });
+            }
+            int tiles = here.TilesToPlace.Count;
+            scene = new Scene(seats.Select(p => p.Name).ToList());
+            garvoVoSignalRHubRunner.Server = server.Answer;
+            try
+            {
+                ((MenuManager)MenuManager.Instance).OpenServerGame(id, new List<Guid> { here.Id });
+                while (here.TilesToPlace.Count > 0)
+                {
+                    Until(() => Hand().Any(t => t.DragTriggerDir == DragTriggerDir.Any));
+                    DragTo(Hand().First(), () => Slots().First(s => s.legalOrientations.Count > 0));
+                    Click("EndTurn");
+                    Step(10);
+                }
+                Assert.Equal(tiles, server.GetStream(id).OfType<RequestPlaceTileMessage>().Count(m => m.PlayerId == here.Id));
+                Assert.Equal(1, live.CurrentRoundIndex);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                garvoVoSignalRHubRunner.Server = null;
+            }
         }
 
         [Fact]
