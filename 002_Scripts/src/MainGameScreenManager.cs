@@ -147,11 +147,12 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
     }
 
     /// <summary>
-    /// Back to the menu; a tutorial ends there.
+    /// Back to the menu; a tutorial ends there, and what its game still waits for is dropped.
     /// </summary>
     public void ToMainMenuClicked()
     {
         Tutorial = -1;
+        MessageManager.Instance.Clear();
         MenuTweener.StartTransition("Enter");
     }
 

@@ -112,6 +112,19 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     }
 
     /// <summary>
+    /// Drops the commands of a game left for the menu, the one still waiting included, so that the
+    /// next game's commands run.
+    /// </summary>
+    public void Clear()
+    {
+        lock (commands)
+        {
+            commands.Clear();
+            running = false;
+        }
+    }
+
+    /// <summary>
     /// Queues a command; it runs on the frame step after the ones before it.
     /// </summary>
     public void Enqueue(ICommand command)

@@ -109,6 +109,11 @@ namespace IXS.Tests
             Assert.False(tutorial.Shown || manager.InTutorial);
             Assert.Equal(GamePhase.SetPricePhase, game.GamePhase);
             Assert.Contains(here, game.AwaitingInputFromPlayers);
+            // A free game started from the menu then runs: the tutorial's game holds nothing up.
+            Assert.False(EndTurnButton.Instance.Active);
+            ((MenuManager)MenuManager.Instance).StartLocalGame(Names, Scene.AddAIs(new[] { null, "easy" }), 5, null);
+            for (int frame = 0; frame < 300 && !EndTurnButton.Instance.Active; frame++) Step();
+            Assert.True(EndTurnButton.Instance.Active);
 
             // In a free game each hint shows once on this device.
             tutorial.ShowTooltip(0);
