@@ -74,6 +74,11 @@ namespace IXS.Host
                         return 2;
                 }
             }
+            if (replaying && server == null && !File.Exists(MessageManager.SavePath(replayed = replayed == Guid.Empty ? Latest() : replayed)))
+            {
+                Console.Error.WriteLine("No saved game " + (replayed == Guid.Empty ? "on this device" : replayed.ToString()) + " to replay.");
+                return 1;
+            }
             var names = Names.Take(seats).ToList();
             var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length && !(tutorial && i == 0) ? ai[i] : null).ToList();
             var scene = new Scene(names);
@@ -97,7 +102,7 @@ namespace IXS.Host
             {
                 if (tutorial) menu.StartTutorial(names, ais, seed);
                 else if (server != null) menu.OpenServerGame(served, here);
-                else if (replaying) menu.ReplayGame(replayed == Guid.Empty ? Latest() : replayed);
+                else if (replaying) menu.ReplayGame(replayed);
                 else if (continued == Guid.Empty) menu.StartLocalGame(names, ais, seed, null);
                 else menu.ContinueLocalGame(continued, ais);
             });
