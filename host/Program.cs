@@ -54,11 +54,7 @@ namespace IXS.Host
                             continued = Latest();
                             i--;
                         }
-                        if (!File.Exists(MessageManager.SavePath(continued)))
-                        {
-                            Console.Error.WriteLine("No saved game " + (continued == Guid.Empty ? "on this device" : continued.ToString()) + " to continue.");
-                            return 1;
-                        }
+                        if (Unsaved(continued, "continue")) return 1;
                         break;
                     case "--server":
                         server = new IXSGameServer();
@@ -74,11 +70,7 @@ namespace IXS.Host
                         return 2;
                 }
             }
-            if (replaying && server == null && !File.Exists(MessageManager.SavePath(replayed = replayed == Guid.Empty ? Latest() : replayed)))
-            {
-                Console.Error.WriteLine("No saved game " + (replayed == Guid.Empty ? "on this device" : replayed.ToString()) + " to replay.");
-                return 1;
-            }
+            if (replaying && server == null && Unsaved(replayed = replayed == Guid.Empty ? Latest() : replayed, "replay")) return 1;
             var names = Names.Take(seats).ToList();
             var kinds = Enumerable.Range(0, seats).Select(i => i < ai.Length && !(tutorial && i == 0) ? ai[i] : null).ToList();
             var scene = new Scene(names);
@@ -115,7 +107,8 @@ namespace IXS.Host
 
             int frame = Play(scene, frames, tutorial);
             int result = tutorial ? 0 : Report(scene, names, frame);
-            var standings = scene.Ranks.Zip(scene.Scores, (rank, score) => rank.text + " " + score.text).ToList();
+            List<string> Standings() => scene.Ranks.Zip(scene.Scores, (rank, score) => rank.text + " " + score.text).ToList();
+            var standings = Standings();
             if (result != 0 || (result = Quit(tutorial)) != 0 || server == null || !replaying)
             {
                 return result;
@@ -126,7 +119,7 @@ namespace IXS.Host
             scene.StartButton.onClick.RemoveAllListeners();
             scene.StartButton.onClick.AddListener(() => menu.ReplayGame(replayed == Guid.Empty ? served : replayed));
             result = Report(scene, names, Play(scene, frames, false));
-            bool same = standings.SequenceEqual(scene.Ranks.Zip(scene.Scores, (rank, score) => rank.text + " " + score.text));
+            bool same = standings.SequenceEqual(Standings());
             Console.WriteLine(same ? "The replay ends with the standings of the game it replays." : "The replay ends with other standings.");
             return result != 0 ? result : !same ? 1 : Quit(false);
         }
@@ -202,6 +195,14 @@ namespace IXS.Host
             Console.WriteLine((tutorial ? "Tutorial: " : "Quit: ") + (menu.Count > 0 ? "back in the menu, which shows " + string.Join(", ", menu) : "the menu does not show")
                 + "; exceptions in the scripts: " + Engine.Exceptions.Count);
             return menu.Count > 0 && Engine.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>Whether the game has no save on this device; if so, says that it can't be done.</summary>
+        private static bool Unsaved(Guid gameId, string what)
+        {
+            if (File.Exists(MessageManager.SavePath(gameId))) return false;
+            Console.Error.WriteLine("No saved game " + (gameId == Guid.Empty ? "on this device" : gameId.ToString()) + " to " + what + ".");
+            return true;
         }
 
         /// <summary>The id of the game saved last on this device, or none.</summary>

@@ -60,12 +60,9 @@ public class MenuManager : MenuManagerBase
     /// </summary>
     public void ContinueLocalGame(Guid gameId, List<IAIObject<IIXSAI, Game>> ais)
     {
-        var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
-        var infos = JsonConvert.DeserializeObject<NetworkGameInfos>(lines[0], MessageManager.SaveFormat);
-        var creation = (IXSAdditionalData)infos.AdditionalGameData;
-        Seat(gameId, creation.SortedPlayerNamePairs, ais);
+        var messages = ReadSave(gameId, out var infos);
+        Seat(gameId, ((IXSAdditionalData)infos.AdditionalGameData).SortedPlayerNamePairs, ais);
         var game = new Game { Id = gameId, NetworkGameInfos = infos };
-        var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
         MessageManager.Instance.Enqueue(new DisplayReloadGameV2Command(game, true) { Messages = messages });
     }
 
@@ -111,16 +108,24 @@ public class MenuManager : MenuManagerBase
                 mm.Enqueue(new DisplayReplayGameCommand(reply.Data) { Messages = reply.Messages, ReplayMessageManager = mm }));
             return;
         }
-        var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
-        var infos = JsonConvert.DeserializeObject<NetworkGameInfos>(lines[0], MessageManager.SaveFormat);
+        var messages = ReadSave(gameId, out var infos);
         var creation = (IXSAdditionalData)infos.AdditionalGameData;
         var data = new GameReplayData
         {
             GameId = gameId, Version = infos.Version, PlayerOrder = creation.SortedPlayerNamePairs.Select(p => p.Id).ToList(), AdditionalGameData = creation,
             PlayerDict = creation.SortedPlayerNamePairs.ToDictionary(p => p.Id, p => new ReplayPlayerInfo { Name = p.Name, ProfilePic = p.ImageUrl })
         };
-        var messages = lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
         mm.Enqueue(new DisplayReplayGameCommand(data) { Messages = messages, ReplayMessageManager = mm });
+    }
+
+    /// <summary>
+    /// A game's save on this device: what it is made from (its first line), and its stream.
+    /// </summary>
+    private static List<garvoVoMessageBase> ReadSave(Guid gameId, out NetworkGameInfos infos)
+    {
+        var lines = File.ReadAllLines(MessageManager.SavePath(gameId));
+        infos = JsonConvert.DeserializeObject<NetworkGameInfos>(lines[0], MessageManager.SaveFormat);
+        return lines.Skip(1).Select(line => JsonConvert.DeserializeObject<garvoVoMessageBase>(line, MessageManager.SaveFormat)).ToList();
     }
 
     /// <summary>
