@@ -83,11 +83,12 @@ public class MainGameScreenManager : zfMonoBehaviourSingleton<MainGameScreenMana
 
     /// <summary>
     /// Whether the screen already shows the phase; from now on it does, unless the hand-over it is
-    /// checked for is refused.
+    /// checked for is refused. A purchase never counts as shown: each seat handed the screen in it
+    /// is shown the others' shops anew.
     /// </summary>
     public bool CheckGamePhase(GamePhase phase)
     {
-        bool shown = shownPhase == phase;
+        bool shown = shownPhase == phase && phase != GamePhase.PurchasingPhase;
         phaseShownBefore = shownPhase;
         shownPhase = phase;
         return shown;

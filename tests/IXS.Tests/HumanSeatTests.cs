@@ -154,6 +154,8 @@ namespace IXS.Tests
         [Theory]
         [InlineData(null, "easy", null, "easy")]
         [InlineData(null, null, "easy")]
+        [InlineData(null, null, null)]
+        [InlineData(null, null, "easy", null)]
         public void HumanSeatsBesideAISeatsPlayToTheGameOverByClicksAndDrops(params string[] kinds)
         {
             Start(kinds);
