@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -186,6 +187,64 @@ namespace IXS.Tests
             }
             foreach (var ai in new[] { "IXSHardAI", "IXSEasyAI" })
                 foreach (var kind in new[] { "price", "buy", "place" }) Assert.Contains(ai + " " + kind, done);
+        }
+
+        /// <summary>
+        /// For every legal placement met in two random games, the AI's reckoning of the regions the
+        /// tile completes, and of each of its fields' region's open edges and size, is what the
+        /// rules make of the board once the tile is built.
+        /// </summary>
+        [Fact]
+        public void TheAIReckonsTheRegionsOfAPlacementAsTheRulesBuildThem()
+        {
+            MethodInfo Private(string name) => typeof(IXSBaseAI).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo completes = Private("NumRegionsThisTileCompletes"), edges = Private("NumOpenEdgesInRegionIfPlaced"), size = Private("SizeOfRegionIfPlaced");
+            foreach (var seed in new[] { 1, 5 })
+                for (var c = new AISeats(2, seed, (g, i) => new IXSRandomAI()); c.Todo.Count > 0; c.Step(false))
+                {
+                    var (kind, id, _) = c.Todo.Peek();
+                    if (kind != "place" || c.G.Players[id].TilePlacementOrders.Count > 0) continue;
+                    foreach (var o in TileController.GetAllChoices(c.G, id, c.G.Players[id].TilesToPlace))
+                    {
+                        var copy = new Game(c.G);
+                        var p = copy.Players[id];
+                        var tile = copy.LandscapeTiles[o.TileId];
+                        tile.Orientation = o.Orientation;
+                        int closed = p.Regions.Values.Count(r => r.IsComplete()), cell = o.YPos * 37 + o.XPos;
+                        var reckoned = Enumerable.Range(0, 4).Select(f => ((int)edges.Invoke(null, new object[] { copy, p, tile, cell, (Position)f }), (int)size.Invoke(null, new object[] { copy, p, tile, cell, (Position)f }))).ToList();
+                        int completed = (int)completes.Invoke(null, new object[] { copy, p, o.TileId, o.XPos, o.YPos, 0, LandscapeType.None, 0 });
+                        TileController.PlacePiece(copy, p, o.TileId, o.XPos, o.YPos, o.Orientation, false);
+                        new AIMessageManager { game = copy }.PlacePriorConstructionOrders(id);
+                        var where = $"tile {o.TileId} at ({o.XPos}, {o.YPos}) turned {o.Orientation}";
+                        Assert.True(p.Regions.Values.Count(r => r.IsComplete()) - closed == completed, where);
+                        Assert.True(Enumerable.Range(0, 4).Select(f => p.Regions[tile.RegionIds[f]]).Select(r => (r.OpenEdges, r.TileIds.Count)).SequenceEqual(reckoned), where);
+                    }
+                }
+        }
+
+        /// <summary>With the sheep card to come, a tile is worth more by its own sheep, as many times as it holds.</summary>
+        [Fact]
+        public void TheSheepCardRaisesATilesValueByItsSheep()
+        {
+            Game sheep = Recorder.NewGame(2, 3, new Recorder(), new List<int> { 2, 1, 3, 8 }), none = Recorder.NewGame(2, 3, new Recorder(), new List<int> { 0, 1, 3, 8 });
+            double Rise(int t) => IXSBaseAI.incrementalFixedValueOfPiece(sheep, sheep.Players[sheep.PlayerGuidsSorted[0]], t, 0) - IXSBaseAI.incrementalFixedValueOfPiece(none, none.Players[none.PlayerGuidsSorted[0]], t, 0);
+            double perSheep = Rise(1);
+            Assert.True(perSheep > 0);
+            for (int t = 0; t < 74; t++) Assert.Equal(sheep.LandscapeTiles[t].GetAllLandscapeObjects(LandscapeObjectType.Sheep) * perSheep, Rise(t), 9);
+        }
+
+        [Fact]
+        public void TheAIParametersReadTheSameUnderACommaDecimalCulture()
+        {
+            var loaded = IXSBaseAI.aiParameters.Cast<double>().ToList();
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                IXSBaseAI.loadParameters("garvoVo.Logic.IXS.AI.aiParams.csv", true);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(loaded, IXSBaseAI.aiParameters.Cast<double>());
         }
 
         private static Game Played(int seats, int seed, Func<Game, bool> until)

@@ -60,6 +60,18 @@ namespace IXS.Tests
             Assert.Equal(new[] { new KeyValuePair<int, byte>(19 * 37 + 18, 11) }, g.Players[a].TilePlacementOrders);
         }
 
+        [Fact]
+        public void ATileNextToTheCastleJoinsItsRoadOnlyWithARoadExitFacingIt()
+        {
+            var g = Recorder.NewGame(2, 22, mm);
+            var p = g.Players[Seat(g, 0)];
+            var tile = g.LandscapeTiles[46];   // one road exit, at its bottom field
+            int castle = 18 * 37 + 18;
+            foreach (var (cell, facing) in new[] { (castle + 37, Position.Top), (castle + 1, Position.Left), (castle - 1, Position.Right), (castle - 37, Position.Bottom) })
+                for (tile.Orientation = 0; tile.Orientation < 4; tile.Orientation++)
+                    Assert.Equal(TileController.GetRoadConnection(tile, facing), TileController.WillConnectToCastle(g, p, cell, tile));
+        }
+
         /// <summary>
         /// Seat 0 builds Rich and seat 1 builds Scroll in round 0, whose only card is the first.
         /// Rich: cells (18..19, 18..19) form one square; column 19 holds three tiles; sheep 2,
@@ -104,6 +116,9 @@ namespace IXS.Tests
             GameLogicController.RequestEndTurn(g, b, mm);
             var before = Snapshot(g);
             var mark = g.UndoActions.Count;
+            // A trial discard of the tile that fits nowhere is allowed and changes nothing.
+            Assert.True(TileController.PlacePiece(g, g.Players[a], Pasture, -1, -1, 0, true));
+            Assert.Equal(before, Snapshot(g));
             Discard(g, mm, a, Pasture);
             GameLogicController.RequestEndTurn(g, a, mm);
             var after = Snapshot(g);

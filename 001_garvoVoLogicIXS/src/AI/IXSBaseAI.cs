@@ -327,7 +327,7 @@ namespace garvoVo.Logic.IXS.AI
             int regionEdgesLeft = 0;
             for (int i = 0; i < 4; i++)
             {
-                if (tile.RegionIds[i] != regionId)
+                if (TileController.GetRegionId(tile, (Position)i) != regionId)
                     continue;
 
                 regionEdgesLeft++;
@@ -366,7 +366,7 @@ namespace garvoVo.Logic.IXS.AI
             int numTiles = 1;
             for (int i = 0; i < 4; i++)
             {
-                if (tile.RegionIds[i] != regionId)
+                if (TileController.GetRegionId(tile, (Position)i) != regionId)
                     continue;
 
                 int neighbourLocation = location + OFFSET4[i];
@@ -512,7 +512,7 @@ namespace garvoVo.Logic.IXS.AI
             int[] memberRegions = new int[4];
             for (int i = 0; i < 4; i++)
             {
-                memberRegions[i] = newTile.RegionIds[i];
+                memberRegions[i] = TileController.GetRegionId(newTile, (Position)i);
                 int locationNeighbour = location + OFFSET4[i];
                 if (player.Tiles[locationNeighbour] != 255)
                 {
@@ -537,6 +537,7 @@ namespace garvoVo.Logic.IXS.AI
                             if (connectedId[j] == connectedId[i])
                             {
                                 connectedId[i] = -98; //maintenance only
+                                memberEdges[j]--;
                                 memberEdges[i] = 0;
                                 memberTiles[i] = 0;
                                 alreadyContributesToRegion = true;
@@ -546,9 +547,9 @@ namespace garvoVo.Logic.IXS.AI
                             else if (connectedId[j] >= 0)
                             {
                                 numImprovedRegions++;
-                                // The earlier edge's slot takes on this neighbour region's edges
-                                // and tiles; this slot is cleared.
-                                memberEdges[j] += player.Regions[connectedId[i]].OpenEdges;
+                                // The earlier edge's slot takes on this neighbour region's edges,
+                                // less the one this contact closes, and tiles; this slot is cleared.
+                                memberEdges[j] += player.Regions[connectedId[i]].OpenEdges - 1;
                                 memberTiles[j] += player.Regions[connectedId[i]].TileIds.Count;
                                 connectedId[i] = -98; //no longer contributing original information but pointing to another part of the array
                                 memberEdges[i] = 0;
@@ -731,7 +732,7 @@ namespace garvoVo.Logic.IXS.AI
                     case 1:  //grain, rangers, and castles
                         break;
                     case 2: //sheep
-                        fixedValue += player.LandscapeObjects[0] * numUncertainty;
+                        fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Sheep) * numUncertainty;
                         break;
                     case 3: //USED: orchard
                         break;
@@ -1338,7 +1339,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     string[] pieces = line.Split(',');
                     foreach (string piece in pieces)
-                        parameters.Add(Double.Parse(piece));
+                        parameters.Add(Double.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             else
@@ -1348,7 +1349,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     string[] pieces = line.Split(',');
                     foreach (string piece in pieces)
-                        parameters.Add((double)float.Parse(piece));
+                        parameters.Add((double)float.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             int count = 0;

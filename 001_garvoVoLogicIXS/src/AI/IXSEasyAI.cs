@@ -141,9 +141,9 @@ namespace garvoVo.Logic.IXS.AI
                     }
                 }
             }
-            // Takes 1 off every price above 1 until the total fits the player's gold. If all
-            // prices are already 1 and the total still exceeds the gold, this loop never ends.
-            while (totalprice > gameCopy.Players[playerId].Gold)
+            // Takes 1 off every price above 1 until the total fits the player's gold, or until all
+            // prices are 1.
+            while (totalprice > gameCopy.Players[playerId].Gold && prices.Any(price => price > 1))
             {
                 for (int i = 0; i < 3; i++)
                 {
@@ -267,7 +267,7 @@ namespace garvoVo.Logic.IXS.AI
                 }
             }
 
-            // If no tile scores above 0, bestName stays empty and the method throws.
+            // If no tile scores above 0, bestName stays empty and the pass choice is sent.
             if (!choices.Contains(new KeyValuePair<Guid,int>(bestName,bestTileId)))
             {
                 throw new Exception("Didn't see my purchase choice");

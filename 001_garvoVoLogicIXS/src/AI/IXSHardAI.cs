@@ -363,6 +363,7 @@ namespace garvoVo.Logic.IXS.AI
             else
             {
                 killerMove[0, currDepth] = killerMove[1, currDepth];
+                killerCounter[0, currDepth] = killerCounter[1, currDepth];
                 killerMove[1, currDepth] = move;
                 killerCounter[1, currDepth] = 1;
             }
@@ -785,19 +786,19 @@ namespace garvoVo.Logic.IXS.AI
                     imScore -= opponentShares[0];
                     break;
                 case 2:
-                    imScore -= (int)(0.7 * (opponentShares[0]));
-                    imScore -= (int)(0.3 * (opponentShares[1]));
+                    imScore -= 0.7 * (opponentShares[0]);
+                    imScore -= 0.3 * (opponentShares[1]);
                     break;
                 case 3:
-                    imScore -= (int)(0.5 * (opponentShares[0]));
-                    imScore -= (int)(0.3 * (opponentShares[1]));
-                    imScore -= (int)(0.2 * (opponentShares[2]));
+                    imScore -= 0.5 * (opponentShares[0]);
+                    imScore -= 0.3 * (opponentShares[1]);
+                    imScore -= 0.2 * (opponentShares[2]);
                     break;
                 case 4:
-                    imScore -= (int)(0.4 * (opponentShares[0]));
-                    imScore -= (int)(0.3 * (opponentShares[1]));
-                    imScore -= (int)(0.2 * (opponentShares[2]));
-                    imScore -= (int)(0.1 * (opponentShares[3]));
+                    imScore -= 0.4 * (opponentShares[0]);
+                    imScore -= 0.3 * (opponentShares[1]);
+                    imScore -= 0.2 * (opponentShares[2]);
+                    imScore -= 0.1 * (opponentShares[3]);
                     break;
                 default:
                     throw new Exception("Wrong number of opponents");

@@ -131,7 +131,7 @@ namespace garvoVo.Logic.IXS.Controller
             int location = (ypos * 37) + xpos;
             if (!onlytry && !player.TilesToPlace.Contains(tileId)) throw new Exception("Player doesn't have the tile he wants to place");
             // Discard path. It is refused while any legal choice remains, unless the game is a
-            // copy. With onlytry, a remaining choice makes this return true. The discard is stored
+            // copy. With onlytry it returns true and changes nothing. The discard is stored
             // as an order with a negative key, which DoAllPlacementOrders later turns into an
             // unplaced tile.
             if (location < 0)
@@ -143,6 +143,7 @@ namespace garvoVo.Logic.IXS.Controller
                     if (onlytry) return true;
                     if (!game.Copy) throw new Exception("Place could still place something");
                 }
+                if (onlytry) return true;
                 player.TilesToPlace.Remove(tileId);
                 player.TilePlacementOrders.Add(new KeyValuePair<int, byte>(location, (byte)tileId));
                 return true;
@@ -788,14 +789,14 @@ namespace garvoVo.Logic.IXS.Controller
             return tile.LandscapeTypes[index];
         }
         /// <summary>
-        /// Positions 0 to 4 are tested, so the centre field is included. With the same rotation
-        /// arithmetic, 4 maps to index 4 at orientation 0 and to an edge index otherwise.
+        /// Fields 0 to 4 are tested, so the centre field is included; the rotation does not change
+        /// which types a tile holds.
         /// </summary>
         public static bool HasLandscapeType(LandscapeTile tile, LandscapeType type)
         {
             for (int i = 0; i < 5; i++)
             {
-                if (GetLandscapeType(tile, (Position)i) == type)
+                if (tile.LandscapeTypes[i] == type)
                     return true;
             }
             return false;
@@ -826,17 +827,17 @@ namespace garvoVo.Logic.IXS.Controller
         {
             int placement = player.Tiles[location - 37];
             // (4 - orientation) & 3 is the field index facing the top. Example: orientation 1
-            // gives 3, and left, right and bottom use 5, 6 and 7 in the same way.
+            // gives 3, and left, bottom and right use 5, 6 and 7 in the same way.
             int rot = ((4 - tile.Orientation) & 3);
             if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
             placement = player.Tiles[location - 1];
             rot = ((5 - tile.Orientation) & 3);
             if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
             placement = player.Tiles[location + 1];
-            rot = ((6 - tile.Orientation) & 3);
+            rot = ((7 - tile.Orientation) & 3);
             if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
             placement = player.Tiles[location + 37];
-            rot = ((7 - tile.Orientation) & 3);
+            rot = ((6 - tile.Orientation) & 3);
             if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
             return false;
         }
