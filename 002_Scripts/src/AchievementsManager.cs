@@ -19,8 +19,8 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
     private AchievementInfo achievements;
 
     /// <summary>
-    /// Maps in-game achievement names to Google Play ids; sending a name missing from this map to
-    /// the service throws a KeyNotFoundException.
+    /// Maps in-game achievement names to Google Play ids; a name missing from this map is not sent
+    /// to the service.
     /// </summary>
     private Dictionary<string,string> AchievementIDToGooglePlayID = new Dictionary<string, string>
     {
@@ -179,7 +179,7 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 
                 UnlockAchievement(achievement);
 
-                if (sendtoservice)
+                if (sendtoservice && AchievementIDToGooglePlayID.ContainsKey(achievement))
                 {
                     _GarvoVoLibs.Db.Log("Sending " + AchievementIDToGooglePlayID[achievement] + " to google achievements", null);
                     // Play Games reporting is skipped in builds whose application id contains

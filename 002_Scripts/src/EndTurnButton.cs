@@ -74,8 +74,9 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
     /// <para>Activates this <c>EndTurnButton</c></para>
     /// </summary>
     public void Activate(Guid playerId) {
-        // The toggle sound plays only on a real off-to-on change, so repeated activation stays
-        // silent.
+        // The toggle sound plays and the pulse starts only on a real off-to-on change, so repeated
+        // activation stays silent and runs one pulse.
+        bool wasActive = Active;
         if (!Active) MonoBehaviourSingleton<SoundManager>.Instance.Play("Toggle");
 
         Active = true;
@@ -85,7 +86,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         currentPlayer = playerId;
 
         // Start end turn prompt pulsing animation 
-        StartCoroutine(Pulse());
+        if (!wasActive) StartCoroutine(Pulse());
     }
 
     /// <summary>

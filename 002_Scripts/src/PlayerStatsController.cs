@@ -63,6 +63,7 @@ public class PlayerStatsController : MonoBehaviour
     [SerializeField]
     private GameObject activeMarker;
     private bool animateWaiting = false;
+    private int waitingRuns = 0;
 
     [SerializeField]
     private Image badgeImage;
@@ -517,16 +518,16 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
         if (switchMap)
         {
+            if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0)
+            {
+                if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 6 || zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 7)
+                    zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
+            }
+
             // The feedback animation is skipped while another one is still running, so that tween
             // offsets do not stack.
             if (!animating)
             {
-                if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0)
-                {
-                    if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 6 || zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 7)
-                        zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
-                }
-
                 ActivatePlayer();
             }
         }
@@ -644,9 +645,12 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
     private IEnumerator RotateAnimation()
     {
         animateWaiting = true;
+        // A rotation started when the indicator is hidden and shown again within one frame takes
+        // over from this one.
+        int run = ++waitingRuns;
 
         float rot = 0;
-        while (animateWaiting)
+        while (animateWaiting && run == waitingRuns)
         {
             rot += Time.deltaTime * 55.0f;
 

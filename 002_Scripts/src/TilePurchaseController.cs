@@ -128,14 +128,14 @@ public class TilePurchaseController : MonoBehaviour
             priceText.text = price + string.Empty;
         }
 
-        // An instant update with price ≤ 0 skips the marker and counts as already discarded. With
-        // an instant positive price the promise never resolves, because only the tween completion
-        // resolves it.
+        // An instant update with price ≤ 0 skips the marker and counts as already discarded. An
+        // instant positive price shows its marker at once and resolves then.
         if(!instantUpdate || price > 0)
         {
             if(instantUpdate)
             {
                 markerToChange.alpha = 1;
+                def.Resolve();
             }
             else
             {

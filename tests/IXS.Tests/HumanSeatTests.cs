@@ -63,6 +63,10 @@ namespace IXS.Tests
             Assert.False(Tile(dear.Slot).inShopDrop);
             var buy = Offers().First(o => o.Price > 0 && o.Price <= me.Gold);
             int tile = buy.TileIndex, gold = me.Gold;
+            // Its price shown again at once, the slot's promise resolves then.
+            bool priced = false;
+            buy.ShowPricing(buy.Price, true).Done(() => priced = true);
+            Assert.True(priced);
             DragTo(Tile(buy.Slot), () => drop, () => Click("EndTurn"));
             Step(5);
             Assert.Contains(me.Id, game.AwaitingInputFromPlayers);
