@@ -245,9 +245,9 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         Enqueue(new DisplayScoreForVerticalLineCommand(playerId, tileIds, score));
     }
 
-    public void InteractionPlayerTurn(Guid PlayerId)
+    public void InteractionPlayerTurn(Guid playerId)
     {
-        Enqueue(new InteractionPlayerTurnCommand(PlayerId));
+        Enqueue(new InteractionPlayerTurnCommand(playerId));
     }
 
     public void InteractionPurchasingPhase(Guid playerId, bool reload)
@@ -351,7 +351,7 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
         Enqueue(new DisplayEarnScoreCommand(playerId, score));
     }
 
-    public void DisplayLargestSeaScore(Guid playerId, int regiondId, int score)
+    public void DisplayLargestSeaScore(Guid playerId, int regionId, int score)
     {
         Enqueue(new DisplayEarnScoreCommand(playerId, score));
     }
@@ -524,7 +524,7 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
     {
     }
 
-    public void DisplayTileConnectedByRoadToCaslte(Guid playerId, int tileId, int coordinateX, int coordinateY)
+    public void DisplayTileConnectedByRoadToCastle(Guid playerId, int tileId, int coordinateX, int coordinateY)
     {
     }
 

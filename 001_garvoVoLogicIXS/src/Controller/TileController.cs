@@ -358,7 +358,7 @@ namespace garvoVo.Logic.IXS.Controller
 
                 if (location_tile.ConnectedToCastle)
                 {
-                    messageManager.DisplayTileConnectedByRoadToCaslte(player.Id, location_tile.Id, location_tile.Coordinate.X, location_tile.Coordinate.Y);
+                    messageManager.DisplayTileConnectedByRoadToCastle(player.Id, location_tile.Id, location_tile.Coordinate.X, location_tile.Coordinate.Y);
                     // WhiskyTiles ensures a tile raises income at most once, even if it is reached
                     // again through road propagation.
                     if (obj[(int)LandscapeObjectType.Whisky] > 0 && !player.WhiskyTiles.Contains(location_tile.Id))
@@ -685,7 +685,7 @@ namespace garvoVo.Logic.IXS.Controller
                 CheckCastleConnection(player, game, placement, Position.Right, game.LandscapeTiles[player.Tiles[placementLeft]]);
                 if (game.LandscapeTiles[player.Tiles[placementLeft]].ConnectedToCastle)
                 {
-                    messageManager.DisplayTileConnectedByRoadToCaslte(player.Id, tile.Id, tile.Coordinate.X, tile.Coordinate.Y);
+                    messageManager.DisplayTileConnectedByRoadToCastle(player.Id, tile.Id, tile.Coordinate.X, tile.Coordinate.Y);
                     PropagateRoad(player, game, game.LandscapeTiles[player.Tiles[placementLeft]], messageManager);
                     // Income from tiles reached by propagation is only granted when network
                     // version info is present and above 6.
@@ -761,7 +761,7 @@ namespace garvoVo.Logic.IXS.Controller
 
             if (tile.ConnectedToCastle)
             {
-                messageManager.DisplayTileConnectedByRoadToCaslte(player.Id, tile.Id, tile.Coordinate.X, tile.Coordinate.Y);
+                messageManager.DisplayTileConnectedByRoadToCastle(player.Id, tile.Id, tile.Coordinate.X, tile.Coordinate.Y);
             }
         }
         /// <summary>

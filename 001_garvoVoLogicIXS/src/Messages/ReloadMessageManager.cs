@@ -94,7 +94,7 @@ namespace garvoVo.Logic.IXS.Messages{
 			
 		}
 
-		public void DisplayTileConnectedByRoadToCaslte(Guid playerId, int tileId, int coordinateX, int coordinateY) {
+		public void DisplayTileConnectedByRoadToCastle(Guid playerId, int tileId, int coordinateX, int coordinateY) {
 			
 		}
 
@@ -160,7 +160,7 @@ namespace garvoVo.Logic.IXS.Messages{
 			
 		}
 
-		public void DisplayLargestSeaScore(Guid playerId, int regiondId, int score) {
+		public void DisplayLargestSeaScore(Guid playerId, int regionId, int score) {
 			
 		}
 
@@ -190,7 +190,7 @@ namespace garvoVo.Logic.IXS.Messages{
 			
 		}
 
-		public void InteractionPlayerTurn(Guid PlayerId) {
+		public void InteractionPlayerTurn(Guid playerId) {
 			
 		}
 

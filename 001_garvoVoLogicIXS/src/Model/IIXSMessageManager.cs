@@ -89,7 +89,7 @@ namespace garvoVo.Logic.IXS.Model
         /// <summary>
         ///   Display that a tile is connected by road to the castle
         /// </summary>
-        void DisplayTileConnectedByRoadToCaslte(Guid playerId, int tileId, int coordinateX, int coordinateY);
+        void DisplayTileConnectedByRoadToCastle(Guid playerId, int tileId, int coordinateX, int coordinateY);
 
         /// <summary>
         ///   Playew all landscapeobjects that are new
@@ -114,7 +114,7 @@ namespace garvoVo.Logic.IXS.Model
         /// <summary>
         ///   Display player can move with wanderer
         /// </summary>
-        void InteractionPlayerTurn(Guid PlayerId);
+        void InteractionPlayerTurn(Guid playerId);
 
         #region Score Card Display
 
@@ -208,9 +208,9 @@ namespace garvoVo.Logic.IXS.Model
         /// Displays the largest see scorinig
         /// </summary>
         /// <param name="playerId">The id of the player</param>
-        /// <param name="regiondId">The id of the region</param>
+        /// <param name="regionId">The id of the region</param>
         /// <param name="score">The score for this area</param>
-        void DisplayLargestSeaScore(Guid playerId, int regiondId, int score);
+        void DisplayLargestSeaScore(Guid playerId, int regionId, int score);
 
         /// <summary>
         /// Displays the gold to score at the end of game

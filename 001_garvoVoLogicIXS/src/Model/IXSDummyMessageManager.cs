@@ -20,12 +20,12 @@ namespace garvoVo.Logic.IXS.Model
 		public virtual void DisplayPlayerTurnEnded(Guid playerId) { }
 		public virtual void DisplayTilePurchased(Guid buyingplayerId, Guid fromplayerId, int pieceId, int cost) { }
 		public virtual void DisplayTileSaved(Guid playerId, int tileId) { }
-		public virtual void DisplayTileConnectedByRoadToCaslte(Guid playerId, int tileId, int coordinateX, int coordinateY) { }
+		public virtual void DisplayTileConnectedByRoadToCastle(Guid playerId, int tileId, int coordinateX, int coordinateY) { }
 		public virtual void DisplayAddedLandscapeObjects(Guid playerId, List<int> newObjects) { }
 		public virtual void DisplayCompletedRegion(Guid playerId, int regionid) { }
 		public virtual void DisplayEvaluatingScoringCard(int scoringcardIndex) { }
 		public virtual void DisplayCastleRoadScore(Guid playerId, int tileId, int score) { }
-		public virtual void InteractionPlayerTurn(Guid PlayerId) { }
+		public virtual void InteractionPlayerTurn(Guid playerId) { }
 		public virtual void DisplayTileSquareScore(Guid playerId, int topleftindex, int toprightindex, int bottomleftindex, int bottomrightindex, int score) { }
 		public virtual void DisplayRegionScore(Guid playerId, int regionId, int score) { }
 		public virtual void DisplayScrollScoring(Guid playerId, int regionId, int fieldId, bool doubled) { }
@@ -37,7 +37,7 @@ namespace garvoVo.Logic.IXS.Model
 		public virtual void DisplayCattleOnCastleRoadScore(Guid playerId, int tileId, int score) { }
 		public virtual void DisplayEarnScoreForShipLighthouseRegion(Guid playerId, int regionId, int score) { }
 		public virtual void DisplayScoreForVerticalLine(Guid playerId, List<int> tileIds, int score) { }
-		public virtual void DisplayLargestSeaScore(Guid playerId, int regiondId, int score) { }
+		public virtual void DisplayLargestSeaScore(Guid playerId, int regionId, int score) { }
 		public virtual void DisplayGoldToScoreEndgame(Guid playerId, int score) { }
 		public virtual void DisplayAIThinking(string message) { }
 		public virtual void DisplayDiscardUnplacableTile(Guid playerId, int tileId) { }
