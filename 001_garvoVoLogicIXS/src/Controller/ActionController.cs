@@ -258,7 +258,7 @@ namespace garvoVo.Logic.IXS.Controller {
         private static void ExecuteEarnScoreForBrochFarmLighthouseSetAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
             EarnScoreForBrochFarmLighthouseSetAction earnScoreForBrochFarmLighthouseSetAction = (EarnScoreForBrochFarmLighthouseSetAction) action;
             earnScoreForBrochFarmLighthouseSetAction.OldScore = activeplayer.Score;
-            int scoreToAdd = GetScoreForForBrochFarmLighthouseSet(activeplayer);
+            int scoreToAdd = GetScoreForBrochFarmLighthouseSet(activeplayer);
             if (scoreToAdd > 0) {
                 activeplayer.Score += scoreToAdd;
                 messageManager.DisplayBroochFarmLighthouseSetScore(activeplayer.Id, scoreToAdd);
@@ -271,7 +271,7 @@ namespace garvoVo.Logic.IXS.Controller {
         /// Each complete set of object types 4, 5 and 6 scores 5 points. The smallest of the three
         /// counts limits the number of sets. Example: counts 3, 2 and 4 give 2 × 5 = 10.
         /// </summary>
-        public static int GetScoreForForBrochFarmLighthouseSet(Player player) {
+        public static int GetScoreForBrochFarmLighthouseSet(Player player) {
             return Math.Min(Math.Min(player.LandscapeObjects[4], player.LandscapeObjects[5]), player.LandscapeObjects[6]) * 5;
         }
 

@@ -193,7 +193,7 @@ namespace garvoVo.Logic.IXS.Model
 				2 => ActionController.GetScorePerRessources(LandscapeObjectType.Sheep, 1, 1, false, p, g, 0, null),
 				3 => ActionController.GetScoreForCompleteRegion(p, 3, LandscapeType.None, 3),
 				4 => ActionController.GetScorePerBrochsOnMountains(p, null),
-				5 => ActionController.GetScoreForForBrochFarmLighthouseSet(p),
+				5 => ActionController.GetScoreForBrochFarmLighthouseSet(p),
 				6 => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Whisky, g, null),
 				7 => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Ship, g, null),
 				8 => ActionController.GetScoreForAnimalsNextToFarms(p, g, null),
