@@ -16,8 +16,8 @@ namespace garvoVo.Logic.IXS.Controller {
         /// earlier player as the active one.
         /// </summary>
         private static void UndoChangePlayerFocusAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            ChangePlayerFocusAction a = (ChangePlayerFocusAction) action;
-            activeplayer = game.Players[a.OldPlayerId];
+            ChangePlayerFocusAction changePlayerFocusAction = (ChangePlayerFocusAction) action;
+            activeplayer = game.Players[changePlayerFocusAction.OldPlayerId];
             DoFollowupUndo(game, activeplayer, messageManager);
         }
 
@@ -28,10 +28,10 @@ namespace garvoVo.Logic.IXS.Controller {
         /// rebuilt from the copies saved at resolve time, and discarded tiles leave the pool again.
         /// </summary>
         private static void UndoConstructionPhaseResolveAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            ConstructionPhaseResolveAction a = (ConstructionPhaseResolveAction) action;
-            game.NextRegionId = a.OldNextRegionId;
-            foreach (int i in a.TilesToReset) {
-                LandscapeTile tile = game.LandscapeTiles[i];
+            ConstructionPhaseResolveAction constructionPhaseResolveAction = (ConstructionPhaseResolveAction) action;
+            game.NextRegionId = constructionPhaseResolveAction.OldNextRegionId;
+            foreach (int tileId in constructionPhaseResolveAction.TilesToReset) {
+                LandscapeTile tile = game.LandscapeTiles[tileId];
                 tile.RegionIds = new int[] {
                     -1,
                     -1,
@@ -45,29 +45,29 @@ namespace garvoVo.Logic.IXS.Controller {
                 TileController.DoStartingRegions(tile, Position.Right, -5);
                 tile.ConnectedToCastle = false;
                 // Clears all adjacency links, because the tile is no longer on any player's map.
-                for (int i2 = 0; i2 < tile.NeighborIds.Length; i2++ ) tile.NeighborIds[i2] = -1;
+                for (int i = 0; i < tile.NeighborIds.Length; i++ ) tile.NeighborIds[i] = -1;
             }
             // A new LandscapeTile is built from each snapshot. This way a later change to the
             // restored tile cannot alter the stored snapshot, and the undo can be replayed.
-            foreach (LandscapeTile tile in a.OldTilesToRevert) {
+            foreach (LandscapeTile tile in constructionPhaseResolveAction.OldTilesToRevert) {
                 game.LandscapeTiles[tile.Id] = new LandscapeTile(tile);
             }
             // Fresh collections are created from the saved ones so the snapshot stays unchanged
             // after it is restored.
             foreach (Guid playerId in game.PlayerOrder) {
                 Player player = game.Players[playerId];
-                player.TilesToPlace = new List<int>(a.OldTilesToPlace[playerId]);
-                player.Regions = new Dictionary<int, Region>(a.OldRegions[playerId]);
-                player.RoundScoringActions = new List<IXSActionBase>(a.OldScoringActions[playerId]);
-                player.TileList = new List<int>(a.OldTileLists[playerId]);
-                player.Tiles = a.OldTiles[playerId].ToArray();
-                player.WhiskyIncome = a.OldWhiskyIncome[playerId];
-                player.WhiskyTiles = new List<int>(a.OldWhiskyTiles[playerId]);
-                player.TilePlacementOrders = new List<KeyValuePair<int, byte>>(a.OldPlacementOrders[playerId]);
+                player.TilesToPlace = new List<int>(constructionPhaseResolveAction.OldTilesToPlace[playerId]);
+                player.Regions = new Dictionary<int, Region>(constructionPhaseResolveAction.OldRegions[playerId]);
+                player.RoundScoringActions = new List<IXSActionBase>(constructionPhaseResolveAction.OldScoringActions[playerId]);
+                player.TileList = new List<int>(constructionPhaseResolveAction.OldTileLists[playerId]);
+                player.Tiles = constructionPhaseResolveAction.OldTiles[playerId].ToArray();
+                player.WhiskyIncome = constructionPhaseResolveAction.OldWhiskyIncome[playerId];
+                player.WhiskyTiles = new List<int>(constructionPhaseResolveAction.OldWhiskyTiles[playerId]);
+                player.TilePlacementOrders = new List<KeyValuePair<int, byte>>(constructionPhaseResolveAction.OldPlacementOrders[playerId]);
                 foreach (var order in player.TilePlacementOrders) if (order.Key < 0) game.UnplacedTiles.Remove(order.Value);
                 // Exactly eight landscape object counters are restored, matching the eight that
                 // were saved at resolve time.
-                for (int i = 0; i < 8; i++ ) player.LandscapeObjects[i] = a.OldLandscapeObjects[playerId][i];
+                for (int i = 0; i < 8; i++ ) player.LandscapeObjects[i] = constructionPhaseResolveAction.OldLandscapeObjects[playerId][i];
             }
             game.GamePhase = GamePhase.ConstructionPhase;
             DoFollowupUndo(game, activeplayer, messageManager);
@@ -78,8 +78,8 @@ namespace garvoVo.Logic.IXS.Controller {
         /// began.
         /// </summary>
         private static void UndoConstructionPhaseAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            ConstructionPhaseAction a = (ConstructionPhaseAction) action;
-            game.AwaitingInputFromPlayers = new List<Guid>(a.OldAwaigingInputFromPlayers);
+            ConstructionPhaseAction constructionPhaseAction = (ConstructionPhaseAction) action;
+            game.AwaitingInputFromPlayers = new List<Guid>(constructionPhaseAction.OldAwaigingInputFromPlayers);
         }
 
         /// <summary>
@@ -88,11 +88,11 @@ namespace garvoVo.Logic.IXS.Controller {
         /// is restored, returning to scoring also steps the round index back.
         /// </summary>
         private static void UndoContinueAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            ContinueAction a = (ContinueAction) action;
+            ContinueAction continueAction = (ContinueAction) action;
             // A continue within purchasing prompted the next buyer, who is no longer awaited.
-            if (a.OldGamePhase == GamePhase.PurchasingPhase && game.GamePhase == GamePhase.PurchasingPhase) game.AwaitingInputFromPlayers.Remove(game.GetNextPlayerInOrder(activeplayer.Id));
+            if (continueAction.OldGamePhase == GamePhase.PurchasingPhase && game.GamePhase == GamePhase.PurchasingPhase) game.AwaitingInputFromPlayers.Remove(game.GetNextPlayerInOrder(activeplayer.Id));
             if (game.GamePhase == GamePhase.IncomePhase) game.PlayerOrder = game.GetPriorPlayerOrder(game.PlayerOrder[0]);
-            game.GamePhase = a.OldGamePhase;
+            game.GamePhase = continueAction.OldGamePhase;
             if (game.GamePhase == GamePhase.ScoringPhase) game.CurrentRoundIndex--;
             DoFollowupUndo(game, activeplayer, messageManager);
         }
@@ -237,13 +237,13 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         public static int GetScoreForAnimalsNextToFarms(Player activeplayer, Game game, List<int> fieldindexes) {
             int scoreToAdd = 0;
-            foreach (int landscapePosition in activeplayer.TileList) {
-                int animalAmount = game.LandscapeTiles[landscapePosition].GetAllLandscapeObjects(LandscapeObjectType.Cattle) + game.LandscapeTiles[landscapePosition].GetAllLandscapeObjects(LandscapeObjectType.Sheep);
+            foreach (int tileId in activeplayer.TileList) {
+                int animalAmount = game.LandscapeTiles[tileId].GetAllLandscapeObjects(LandscapeObjectType.Cattle) + game.LandscapeTiles[tileId].GetAllLandscapeObjects(LandscapeObjectType.Sheep);
                 if (animalAmount == 0) continue;
                 // Converts tile coordinates to the map index: Y times 37 plus X.
-                if (AnyFarmsNearby(game, activeplayer, (game.LandscapeTiles[landscapePosition].Coordinate.Y * 37) + game.LandscapeTiles[landscapePosition].Coordinate.X)) {
+                if (AnyFarmsNearby(game, activeplayer, (game.LandscapeTiles[tileId].Coordinate.Y * 37) + game.LandscapeTiles[tileId].Coordinate.X)) {
                     scoreToAdd += animalAmount;
-                    if (fieldindexes != null) fieldindexes.Add(landscapePosition);
+                    if (fieldindexes != null) fieldindexes.Add(tileId);
                 }
             }
             return scoreToAdd;
@@ -362,10 +362,10 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         public static int GetScoreForCastleRoadTile(Game game, Player activeplayer, IIXSMessageManager messageManager) {
             int scoreToAdd = 0;
-            foreach (int landscapePosition in activeplayer.TileList) {
-                if (!game.LandscapeTiles[landscapePosition].ConnectedToCastle || (landscapePosition > 73 && landscapePosition < 79)) continue;
+            foreach (int tileId in activeplayer.TileList) {
+                if (!game.LandscapeTiles[tileId].ConnectedToCastle || (tileId > 73 && tileId < 79)) continue;
                 scoreToAdd++;
-                if (messageManager != null) messageManager.DisplayCastleRoadScore(activeplayer.Id, landscapePosition, 1);
+                if (messageManager != null) messageManager.DisplayCastleRoadScore(activeplayer.Id, tileId, 1);
             }
             return scoreToAdd;
         }
@@ -385,11 +385,11 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         public static int GetScoreForCattleOnCastleRoad(Game game, Player activeplayer, IIXSMessageManager messageManager) {
             int scoreToAdd = 0;
-            foreach (int landscapePosition in activeplayer.TileList) {
-                if (!game.LandscapeTiles[landscapePosition].ConnectedToCastle || game.LandscapeTiles[landscapePosition].GetAllLandscapeObjects(LandscapeObjectType.Cattle) == 0) continue;
-                int value = game.LandscapeTiles[landscapePosition].GetAllLandscapeObjects(LandscapeObjectType.Cattle) * 2;
+            foreach (int tileId in activeplayer.TileList) {
+                if (!game.LandscapeTiles[tileId].ConnectedToCastle || game.LandscapeTiles[tileId].GetAllLandscapeObjects(LandscapeObjectType.Cattle) == 0) continue;
+                int value = game.LandscapeTiles[tileId].GetAllLandscapeObjects(LandscapeObjectType.Cattle) * 2;
                 scoreToAdd += value;
-                if (messageManager != null) messageManager.DisplayCattleOnCastleRoadScore(activeplayer.Id, landscapePosition, value);
+                if (messageManager != null) messageManager.DisplayCattleOnCastleRoadScore(activeplayer.Id, tileId, value);
             }
             return scoreToAdd;
         }
@@ -547,7 +547,6 @@ namespace garvoVo.Logic.IXS.Controller {
         /// differ.
         /// </summary>
         public static int GetScoreForMostRessources(Player activeplayer, LandscapeObjectType resourceType, Game game, IIXSMessageManager messageManager) {
-            int amount;
             int scoreToAdd = 0;
             List<Player> players = game.Players.Values.OrderByDescending(player => player.LandscapeObjects[(int) resourceType]).ToList();
 
@@ -555,13 +554,13 @@ namespace garvoVo.Logic.IXS.Controller {
             int amountSecondPlayer = players[1].LandscapeObjects[(int) resourceType];
             bool secondExist = ((players[0].LandscapeObjects[(int) resourceType]) != players[1].LandscapeObjects[(int) resourceType]);
 
-            for (amount = 0; amount < game.Players.Count; amount++) {
-                if (players[amount].Id != activeplayer.Id || players[amount].LandscapeObjects[(int) resourceType] == 0) continue;
-                if (players[amount].LandscapeObjects[(int) resourceType] == amountFirstPlayer) {
+            for (int i = 0; i < game.Players.Count; i++) {
+                if (players[i].Id != activeplayer.Id || players[i].LandscapeObjects[(int) resourceType] == 0) continue;
+                if (players[i].LandscapeObjects[(int) resourceType] == amountFirstPlayer) {
                     
                     if (messageManager != null) messageManager.DisplayEarnScoreForMostRessources(activeplayer.Id, 1, 5);
                     scoreToAdd += 5;
-                } else if (secondExist && players[amount].LandscapeObjects[(int) resourceType] == amountSecondPlayer) {
+                } else if (secondExist && players[i].LandscapeObjects[(int) resourceType] == amountSecondPlayer) {
                     if (messageManager != null) messageManager.DisplayEarnScoreForMostRessources(activeplayer.Id, 2, 2);
                     scoreToAdd += 2;
                 }
@@ -737,13 +736,13 @@ namespace garvoVo.Logic.IXS.Controller {
             int numsquares = 0;
             for (int i = 0; i < activeplayer.Tiles.Length; i++) {
                 if (activeplayer.Tiles[i] == byte.MaxValue) continue;
-                int i2 = i + 1;
-                int i3 = i + 37;
-                int i4 = i + 38;
-                if (i2 >= activeplayer.Tiles.Length || activeplayer.Tiles[i2] == byte.MaxValue) continue;
-                if (i3 >= activeplayer.Tiles.Length || activeplayer.Tiles[i3] == byte.MaxValue) continue;
-                if (i4 >= activeplayer.Tiles.Length || activeplayer.Tiles[i4] == byte.MaxValue) continue;
-                if (messageManager != null) messageManager.DisplayTileSquareScore(activeplayer.Id, i, i2, i3, i4, 2);
+                int topRight = i + 1;
+                int bottomLeft = i + 37;
+                int bottomRight = i + 38;
+                if (topRight >= activeplayer.Tiles.Length || activeplayer.Tiles[topRight] == byte.MaxValue) continue;
+                if (bottomLeft >= activeplayer.Tiles.Length || activeplayer.Tiles[bottomLeft] == byte.MaxValue) continue;
+                if (bottomRight >= activeplayer.Tiles.Length || activeplayer.Tiles[bottomRight] == byte.MaxValue) continue;
+                if (messageManager != null) messageManager.DisplayTileSquareScore(activeplayer.Id, i, topRight, bottomLeft, bottomRight, 2);
                 numsquares++;
             }
             return numsquares;
@@ -919,7 +918,7 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         private static void UndoEvaluateScoringCardAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            EvaluateScoringCardAction a = (EvaluateScoringCardAction) action;
+            EvaluateScoringCardAction evaluateScoringCardAction = (EvaluateScoringCardAction) action;
             DoFollowupUndo(game, activeplayer, messageManager);
         }
 
@@ -1039,12 +1038,12 @@ namespace garvoVo.Logic.IXS.Controller {
         /// returns to the purchasing phase.
         /// </summary>
         private static void UndoPurchasingPhaseResolveAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
-            PurchasingPhaseResolveAction a = (PurchasingPhaseResolveAction) action;
-            foreach (var entry in game.PlayerOrder) {
-                Player player = game.Players[entry];
-                player.AvailableTiles = new List<int>(a.OldAvailableTiles[entry]);
-                player.TilePrices = new List<int>(a.OldTilePrices[entry]);
-                player.TilesToPlace = new List<int>(a.OldTilesToPlace[entry]);
+            PurchasingPhaseResolveAction purchasingPhaseResolveAction = (PurchasingPhaseResolveAction) action;
+            foreach (var playerId in game.PlayerOrder) {
+                Player player = game.Players[playerId];
+                player.AvailableTiles = new List<int>(purchasingPhaseResolveAction.OldAvailableTiles[playerId]);
+                player.TilePrices = new List<int>(purchasingPhaseResolveAction.OldTilePrices[playerId]);
+                player.TilesToPlace = new List<int>(purchasingPhaseResolveAction.OldTilesToPlace[playerId]);
             }
             game.GamePhase = GamePhase.PurchasingPhase;
 
@@ -1246,12 +1245,12 @@ namespace garvoVo.Logic.IXS.Controller {
                 int income = player.WhiskyIncome;
                 // Round indexes 0 and 1 give whisky income only.
                 if (game.CurrentRoundIndex >= 2) {
-                    int playersWithLessScore = 0;
+                    int playersWithMoreScore = 0;
                     foreach (var otherPlayerEntry in game.Players) {
                         if (otherPlayerEntry.Key == player.Id) continue;
-                        if (otherPlayerEntry.Value.Score > player.Score) ++playersWithLessScore;
+                        if (otherPlayerEntry.Value.Score > player.Score) ++playersWithMoreScore;
                     }
-                    income += playersWithLessScore * (game.CurrentRoundIndex - 1);
+                    income += playersWithMoreScore * (game.CurrentRoundIndex - 1);
                 }
                 player.Gold += income;
                 messageManager.DisplayIncome(player.Id, income, player.Gold);
@@ -1328,8 +1327,8 @@ namespace garvoVo.Logic.IXS.Controller {
             SetPricePhaseAction setPricePhaseAction = (SetPricePhaseAction) action;
             foreach (Guid playerkey in game.PlayerOrder) {
                 Player player = game.Players[playerkey];
-                foreach (int pos in player.AvailableTiles) {
-                    game.UnplacedTiles.Add(pos);
+                foreach (int tileId in player.AvailableTiles) {
+                    game.UnplacedTiles.Add(tileId);
                 }
                 player.AvailableTiles.Clear();
                 player.TilePrices.Clear();
@@ -1350,8 +1349,8 @@ namespace garvoVo.Logic.IXS.Controller {
             game.UndoActions.Insert(0, setPricePhaseAction);
 
             for (int x = 0; x < game.PlayerOrder.Count; x++) {
-                Guid pieCount = game.PlayerOrder[x];
-                Player player = game.Players[pieCount];
+                Guid playerId = game.PlayerOrder[x];
+                Player player = game.Players[playerId];
                 player.AvailableTiles.Clear();
                 player.TilePrices.Clear();
                 
@@ -1359,9 +1358,9 @@ namespace garvoVo.Logic.IXS.Controller {
                 // tile is never dealt twice. This needs at least three unplaced tiles per player,
                 // because Next on an empty list gives 0 and the index would be out of range.
                 for (int i = 0; i < 3; i++) {
-                    int num = game.UnplacedTiles[game.RandGenerator.Next(game.UnplacedTiles.Count)];
-                    player.AvailableTiles.Add(num);
-                    game.UnplacedTiles.Remove(num);
+                    int tileId = game.UnplacedTiles[game.RandGenerator.Next(game.UnplacedTiles.Count)];
+                    player.AvailableTiles.Add(tileId);
+                    game.UnplacedTiles.Remove(tileId);
                 }
 
                 messageManager.DisplayDraftedTiles(player.Id, new List<int>(player.AvailableTiles));
@@ -1604,7 +1603,7 @@ namespace garvoVo.Logic.IXS.Controller {
 
             if (setTileValuesAction.Prices.Count != 3) throw new Exception("There should be 3 prices");
             bool axeSet = false;
-            int prices = 0;
+            int priceSum = 0;
             foreach (int price in setTileValuesAction.Prices) {
                 if (price == -1) {
                     if (axeSet) throw new Exception("Cannot have 2 axes");
@@ -1614,10 +1613,10 @@ namespace garvoVo.Logic.IXS.Controller {
                     if (price <= 0) throw new Exception("Price cannot be 0 or negative");
                 }
                 // Only the real prices count against gold. Example: prices -1, 4 and 6 give 10.
-                if (price > 0) prices += price;
+                if (price > 0) priceSum += price;
             }
             if (!axeSet) throw new Exception("No axe was set");
-            if (prices > activeplayer.Gold) throw new Exception("Cant afford prices set");
+            if (priceSum > activeplayer.Gold) throw new Exception("Cant afford prices set");
 
             activeplayer.TilePrices = new List<int>(setTileValuesAction.Prices);
             game.AwaitingEndTurnFromPlayers.Add(activeplayer.Id);
