@@ -21,10 +21,10 @@ namespace garvoVo.Logic.IXS.Controller
         {
             // Collects the board cells of pending orders. Negative keys mark discards and have no
             // cell.
-            List<int> PlacementOrdersNegative = new List<int>();
-            foreach (var negativeordering in player.TilePlacementOrders)
+            List<int> pendingCells = new List<int>();
+            foreach (var pendingOrder in player.TilePlacementOrders)
             {
-                if (negativeordering.Key >= 0){ PlacementOrdersNegative.Add(negativeordering.Key);}  
+                if (pendingOrder.Key >= 0){ pendingCells.Add(pendingOrder.Key);}  
             }
             List<int> buildableSpaces = new List<int>();
             //spaces that are adjacent to already placed tiles
@@ -37,23 +37,23 @@ namespace garvoVo.Logic.IXS.Controller
                 int placementTop = ((landscape.Coordinate.Y - 1) * 37 + landscape.Coordinate.X);
                 int placementBottom = ((landscape.Coordinate.Y + 1) * 37 + landscape.Coordinate.X);
 
-                if (placementLeft > 0 && placementLeft < player.Tiles.Length && player.Tiles[placementLeft] == 255 && !PlacementOrdersNegative.Contains(placementLeft) && !buildableSpaces.Contains(placementLeft)) { buildableSpaces.Add(placementLeft); }
-                if (placementRight > 0 && placementRight < player.Tiles.Length && player.Tiles[placementRight] == 255 && !PlacementOrdersNegative.Contains(placementRight) && !buildableSpaces.Contains(placementRight)) { buildableSpaces.Add(placementRight); }
-                if (placementTop > 0 && placementTop < player.Tiles.Length && player.Tiles[placementTop] == 255 && !PlacementOrdersNegative.Contains(placementTop) && !buildableSpaces.Contains(placementTop)) { buildableSpaces.Add(placementTop); }
-                if (placementBottom > 0 && placementBottom < player.Tiles.Length && player.Tiles[placementBottom] == 255 && !PlacementOrdersNegative.Contains(placementBottom) && !buildableSpaces.Contains(placementBottom)) { buildableSpaces.Add(placementBottom); }
+                if (placementLeft > 0 && placementLeft < player.Tiles.Length && player.Tiles[placementLeft] == 255 && !pendingCells.Contains(placementLeft) && !buildableSpaces.Contains(placementLeft)) { buildableSpaces.Add(placementLeft); }
+                if (placementRight > 0 && placementRight < player.Tiles.Length && player.Tiles[placementRight] == 255 && !pendingCells.Contains(placementRight) && !buildableSpaces.Contains(placementRight)) { buildableSpaces.Add(placementRight); }
+                if (placementTop > 0 && placementTop < player.Tiles.Length && player.Tiles[placementTop] == 255 && !pendingCells.Contains(placementTop) && !buildableSpaces.Contains(placementTop)) { buildableSpaces.Add(placementTop); }
+                if (placementBottom > 0 && placementBottom < player.Tiles.Length && player.Tiles[placementBottom] == 255 && !pendingCells.Contains(placementBottom) && !buildableSpaces.Contains(placementBottom)) { buildableSpaces.Add(placementBottom); }
             }
             //spaces that are adjacent to spaces with pending placement orders
-            foreach (int order in PlacementOrdersNegative)
+            foreach (int order in pendingCells)
             {
                 int placementLeft = order - 1;
                 int placementRight = order + 1;
                 int placementTop = order - 37;
                 int placementBottom = order + 37;
 
-                if (placementLeft > 0 && placementLeft < player.Tiles.Length && player.Tiles[placementLeft] == 255 && !PlacementOrdersNegative.Contains(placementLeft) && !buildableSpaces.Contains(placementLeft)) { buildableSpaces.Add(placementLeft); }
-                if (placementRight > 0 && placementRight < player.Tiles.Length && player.Tiles[placementRight] == 255 && !PlacementOrdersNegative.Contains(placementRight) && !buildableSpaces.Contains(placementRight)) { buildableSpaces.Add(placementRight); }
-                if (placementTop > 0 && placementTop < player.Tiles.Length && player.Tiles[placementTop] == 255 && !PlacementOrdersNegative.Contains(placementTop) && !buildableSpaces.Contains(placementTop)) { buildableSpaces.Add(placementTop); }
-                if (placementBottom > 0 && placementBottom < player.Tiles.Length && player.Tiles[placementBottom] == 255 && !PlacementOrdersNegative.Contains(placementBottom) && !buildableSpaces.Contains(placementBottom)) { buildableSpaces.Add(placementBottom); }
+                if (placementLeft > 0 && placementLeft < player.Tiles.Length && player.Tiles[placementLeft] == 255 && !pendingCells.Contains(placementLeft) && !buildableSpaces.Contains(placementLeft)) { buildableSpaces.Add(placementLeft); }
+                if (placementRight > 0 && placementRight < player.Tiles.Length && player.Tiles[placementRight] == 255 && !pendingCells.Contains(placementRight) && !buildableSpaces.Contains(placementRight)) { buildableSpaces.Add(placementRight); }
+                if (placementTop > 0 && placementTop < player.Tiles.Length && player.Tiles[placementTop] == 255 && !pendingCells.Contains(placementTop) && !buildableSpaces.Contains(placementTop)) { buildableSpaces.Add(placementTop); }
+                if (placementBottom > 0 && placementBottom < player.Tiles.Length && player.Tiles[placementBottom] == 255 && !pendingCells.Contains(placementBottom) && !buildableSpaces.Contains(placementBottom)) { buildableSpaces.Add(placementBottom); }
             }
             return buildableSpaces;
         }
@@ -66,7 +66,7 @@ namespace garvoVo.Logic.IXS.Controller
         {
             List<ConstructionOrder> choices = new List<ConstructionOrder>();
             Player player = game.Players[playerId];
-            List<int> Placements = new List<int>();
+            List<int> pendingTileIds = new List<int>();
             // With restrictPermutations, the ids of tiles already ordered this round limit where
             // lower ids may go. This cuts down the number of equivalent placement orders that get
             // explored.
@@ -75,23 +75,23 @@ namespace garvoVo.Logic.IXS.Controller
                 foreach (var order in player.TilePlacementOrders)
                 {
                     if (order.Key < 0) continue;
-                    Placements.Add(order.Value);
+                    pendingTileIds.Add(order.Value);
                 }
             }
             List<int> buildableSpaces = GetBuildableSpaces(player,game);
 
-            foreach (int i in tilesToPlace)
+            foreach (int tileId in tilesToPlace)
             {
-                bool afterorder = false; //The tile (i) has to be in the range of the permitted tiles (above the largest current permited tile)
+                bool afterorder = false; //The tile (tileId) has to be in the range of the permitted tiles (above the largest current permited tile)
                 // 255 stays in the allowed list so that empty neighbour cells never block a
                 // candidate.
                 List<int> possibilitiesOrders = new List<int> { 255 };
-                foreach (int neworder in Placements)
+                foreach (int pendingTileId in pendingTileIds)
                 {
-                    if (neworder > i)
+                    if (pendingTileId > tileId)
                     {
                         afterorder = true;
-                        possibilitiesOrders.Add(neworder);
+                        possibilitiesOrders.Add(pendingTileId);
                     }
                 }
                 foreach (int wpos in buildableSpaces)
@@ -113,7 +113,7 @@ namespace garvoVo.Logic.IXS.Controller
                     int ypos = wpos / 37;
                     for (int orientation = 0; orientation < 4; orientation++)
                     {
-                        if (PlacePiece(game,player,i,xpos,ypos,orientation,true)) choices.Add(new ConstructionOrder{TileId = i, Orientation = orientation, XPos = xpos, YPos = ypos});
+                        if (PlacePiece(game,player,tileId,xpos,ypos,orientation,true)) choices.Add(new ConstructionOrder{TileId = tileId, Orientation = orientation, XPos = xpos, YPos = ypos});
                     }
                 }
             }
@@ -344,28 +344,28 @@ namespace garvoVo.Logic.IXS.Controller
                 // connected. This pass spreads the link outward.
                 if (location_tile.ConnectedToCastle) PropagateRoad(player, game, location_tile, messageManager);
 
-                List<int> obj = new List<int>();
+                List<int> objectCounts = new List<int>();
                 for (int x = 0; x < 8; x++)
                 {
-                    obj.Add(location_tile.GetAllLandscapeObjects((LandscapeObjectType)x));
+                    objectCounts.Add(location_tile.GetAllLandscapeObjects((LandscapeObjectType)x));
                 }
-                for (int x = 0; x < obj.Count; x++)
+                for (int x = 0; x < objectCounts.Count; x++)
                 {
-                    player.LandscapeObjects[x] += obj[x];
+                    player.LandscapeObjects[x] += objectCounts[x];
                 }
 
-                messageManager.DisplayAddedLandscapeObjects(player.Id, new List<int>(obj));
+                messageManager.DisplayAddedLandscapeObjects(player.Id, new List<int>(objectCounts));
 
                 if (location_tile.ConnectedToCastle)
                 {
                     messageManager.DisplayTileConnectedByRoadToCastle(player.Id, location_tile.Id, location_tile.Coordinate.X, location_tile.Coordinate.Y);
                     // WhiskyTiles ensures a tile raises income at most once, even if it is reached
                     // again through road propagation.
-                    if (obj[(int)LandscapeObjectType.Whisky] > 0 && !player.WhiskyTiles.Contains(location_tile.Id))
+                    if (objectCounts[(int)LandscapeObjectType.Whisky] > 0 && !player.WhiskyTiles.Contains(location_tile.Id))
                     {
-                        player.WhiskyIncome += obj[(int)LandscapeObjectType.Whisky];
+                        player.WhiskyIncome += objectCounts[(int)LandscapeObjectType.Whisky];
                         player.WhiskyTiles.Add(location_tile.Id);
-                        messageManager.DisplayPlayerIncomeIncreased(player.Id, obj[(int)LandscapeObjectType.Whisky], player.WhiskyIncome);
+                        messageManager.DisplayPlayerIncomeIncreased(player.Id, objectCounts[(int)LandscapeObjectType.Whisky], player.WhiskyIncome);
                     }
                 }
 
@@ -514,9 +514,9 @@ namespace garvoVo.Logic.IXS.Controller
         {
             if (player.Tiles[neighborindex] != 255)
             {
-                LandscapeTile neigborTile = game.LandscapeTiles[player.Tiles[neighborindex]];
-                int oppositePosition = GetRegionId(neigborTile, GetOppositePosition(neighborpos));
-                Region region = player.Regions[oppositePosition];
+                LandscapeTile neighborTile = game.LandscapeTiles[player.Tiles[neighborindex]];
+                int neighborRegionId = GetRegionId(neighborTile, GetOppositePosition(neighborpos));
+                Region region = player.Regions[neighborRegionId];
                 region.OpenEdges--;
                 if (!region.TileIds.Contains(tile.Id)) region.TileIds.Add(tile.Id);
 
@@ -524,7 +524,7 @@ namespace garvoVo.Logic.IXS.Controller
                 // Example: side 0 on a tile with orientation 1 gives -1, which wraps to 3.
                 int startIndex = (int)neighborpos - tile.Orientation;
                 if (startIndex < 0) startIndex += 4;
-                if (tile.RegionIds[startIndex] <= -1) tile.RegionIds[startIndex] = oppositePosition;
+                if (tile.RegionIds[startIndex] <= -1) tile.RegionIds[startIndex] = neighborRegionId;
                 else if (tile.RegionIds[startIndex] != region.Id)
                 {
                     Region newregion = player.Regions[tile.RegionIds[startIndex]];
@@ -587,7 +587,7 @@ namespace garvoVo.Logic.IXS.Controller
         /// </summary>
         public static void DoStartingRegions(LandscapeTile tile, Position position, int settoid)
         {
-            int tmp = tile.Orientation;
+            int savedOrientation = tile.Orientation;
             tile.Orientation = 0;
             if (GetRegionId(tile, position) == -1)
             {
@@ -638,7 +638,7 @@ namespace garvoVo.Logic.IXS.Controller
                     }
                 }
             }
-            tile.Orientation = tmp;
+            tile.Orientation = savedOrientation;
         }
         /// <summary>
         /// Here tile is the one whose link is in question, and neighborindex is the cell next to it
@@ -691,12 +691,12 @@ namespace garvoVo.Logic.IXS.Controller
                     // version info is present and above 6.
                     if (game.NetworkGameInfos != null && game.NetworkGameInfos.Version > 6)
                     {
-                        int obja = game.LandscapeTiles[player.Tiles[placementLeft]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
-                        if (obja > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementLeft]].Id))
+                        int whisky = game.LandscapeTiles[player.Tiles[placementLeft]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
+                        if (whisky > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementLeft]].Id))
                         {
-                            player.WhiskyIncome += obja;
+                            player.WhiskyIncome += whisky;
                             player.WhiskyTiles.Add(game.LandscapeTiles[player.Tiles[placementLeft]].Id);
-                            messageManager.DisplayPlayerIncomeIncreased(player.Id, obja, player.WhiskyIncome);
+                            messageManager.DisplayPlayerIncomeIncreased(player.Id, whisky, player.WhiskyIncome);
                         }
                     }
                 }
@@ -710,12 +710,12 @@ namespace garvoVo.Logic.IXS.Controller
                     PropagateRoad(player, game, game.LandscapeTiles[player.Tiles[placementRight]], messageManager);
                     if (game.NetworkGameInfos != null && game.NetworkGameInfos.Version > 6)
                     {
-                        int objb = game.LandscapeTiles[player.Tiles[placementRight]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
-                        if (objb > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementRight]].Id))
+                        int whisky = game.LandscapeTiles[player.Tiles[placementRight]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
+                        if (whisky > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementRight]].Id))
                         {
-                            player.WhiskyIncome += objb;
+                            player.WhiskyIncome += whisky;
                             player.WhiskyTiles.Add(game.LandscapeTiles[player.Tiles[placementRight]].Id);
-                            messageManager.DisplayPlayerIncomeIncreased(player.Id, objb, player.WhiskyIncome);
+                            messageManager.DisplayPlayerIncomeIncreased(player.Id, whisky, player.WhiskyIncome);
                         }
                     }
                 }
@@ -729,12 +729,12 @@ namespace garvoVo.Logic.IXS.Controller
                     PropagateRoad(player, game, game.LandscapeTiles[player.Tiles[placementTop]], messageManager);
                     if (game.NetworkGameInfos != null && game.NetworkGameInfos.Version > 6)
                     {
-                        int objc = game.LandscapeTiles[player.Tiles[placementTop]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
-                        if (objc > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementTop]].Id))
+                        int whisky = game.LandscapeTiles[player.Tiles[placementTop]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
+                        if (whisky > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementTop]].Id))
                         {
-                            player.WhiskyIncome += objc;
+                            player.WhiskyIncome += whisky;
                             player.WhiskyTiles.Add(game.LandscapeTiles[player.Tiles[placementTop]].Id);
-                            messageManager.DisplayPlayerIncomeIncreased(player.Id, objc, player.WhiskyIncome);
+                            messageManager.DisplayPlayerIncomeIncreased(player.Id, whisky, player.WhiskyIncome);
                         }
                     }
                 }
@@ -748,12 +748,12 @@ namespace garvoVo.Logic.IXS.Controller
                     PropagateRoad(player, game, game.LandscapeTiles[player.Tiles[placementBottom]], messageManager);
                     if (game.NetworkGameInfos != null && game.NetworkGameInfos.Version > 6)
                     {
-                        int objd = game.LandscapeTiles[player.Tiles[placementBottom]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
-                        if (objd > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementBottom]].Id))
+                        int whisky = game.LandscapeTiles[player.Tiles[placementBottom]].GetAllLandscapeObjects(LandscapeObjectType.Whisky);
+                        if (whisky > 0 && !player.WhiskyTiles.Contains(game.LandscapeTiles[player.Tiles[placementBottom]].Id))
                         {
-                            player.WhiskyIncome += objd;
+                            player.WhiskyIncome += whisky;
                             player.WhiskyTiles.Add(game.LandscapeTiles[player.Tiles[placementBottom]].Id);
-                            messageManager.DisplayPlayerIncomeIncreased(player.Id, objd, player.WhiskyIncome);
+                            messageManager.DisplayPlayerIncomeIncreased(player.Id, whisky, player.WhiskyIncome);
                         }
                     }
                 }
@@ -825,20 +825,20 @@ namespace garvoVo.Logic.IXS.Controller
         /// </summary>
         public static bool WillConnectToCastle(Game game,Player player, int location,LandscapeTile tile)
         {
-            int placement = player.Tiles[location - 37];
+            int neighborTileId = player.Tiles[location - 37];
             // (4 - orientation) & 3 is the field index facing the top. Example: orientation 1
             // gives 3, and left, bottom and right use 5, 6 and 7 in the same way.
-            int rot = ((4 - tile.Orientation) & 3);
-            if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
-            placement = player.Tiles[location - 1];
-            rot = ((5 - tile.Orientation) & 3);
-            if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
-            placement = player.Tiles[location + 1];
-            rot = ((7 - tile.Orientation) & 3);
-            if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
-            placement = player.Tiles[location + 37];
-            rot = ((6 - tile.Orientation) & 3);
-            if (placement != 255 && game.LandscapeTiles[placement].ConnectedToCastle && tile.Roads[rot][rot]) return true;
+            int field = ((4 - tile.Orientation) & 3);
+            if (neighborTileId != 255 && game.LandscapeTiles[neighborTileId].ConnectedToCastle && tile.Roads[field][field]) return true;
+            neighborTileId = player.Tiles[location - 1];
+            field = ((5 - tile.Orientation) & 3);
+            if (neighborTileId != 255 && game.LandscapeTiles[neighborTileId].ConnectedToCastle && tile.Roads[field][field]) return true;
+            neighborTileId = player.Tiles[location + 1];
+            field = ((7 - tile.Orientation) & 3);
+            if (neighborTileId != 255 && game.LandscapeTiles[neighborTileId].ConnectedToCastle && tile.Roads[field][field]) return true;
+            neighborTileId = player.Tiles[location + 37];
+            field = ((6 - tile.Orientation) & 3);
+            if (neighborTileId != 255 && game.LandscapeTiles[neighborTileId].ConnectedToCastle && tile.Roads[field][field]) return true;
             return false;
         }
         public static bool GetRoadConnection(LandscapeTile tile, Position position)
