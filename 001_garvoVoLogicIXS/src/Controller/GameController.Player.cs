@@ -10,7 +10,7 @@ namespace garvoVo.Logic.IXS.Controller
         /// The game's LandscapeTiles must already hold an entry for the seat's home tile, because
         /// its region layout is written there.
         /// </summary>
-        public static Player CreatePlayer(string PlayerName, Game game, Guid playerID, int playerindex)
+        public static Player CreatePlayer(string playerName, Game game, Guid playerID, int playerindex)
         {
 
             // An empty id is replaced by a fresh one, so callers may pass Guid.Empty to get a
@@ -21,7 +21,7 @@ namespace garvoVo.Logic.IXS.Controller
             var result = new Player()
                 {
                     Id = playerID,
-                    Name = PlayerName,
+                    Name = playerName,
                     Score = 0,
                     LandscapeObjects = new int[] { 0, 0, 0, 0, 0, 0, 0, 0 },
                     WandererAbilities = new List<WandererAbilities>(),

@@ -28,18 +28,18 @@ namespace garvoVo.Logic.IXS.Controller
         /// <returns>created new game</returns>
         public override Game CreateNewGame(CustomGameDescription gd)
         {
-            var players = gd.SortedPlayerNamePairs.Count;
-            if (players < 2)
+            var playerCount = gd.SortedPlayerNamePairs.Count;
+            if (playerCount < 2)
                 throw new Exception("you need at least 2 players for IXS");
 
 
 
             // The cast throws if the description carries no IXSAdditionalData.
-            var ais = (IXSAdditionalData)gd.AdditionalGameData;
+            var additionalData = (IXSAdditionalData)gd.AdditionalGameData;
 
             // Passes through the seed from the description, so a custom game can be replayed with
             // the same random outcomes.
-            var game = CreateNewGame(gd.GameType, gd.GameId, gd.TurnTimeInMinutes, gd.SortedPlayerNamePairs, ais.Wanderer, ais.ScoringTiles, ais.RandomSeed, ais.AsyncAIPriceing, ais.AsyncAIConstruction);
+            var game = CreateNewGame(gd.GameType, gd.GameId, gd.TurnTimeInMinutes, gd.SortedPlayerNamePairs, additionalData.Wanderer, additionalData.ScoringTiles, additionalData.RandomSeed, additionalData.AsyncAIPriceing, additionalData.AsyncAIConstruction);
             // PostProcessing, because we want to use the CreateNewGame method for simulation purpose too
             foreach (var pair in gd.SortedPlayerNamePairs)
             {
@@ -91,11 +91,11 @@ namespace garvoVo.Logic.IXS.Controller
         /// Set a list of players to casual AIs, which can then be taken over
         /// </summary>
         /// <param name="game"></param>
-        /// <param name="Ais"></param>
+        /// <param name="ais"></param>
         /// <param name="mm"></param>
-        public override void SetCasualAIPlayers<TMessageManager>(Game game, List<Guid> Ais, TMessageManager mm)
+        public override void SetCasualAIPlayers<TMessageManager>(Game game, List<Guid> ais, TMessageManager mm)
         {
-            foreach (var ai in Ais)
+            foreach (var ai in ais)
                 AITakeOver(game, ai, (IIXSMessageManager)mm);
         }
 
@@ -124,8 +124,8 @@ namespace garvoVo.Logic.IXS.Controller
         {
             // Seed is the milliseconds elapsed since local midnight, so it stays in int range (at
             // most 86,399,999) and two games started in the same millisecond share a seed.
-            var ticks = (int)((DateTime.Now.Ticks - DateTime.Today.Ticks) / TimeSpan.TicksPerMillisecond);
-            return CreateNewGame(gameType, gameId, turnTimeInMinutes, sortedPlayerNamePairs, wanderer, scoringtiles, ticks, asyncaipricing, asyncaiconstruction);
+            var seed = (int)((DateTime.Now.Ticks - DateTime.Today.Ticks) / TimeSpan.TicksPerMillisecond);
+            return CreateNewGame(gameType, gameId, turnTimeInMinutes, sortedPlayerNamePairs, wanderer, scoringtiles, seed, asyncaipricing, asyncaiconstruction);
         }
 
         /// <summary>
@@ -184,14 +184,14 @@ namespace garvoVo.Logic.IXS.Controller
 
             for (var i = 0; i < sortedPlayerNamePairs.Count; i++)
             {
-                var item = sortedPlayerNamePairs[i];
-                retgame.Players[item.Id] = PlayerController.CreatePlayer(item.Name, retgame, item.Id, i);
-                retgame.Players[item.Id].ImageUrl = item.ImageUrl;
-                retgame.PlayerGuidsSorted.Add(item.Id);
-                retgame.PlayerOrder.Add(item.Id);
+                var pair = sortedPlayerNamePairs[i];
+                retgame.Players[pair.Id] = PlayerController.CreatePlayer(pair.Name, retgame, pair.Id, i);
+                retgame.Players[pair.Id].ImageUrl = pair.ImageUrl;
+                retgame.PlayerGuidsSorted.Add(pair.Id);
+                retgame.PlayerOrder.Add(pair.Id);
                 // Tiles[684] is used as the index of this player's castle in LandscapeTiles, and
                 // every castle is put at (18, 18).
-                var castleindex = retgame.Players[item.Id].Tiles[684];
+                var castleindex = retgame.Players[pair.Id].Tiles[684];
                 retgame.LandscapeTiles[castleindex].Coordinate = new Coordinate { X = 18, Y = 18 };
             }
 
@@ -335,7 +335,7 @@ namespace garvoVo.Logic.IXS.Controller
         {
             var playerIdRankDictionary = new Dictionary<Guid, int>();
 
-            int i = 0;
+            int rank = 0;
             // First() throws on an empty list; EndPhase always passes one entry per player, so
             // this needs at least one player.
             float previousPoints = points.First().Value;
@@ -345,10 +345,10 @@ namespace garvoVo.Logic.IXS.Controller
                 // scores -1, 30, 30, 45 give ranks 0, 1, 1, 2.
                 if (pair.Value > previousPoints)
                 {
-                    i++;
+                    rank++;
                 }
                 previousPoints = pair.Value;
-                playerIdRankDictionary[pair.Key] = i;
+                playerIdRankDictionary[pair.Key] = rank;
             }
             return playerIdRankDictionary;
         }
@@ -378,7 +378,7 @@ namespace garvoVo.Logic.IXS.Controller
 
         public override void RunServerAI<TMessageManager>(Game game, TMessageManager mm, IBaseAi ai)
         {
-            var ai1 = (IXSHardAI)ai;
+            var hardAI = (IXSHardAI)ai;
             var messageManager = (IIXSMessageManager)mm;
             // Takes the first awaited player flagged as AI; human players in the same set are
             // skipped.
@@ -391,16 +391,16 @@ namespace garvoVo.Logic.IXS.Controller
             switch (game.GamePhase)
             {
                 case GamePhase.ConstructionPhase:
-                    ai1.DoConstructionPhase(game, messageManager, player.Id,
+                    hardAI.DoConstructionPhase(game, messageManager, player.Id,
                         player.TilesToPlace);
                     break;
 
                 case GamePhase.SetPricePhase:
-                    ai1.DoSetPricePhase(game, messageManager, player.Id);
+                    hardAI.DoSetPricePhase(game, messageManager, player.Id);
                     break;
 
                 case GamePhase.PurchasingPhase:
-                    ai1.DoPurchasingPhase(game, messageManager, player.Id);
+                    hardAI.DoPurchasingPhase(game, messageManager, player.Id);
                     break;
                 default:
                     throw new Exception("Don't know where to start from");
@@ -420,8 +420,8 @@ namespace garvoVo.Logic.IXS.Controller
             game.Players[userId].ImageUrl = "ai_0";
             // When fewer than two humans remain, the game ends right away; a game that has already
             // ended is left alone.
-            var playerCount = game.Players.Values.Count(player => !player.IsAI);
-            if (playerCount < 2)
+            var humanCount = game.Players.Values.Count(player => !player.IsAI);
+            if (humanCount < 2)
             {
                 EndPhase(game, mm);
             }
