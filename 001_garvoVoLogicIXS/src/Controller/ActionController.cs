@@ -423,8 +423,7 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         public static int GetScoreForCompleteRegion(Player player, int regionminsize, LandscapeType regiontype, int scoreperregion) {
-            List<Region> regions = GetCompletedRegions(player, regionminsize, regiontype);
-            return regions.Count * scoreperregion;
+            return GetCompletedRegions(player, regionminsize, regiontype).Count * scoreperregion;
         }
 
         /// <summary>
@@ -748,8 +747,7 @@ namespace garvoVo.Logic.IXS.Controller {
             return numsquares;
         }
         public static int GetScorePerSquaresOnMap(Player activeplayer, IIXSMessageManager messageManager, int multiplicator) {
-            int numsquares = NumSquaresOnMap(activeplayer, messageManager);
-            return numsquares * multiplicator;
+            return NumSquaresOnMap(activeplayer, messageManager) * multiplicator;
         }
 
         private static void ExecuteEarnScorePerSquaresOnMapAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {

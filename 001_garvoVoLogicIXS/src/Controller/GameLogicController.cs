@@ -62,15 +62,13 @@ namespace garvoVo.Logic.IXS.Controller
             var additionalData = (IXSAdditionalData)game.NetworkGameInfos.AdditionalGameData;
             // Builds a fresh copy that leaves out RandomSeed, so the seed is not passed on with
             // the game data.
-            var newAdditionalData = new IXSAdditionalData
+            return new IXSAdditionalData
             {
                 Wanderer = additionalData.Wanderer,
                 ScoringTiles = additionalData.ScoringTiles,
                 AsyncAIConstruction = additionalData.AsyncAIConstruction,
                 AsyncAIPriceing = additionalData.AsyncAIPriceing
             };
-
-            return newAdditionalData;
         }
 
 
@@ -430,7 +428,7 @@ namespace garvoVo.Logic.IXS.Controller
         public override TypeSwitch CreateServerEndTurnTypeSwitch<TMessageManager>(Game game, Guid garvoVoAccountId, TMessageManager msgman)
         {
             var mm = (IIXSMessageManager)msgman;
-            var switchType = new TypeSwitch()
+            return new TypeSwitch()
                 .Case<RequestCompletePlacementSignal>(step =>
                 {
                     // The local rules run first, so a move that is not allowed throws before it is
@@ -449,8 +447,6 @@ namespace garvoVo.Logic.IXS.Controller
                     RequestSetPrice(game, garvoVoAccountId, mm, step.Prices);
                     mm.RequestSetPrice(garvoVoAccountId, step.Prices);
                 });
-
-            return switchType;
         }
 
         public override void ServerEndTurn<TMessageManager>(Game game, Guid playerId, TMessageManager messageManager)

@@ -28,8 +28,7 @@ namespace garvoVo.Logic.IXS.Controller
             }
             List<int> buildableSpaces = new List<int>();
             //spaces that are adjacent to already placed tiles
-            List<int> tilelist = player.TileList;
-            foreach (int tile in tilelist)
+            foreach (int tile in player.TileList)
             {
                 LandscapeTile landscape = game.LandscapeTiles[tile];
                 int placementLeft = (landscape.Coordinate.Y * 37 + landscape.Coordinate.X) - 1;
