@@ -67,7 +67,7 @@ namespace garvoVo.Logic.IXS.Controller {
                 foreach (var order in player.TilePlacementOrders) if (order.Key < 0) game.UnplacedTiles.Remove(order.Value);
                 // Exactly eight landscape object counters are restored, matching the eight that
                 // were saved at resolve time.
-                for (int i = 0; i < 8; i++ ) player.LandscapeObjects[i] = constructionPhaseResolveAction.OldLandscapeObjects[playerId][i];
+                for (int i = 0; i < (int) LandscapeObjectType.COUNT; i++ ) player.LandscapeObjects[i] = constructionPhaseResolveAction.OldLandscapeObjects[playerId][i];
             }
             game.GamePhase = GamePhase.ConstructionPhase;
             DoFollowupUndo(game, activeplayer, messageManager);
@@ -268,11 +268,11 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         /// <summary>
-        /// Each complete set of object types 4, 5 and 6 scores 5 points. The smallest of the three
-        /// counts limits the number of sets. Example: counts 3, 2 and 4 give 2 × 5 = 10.
+        /// Each complete set of a broch, a farm and a lighthouse scores 5 points. The smallest of
+        /// the three counts limits the number of sets. Example: counts 3, 2 and 4 give 2 × 5 = 10.
         /// </summary>
         public static int GetScoreForBrochFarmLighthouseSet(Player player) {
-            return Math.Min(Math.Min(player.LandscapeObjects[4], player.LandscapeObjects[5]), player.LandscapeObjects[6]) * 5;
+            return Math.Min(Math.Min(player.LandscapeObjects[(int) LandscapeObjectType.Broch], player.LandscapeObjects[(int) LandscapeObjectType.Farm]), player.LandscapeObjects[(int) LandscapeObjectType.Lighthouse]) * 5;
         }
 
         private static void UndoGoldToScoreEndgameAction(IXSActionBase action, Game game, Player activeplayer, IIXSMessageManager messageManager) {
@@ -577,13 +577,12 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         /// <summary>
-        /// Each water region that holds at least one object of type 2 and one of type 6 scores 3
-        /// points.
+        /// Each water region that holds at least one ship and one lighthouse scores 3 points.
         /// </summary>
         public static int GetScoreForShipLighthouseWaterArea(Player activeplayer, IIXSMessageManager messageManager) {
             int scoreToAdd = 0;
             foreach (Region region in activeplayer.Regions.Values) {
-                if (region.LandscapeType != LandscapeType.Water || region.LandscapeObjects[2] == 0 || region.LandscapeObjects[6] == 0) continue;
+                if (region.LandscapeType != LandscapeType.Water || region.LandscapeObjects[(int) LandscapeObjectType.Ship] == 0 || region.LandscapeObjects[(int) LandscapeObjectType.Lighthouse] == 0) continue;
                 scoreToAdd += 3;
                 if (messageManager != null) messageManager.DisplayEarnScoreForShipLighthouseRegion(activeplayer.Id, region.Id, 3);
             }
@@ -673,17 +672,17 @@ namespace garvoVo.Logic.IXS.Controller {
         }
 
         /// <summary>
-        /// A mountain region with brochs (object type 4) scores by how many it has: 1 broch gives 1
-        /// point, 2 give 3, and 3 or more give 6.
+        /// A mountain region with brochs scores by how many it has: 1 broch gives 1 point, 2 give 3,
+        /// and 3 or more give 6.
         /// </summary>
         public static int GetScorePerBrochsOnMountains(Player player, IIXSMessageManager messageManager) {
             int scoreToAdd = 0;
 
             foreach (Region region in player.Regions.Values) {
-                if (region.LandscapeType != LandscapeType.Mountain || region.LandscapeObjects[4] == 0) continue;
+                if (region.LandscapeType != LandscapeType.Mountain || region.LandscapeObjects[(int) LandscapeObjectType.Broch] == 0) continue;
                 int score = 1;
-                if (region.LandscapeObjects[4] == 2) score = 3;
-                if (region.LandscapeObjects[4] > 2) score = 6;
+                if (region.LandscapeObjects[(int) LandscapeObjectType.Broch] == 2) score = 3;
+                if (region.LandscapeObjects[(int) LandscapeObjectType.Broch] > 2) score = 6;
 
                 if (messageManager != null) messageManager.DisplayBrochsOnMountainsScore(player.Id, region.Id, score);
                 scoreToAdd += score;
@@ -857,8 +856,8 @@ namespace garvoVo.Logic.IXS.Controller {
                 constructionPhaseResolveAction.OldWhiskyIncome[playerkey] = player.WhiskyIncome;
                 constructionPhaseResolveAction.OldWhiskyTiles[playerkey] = new List<int>(player.WhiskyTiles);
                 constructionPhaseResolveAction.OldPlacementOrders[playerkey] = new List<KeyValuePair<int, byte>>();
-                constructionPhaseResolveAction.OldLandscapeObjects[playerkey] = new int[8];
-                for (int i = 0; i < 8; i++ ) constructionPhaseResolveAction.OldLandscapeObjects[playerkey][i] = player.LandscapeObjects[i];
+                constructionPhaseResolveAction.OldLandscapeObjects[playerkey] = new int[(int) LandscapeObjectType.COUNT];
+                for (int i = 0; i < (int) LandscapeObjectType.COUNT; i++ ) constructionPhaseResolveAction.OldLandscapeObjects[playerkey][i] = player.LandscapeObjects[i];
                 // The tile id of every placement order is collected in TilesToReset, so undo can
                 // return exactly those tiles to unplaced state.
                 foreach (var placementOrder in player.TilePlacementOrders) {

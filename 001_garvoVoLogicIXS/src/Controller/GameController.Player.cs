@@ -67,7 +67,7 @@ namespace garvoVo.Logic.IXS.Controller
             result.Regions.Add(pasture, new Region()
                 {
                     Id = pasture,
-                    LandscapeObjects = new int[8],
+                    LandscapeObjects = new int[(int)LandscapeObjectType.COUNT],
                     LandscapeType = LandscapeType.Pasture,
                     OpenEdges = 2,
                     TileIds = new List<int>() { 74 + playerindex }
@@ -76,7 +76,7 @@ namespace garvoVo.Logic.IXS.Controller
             result.Regions.Add(mountain, new Region()
             {
                 Id = mountain,
-                LandscapeObjects = new int[8],
+                LandscapeObjects = new int[(int)LandscapeObjectType.COUNT],
                 LandscapeType = LandscapeType.Mountain,
                 OpenEdges = 1,
                 TileIds = new List<int>() { 74 + playerindex }
@@ -84,7 +84,7 @@ namespace garvoVo.Logic.IXS.Controller
             result.Regions.Add(water, new Region()
             {
                 Id = water,
-                LandscapeObjects = new int[8],
+                LandscapeObjects = new int[(int)LandscapeObjectType.COUNT],
                 LandscapeType = LandscapeType.Water,
                 OpenEdges = 1,
                 TileIds = new List<int>() { 74 + playerindex }

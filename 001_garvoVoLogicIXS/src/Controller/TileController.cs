@@ -344,7 +344,7 @@ namespace garvoVo.Logic.IXS.Controller
                 if (location_tile.ConnectedToCastle) PropagateRoad(player, game, location_tile, messageManager);
 
                 List<int> objectCounts = new List<int>();
-                for (int x = 0; x < 8; x++)
+                for (int x = 0; x < (int)LandscapeObjectType.COUNT; x++)
                 {
                     objectCounts.Add(location_tile.GetAllLandscapeObjects((LandscapeObjectType)x));
                 }
@@ -408,7 +408,7 @@ namespace garvoVo.Logic.IXS.Controller
                 // region. It then gets its own region with no open edges.
                 if (location_tile.RegionIds[4] == -1)
                 {
-                    Region newreg = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[8], LandscapeType = location_tile.LandscapeTypes[4], OpenEdges = 0, TileIds = new List<int> { location_tile.Id } };
+                    Region newreg = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[(int)LandscapeObjectType.COUNT], LandscapeType = location_tile.LandscapeTypes[4], OpenEdges = 0, TileIds = new List<int> { location_tile.Id } };
                     player.Regions.Add(newreg.Id, newreg);
                     location_tile.RegionIds[4] = newreg.Id;
                 }
@@ -421,7 +421,7 @@ namespace garvoVo.Logic.IXS.Controller
                 {
                     int regionid = location_tile.RegionIds[i];
                     Region region = player.Regions[regionid];
-                    for (int x = 0; x < 8; x++)
+                    for (int x = 0; x < (int)LandscapeObjectType.COUNT; x++)
                     {
                         region.LandscapeObjects[x] += location_tile.LandscapeObjects[i][x];
                     }
@@ -451,7 +451,7 @@ namespace garvoVo.Logic.IXS.Controller
         {
             if (GetRegionId(tile, position) < 0)
             {
-                Region region = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[8], LandscapeType = GetLandscapeType(tile, position), OpenEdges = 1, TileIds = new List<int> { tile.Id } };
+                Region region = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[(int)LandscapeObjectType.COUNT], LandscapeType = GetLandscapeType(tile, position), OpenEdges = 1, TileIds = new List<int> { tile.Id } };
                 player.Regions.Add(region.Id, region);
                 int startIndex = (int)position - tile.Orientation;
                 if (startIndex < 0) startIndex += 4;
