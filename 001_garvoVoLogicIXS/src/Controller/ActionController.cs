@@ -714,11 +714,11 @@ namespace garvoVo.Logic.IXS.Controller {
         /// </summary>
         public static int GetScorePerRessources(LandscapeObjectType ressourcetype, int requamount, int scoregain, bool region, Player player, Game game, int fieldid, IIXSMessageManager messageManager) {
             if (region) {
-                if (player.Regions[game.LandscapeTiles[fieldid].RegionIds[4]].IsComplete()) {
+                if (player.Regions[game.LandscapeTiles[fieldid].RegionIds[(int) Position.Center]].IsComplete()) {
                     scoregain *= 2;
-                    if (messageManager != null) messageManager.DisplayScrollScoring(player.Id, game.LandscapeTiles[fieldid].RegionIds[4], fieldid, true);
+                    if (messageManager != null) messageManager.DisplayScrollScoring(player.Id, game.LandscapeTiles[fieldid].RegionIds[(int) Position.Center], fieldid, true);
                 } else {
-                    if (messageManager != null) messageManager.DisplayScrollScoring(player.Id, game.LandscapeTiles[fieldid].RegionIds[4], fieldid, false);
+                    if (messageManager != null) messageManager.DisplayScrollScoring(player.Id, game.LandscapeTiles[fieldid].RegionIds[(int) Position.Center], fieldid, false);
                 }
             }
             

@@ -406,11 +406,11 @@ namespace garvoVo.Logic.IXS.Controller
 
                 // The centre field (index 4) is not touched by an edge, so it may still have no
                 // region. It then gets its own region with no open edges.
-                if (location_tile.RegionIds[4] == -1)
+                if (location_tile.RegionIds[(int)Position.Center] == -1)
                 {
-                    Region newreg = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[(int)LandscapeObjectType.COUNT], LandscapeType = location_tile.LandscapeTypes[4], OpenEdges = 0, TileIds = new List<int> { location_tile.Id } };
+                    Region newreg = new Region { Id = game.NextRegionId++, LandscapeObjects = new int[(int)LandscapeObjectType.COUNT], LandscapeType = location_tile.LandscapeTypes[(int)Position.Center], OpenEdges = 0, TileIds = new List<int> { location_tile.Id } };
                     player.Regions.Add(newreg.Id, newreg);
-                    location_tile.RegionIds[4] = newreg.Id;
+                    location_tile.RegionIds[(int)Position.Center] = newreg.Id;
                 }
 
                 // Objects are added once per field, so a region covering several fields of this
@@ -479,11 +479,11 @@ namespace garvoVo.Logic.IXS.Controller
                     region.OpenEdges++;
                     hadAdjacentfield = true;
                 }
-                if (tile.LandscapeTypes[4] == region.LandscapeType)
+                if (tile.LandscapeTypes[(int)Position.Center] == region.LandscapeType)
                 {
-                    if (tile.RegionIds[4] > -1)
+                    if (tile.RegionIds[(int)Position.Center] > -1)
                         throw new Exception("Shouldn't get to a point where we have to merge regions here");
-                    tile.RegionIds[4] = region.Id;
+                    tile.RegionIds[(int)Position.Center] = region.Id;
                     hadAdjacentfield = true;
                 }
 
@@ -561,9 +561,9 @@ namespace garvoVo.Logic.IXS.Controller
                     tile.RegionIds[nextfield] = region.Id;
                     hadAdjacentfield = true;
                 }
-                if (tile.LandscapeTypes[4] == region.LandscapeType)
+                if (tile.LandscapeTypes[(int)Position.Center] == region.LandscapeType)
                 {
-                    tile.RegionIds[4] = region.Id;
+                    tile.RegionIds[(int)Position.Center] = region.Id;
                     hadAdjacentfield = true;
                 }
 
@@ -617,11 +617,11 @@ namespace garvoVo.Logic.IXS.Controller
                     tile.RegionIds[nextfield] = regionId;
                     hadAdjacentfield = true;
                 }
-                if (tile.LandscapeTypes[4] == landscapeType)
+                if (tile.LandscapeTypes[(int)Position.Center] == landscapeType)
                 {
-                    if (tile.RegionIds[4] != -1)
+                    if (tile.RegionIds[(int)Position.Center] != -1)
                         throw new Exception("Shouldn't get to a point where we have to merge regions here");
-                    tile.RegionIds[4] = regionId;
+                    tile.RegionIds[(int)Position.Center] = regionId;
                     hadAdjacentfield = true;
                 }
 

@@ -57,7 +57,7 @@ namespace garvoVo.Logic.IXS.Model
 		public bool hasCentralRegion()
 		{
 			for (int i = 0; i < 4; i++)
-				if (LandscapeTypes[i] == LandscapeTypes[4]) return false;
+				if (LandscapeTypes[i] == LandscapeTypes[(int)Position.Center]) return false;
 			return true;
 		}
 	}
