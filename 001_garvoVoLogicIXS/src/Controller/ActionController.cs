@@ -112,7 +112,7 @@ namespace garvoVo.Logic.IXS.Controller {
             }
 
             if (activeplayer != null && game.RoundDescription.EnqueuedActions.Count > 0) {
-                IXSActionBase toBeExecutedAction = game.RoundDescription.EnqueuedActions.First<IXSActionBase>();
+                IXSActionBase toBeExecutedAction = game.RoundDescription.EnqueuedActions.First();
                 game.RoundDescription.EnqueuedActions.RemoveAt(0);
                 CheckAndExecuteAction(toBeExecutedAction, game, activeplayer, messageManager);
             }
@@ -508,7 +508,7 @@ namespace garvoVo.Logic.IXS.Controller {
             // two choices maximum: first best and second best income
             int goldFirst = players[0].Gold;
             int goldSecond = players[1].Gold;
-            bool secondExist = ((players[0].Gold) != players[1].Gold);
+            bool secondExist = players[0].Gold != players[1].Gold;
 
             for (int i = 0; i < game.Players.Count; i++) {
                 if (players[i].Id != activeplayer.Id || players[i].Gold == 0) continue;
@@ -551,7 +551,7 @@ namespace garvoVo.Logic.IXS.Controller {
 
             int amountFirstPlayer = players[0].LandscapeObjects[(int) resourceType];
             int amountSecondPlayer = players[1].LandscapeObjects[(int) resourceType];
-            bool secondExist = ((players[0].LandscapeObjects[(int) resourceType]) != players[1].LandscapeObjects[(int) resourceType]);
+            bool secondExist = players[0].LandscapeObjects[(int) resourceType] != players[1].LandscapeObjects[(int) resourceType];
 
             for (int i = 0; i < game.Players.Count; i++) {
                 if (players[i].Id != activeplayer.Id || players[i].LandscapeObjects[(int) resourceType] == 0) continue;
@@ -1022,14 +1022,12 @@ namespace garvoVo.Logic.IXS.Controller {
             foreach (int removed in pricePhaseResolveAction.RemovedTiles) {
                 game.UnplacedTiles.Remove(removed);
             }
-            // Cleared here and filled again by the earlier price-setting step when that step is
-            // undone.
             game.AwaitingInputFromPlayers.Clear(); // will be filled again by next step
             DoFollowupUndo(game, activeplayer, messageManager);
         }
         #endregion
 
-        #region Purchaingphase
+        #region Purchasingphase
         /// <summary>
         /// Restores the dealt tiles, prices and tiles-to-place lists saved at resolve time, and
         /// returns to the purchasing phase.

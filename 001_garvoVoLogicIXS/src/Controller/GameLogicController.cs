@@ -289,7 +289,7 @@ namespace garvoVo.Logic.IXS.Controller
         public static void RequestSetPrice(Game game, Guid playerId, IIXSMessageManager messageManager, List<int> prices)
         {
             if (!game.AwaitingInputFromPlayers.Contains(playerId)) throw new Exception("Not expecting input from this player");
-            if (!(game.GamePhase == GamePhase.SetPricePhase)) throw new Exception("Not expecting SetPricePhase reply but " + game.GamePhase);
+            if (game.GamePhase != GamePhase.SetPricePhase) throw new Exception("Not expecting SetPricePhase reply but " + game.GamePhase);
 
             ActionController.CheckAndExecuteAction(new SetTileValuesAction { Prices = prices },
             game, game.Players[playerId], messageManager);
@@ -298,7 +298,7 @@ namespace garvoVo.Logic.IXS.Controller
         public static void RequestPurchase(Game game, Guid playerId, IIXSMessageManager messageManager, Guid fromPlayer, int tileIndex)
         {
             if (!game.AwaitingInputFromPlayers.Contains(playerId)) throw new Exception("Not expecting input from this player: " + playerId);
-            if (!(game.GamePhase == GamePhase.PurchasingPhase)) throw new Exception("Not expecting PurchasingPhase reply but " + game.GamePhase);
+            if (game.GamePhase != GamePhase.PurchasingPhase) throw new Exception("Not expecting PurchasingPhase reply but " + game.GamePhase);
             // Purchase choices fill in the pending PurchasingPhaseAction and complete it, rather
             // than starting a new action.
             if (!(game.RoundDescription.ActionToComplete is PurchasingPhaseAction action)) throw new Exception("No purchasing phase action to complete");
@@ -311,7 +311,7 @@ namespace garvoVo.Logic.IXS.Controller
         public static void RequestPlaceTile(Game game, Guid playerId, IIXSMessageManager messageManager, int tileId, int xPos, int yPos, int orientation)
         {
             if (!game.AwaitingInputFromPlayers.Contains(playerId)) throw new Exception("Not expecting input from this player");
-            if (!(game.GamePhase == GamePhase.ConstructionPhase)) throw new Exception("Not expecting ConstructionPhase reply but " + game.GamePhase);
+            if (game.GamePhase != GamePhase.ConstructionPhase) throw new Exception("Not expecting ConstructionPhase reply but " + game.GamePhase);
 
             ActionController.CheckAndExecuteAction(new PlaceTileAction
             { TileId = tileId, XPos = xPos, YPos = yPos, Orientation = orientation },
@@ -381,7 +381,7 @@ namespace garvoVo.Logic.IXS.Controller
             // Takes the first awaited player flagged as AI; human players in the same set are
             // skipped.
             var playerId = game.AwaitingInputFromPlayers.FirstOrDefault(guid => game.Players[guid].IsAI);
-            if (playerId == default(Guid))
+            if (playerId == Guid.Empty)
             {
                 throw new Exception("No AI Player found, but RunServerAI called.");
             }
