@@ -46,8 +46,8 @@ namespace garvoVo.Logic.IXS.Messages{
 		    GameLogicController.AITakeOver(Game, playerId, this);
 		}
 
-	    private void RequestSurrender(Guid stepSurrenderId) {
-	        GameLogicController.Surrender(Game, stepSurrenderId, this);
+	    private void RequestSurrender(Guid surrenderId) {
+	        GameLogicController.Surrender(Game, surrenderId, this);
 	    }
 
 	    /// <summary>

@@ -33,9 +33,9 @@ namespace garvoVo.Logic.IXS.Model
 			TotalScrollScores = new Dictionary<Guid, float>(copy.TotalScrollScores);
 
 			ScoreStats = new Dictionary<int, ScoreStat>();
-			foreach (var key in copy.ScoreStats)
+			foreach (var pair in copy.ScoreStats)
 			{
-				ScoreStats[key.Key] = new ScoreStat(key.Value);
+				ScoreStats[pair.Key] = new ScoreStat(pair.Value);
 			}
 		}
 	}
