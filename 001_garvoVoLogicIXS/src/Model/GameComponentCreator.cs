@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using garvoVo.BaseLogic.Tools;
 using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model.Actions;
+using garvoVo.Logic.IXS.Model.TransportData;
 
 namespace garvoVo.Logic.IXS.Model
 {
@@ -158,22 +159,22 @@ namespace garvoVo.Logic.IXS.Model
 			{
 				IXSActionBase action = ids[i] switch
 				{
-					0 => new EarnScorePerSquaresOnMapAction { Score = 2 },
-					1 => new EarnScoreForCompletedRegionAction { MinSize = 0, LandscapeType = LandscapeType.None, Score = 1 },
-					2 => new EarnScorePerRessourcesAction { RessourceType = LandscapeObjectType.Sheep, RequiredRessourceAmount = 1, GainedScore = 1, Region = false },
-					3 => new EarnScoreForCompletedRegionAction { MinSize = 3, LandscapeType = LandscapeType.None, Score = 3 },
-					4 => new EarnScorePerBrochsOnMountainsAction(),
-					5 => new EarnScoreForBrochFarmLighthouseSetAction(),
-					6 => new EarnScoreForMostRessourcesAction { RessourceType = LandscapeObjectType.Whisky, FirstScore = 5, SecondScore = 2 },
-					7 => new EarnScoreForMostRessourcesAction { RessourceType = LandscapeObjectType.Ship, FirstScore = 5, SecondScore = 2 },
-					8 => new EarnScoreForAnimalsNextToFarmsAction(),
-					9 => new EarnScoreForMostIncomeAction(),
-					10 => new EarnScoreForCattleOnCastleRoadAction(),
-					11 => new EarnScoreForShipLighthouseWaterAreaAction(),
-					12 => new EarnScoreForCastleRoadTileAction(),
-					13 => new EarnScoreForVerticalLinesAction(),
-					14 => new EarnScoreForLargestWaterAreaTileAction(),
-					15 => new EarnScoreForCompletedRegionAction { MinSize = 0, LandscapeType = LandscapeType.Mountain, Score = 2 },
+					(int)ScoringType.ChildsCompetition => new EarnScorePerSquaresOnMapAction { Score = 2 },
+					(int)ScoringType.CrosswordCompetition => new EarnScoreForCompletedRegionAction { MinSize = 0, LandscapeType = LandscapeType.None, Score = 1 },
+					(int)ScoringType.ShepherdsCompetition => new EarnScorePerRessourcesAction { RessourceType = LandscapeObjectType.Sheep, RequiredRessourceAmount = 1, GainedScore = 1, Region = false },
+					(int)ScoringType.MemoryCompetition => new EarnScoreForCompletedRegionAction { MinSize = 3, LandscapeType = LandscapeType.None, Score = 3 },
+					(int)ScoringType.ThinkingSportCompetition => new EarnScorePerBrochsOnMountainsAction(),
+					(int)ScoringType.EconomicSportCompetition => new EarnScoreForBrochFarmLighthouseSetAction(),
+					(int)ScoringType.ModernOlympicWhiKoCouncil => new EarnScoreForMostRessourcesAction { RessourceType = LandscapeObjectType.Whisky, FirstScore = 5, SecondScore = 2 },
+					(int)ScoringType.ModernOlympicSailorsCouncil => new EarnScoreForMostRessourcesAction { RessourceType = LandscapeObjectType.Ship, FirstScore = 5, SecondScore = 2 },
+					(int)ScoringType.ModernOlympicFarmerCouncil => new EarnScoreForAnimalsNextToFarmsAction(),
+					(int)ScoringType.ModernOlympicPrimeElephants => new EarnScoreForMostIncomeAction(),
+					(int)ScoringType.ModernOlympicGermanCouncil => new EarnScoreForCattleOnCastleRoadAction(),
+					(int)ScoringType.ModernOlympicAlbertaCouncil => new EarnScoreForShipLighthouseWaterAreaAction(),
+					(int)ScoringType.ModernOlympicIndianaCouncil => new EarnScoreForCastleRoadTileAction(),
+					(int)ScoringType.ModernOlympicKievCouncil => new EarnScoreForVerticalLinesAction(),
+					(int)ScoringType.RogueTraders => new EarnScoreForLargestWaterAreaTileAction(),
+					(int)ScoringType.GreenPioneers => new EarnScoreForCompletedRegionAction { MinSize = 0, LandscapeType = LandscapeType.Mountain, Score = 2 },
 					_ => throw new ArgumentOutOfRangeException(nameof(scoringTiles), ids[i], "Unknown scoring card")
 				};
 				scorings.Add(new RoundScoring { Index = i, Id = ids[i], Action = action });
@@ -188,22 +189,22 @@ namespace garvoVo.Logic.IXS.Model
 		{
 			return roundScoringId switch
 			{
-				0 => ActionController.GetScorePerSquaresOnMap(p, null, 2),
-				1 => ActionController.GetScoreForCompleteRegion(p, 0, LandscapeType.None, 1),
-				2 => ActionController.GetScorePerRessources(LandscapeObjectType.Sheep, 1, 1, false, p, g, 0, null),
-				3 => ActionController.GetScoreForCompleteRegion(p, 3, LandscapeType.None, 3),
-				4 => ActionController.GetScorePerBrochsOnMountains(p, null),
-				5 => ActionController.GetScoreForBrochFarmLighthouseSet(p),
-				6 => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Whisky, g, null),
-				7 => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Ship, g, null),
-				8 => ActionController.GetScoreForAnimalsNextToFarms(p, g, null),
-				9 => ActionController.GetScoreForMostIncome(g, p, null),
-				10 => ActionController.GetScoreForCattleOnCastleRoad(g, p, null),
-				11 => ActionController.GetScoreForShipLighthouseWaterArea(p, null),
-				12 => ActionController.GetScoreForCastleRoadTile(g, p, null),
-				13 => ActionController.GetScoreForVerticalLines(g, p, null),
-				14 => ActionController.GetScoreForLargestWaterAreaTile(p, null),
-				15 => ActionController.GetScoreForCompleteRegion(p, 0, LandscapeType.Mountain, 2),
+				(int)ScoringType.ChildsCompetition => ActionController.GetScorePerSquaresOnMap(p, null, 2),
+				(int)ScoringType.CrosswordCompetition => ActionController.GetScoreForCompleteRegion(p, 0, LandscapeType.None, 1),
+				(int)ScoringType.ShepherdsCompetition => ActionController.GetScorePerRessources(LandscapeObjectType.Sheep, 1, 1, false, p, g, 0, null),
+				(int)ScoringType.MemoryCompetition => ActionController.GetScoreForCompleteRegion(p, 3, LandscapeType.None, 3),
+				(int)ScoringType.ThinkingSportCompetition => ActionController.GetScorePerBrochsOnMountains(p, null),
+				(int)ScoringType.EconomicSportCompetition => ActionController.GetScoreForBrochFarmLighthouseSet(p),
+				(int)ScoringType.ModernOlympicWhiKoCouncil => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Whisky, g, null),
+				(int)ScoringType.ModernOlympicSailorsCouncil => ActionController.GetScoreForMostRessources(p, LandscapeObjectType.Ship, g, null),
+				(int)ScoringType.ModernOlympicFarmerCouncil => ActionController.GetScoreForAnimalsNextToFarms(p, g, null),
+				(int)ScoringType.ModernOlympicPrimeElephants => ActionController.GetScoreForMostIncome(g, p, null),
+				(int)ScoringType.ModernOlympicGermanCouncil => ActionController.GetScoreForCattleOnCastleRoad(g, p, null),
+				(int)ScoringType.ModernOlympicAlbertaCouncil => ActionController.GetScoreForShipLighthouseWaterArea(p, null),
+				(int)ScoringType.ModernOlympicIndianaCouncil => ActionController.GetScoreForCastleRoadTile(g, p, null),
+				(int)ScoringType.ModernOlympicKievCouncil => ActionController.GetScoreForVerticalLines(g, p, null),
+				(int)ScoringType.RogueTraders => ActionController.GetScoreForLargestWaterAreaTile(p, null),
+				(int)ScoringType.GreenPioneers => ActionController.GetScoreForCompleteRegion(p, 0, LandscapeType.Mountain, 2),
 				_ => throw new ArgumentOutOfRangeException(nameof(roundScoringId), roundScoringId, "Unknown scoring card")
 			};
 		}
