@@ -60,8 +60,7 @@ namespace garvoVo.Logic.IXS.Model
 
 		/// <summary>
 		/// Every tile, list[i].Id == i, unplaced and unrotated, with the starting region ids that
-		/// undo also rebuilds. Castles are connected to themselves. What the wanderer option
-		/// changes is not known; it is ignored.
+		/// undo also rebuilds. Castles are connected to themselves.
 		/// </summary>
 		public static List<LandscapeTile> CreateAllTiles(bool wanderer)
 		{

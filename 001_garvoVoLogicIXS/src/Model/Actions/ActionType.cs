@@ -42,10 +42,6 @@ namespace garvoVo.Logic.IXS.Model.Actions
 
         //Special Actions
         StartGame,
-        /// <summary>
-        /// The members from here down are engine steps and phase resolutions rather than tile
-        /// abilities.
-        /// </summary>
         Continue,
         EarnScoreForMostIncome,
 
@@ -53,6 +49,10 @@ namespace garvoVo.Logic.IXS.Model.Actions
         EarnScorePerWandererDistanceToCastle,
         EarnScorePerRowAndColumnWithBroch,
         EarnScorePerRowWithDoubleSymbols,
+        /// <summary>
+        /// The members from here down are engine steps and phase resolutions rather than tile
+        /// abilities.
+        /// </summary>
         IncomePhase,
         SetPricePhase,
         PricePhaseResolve,

@@ -6,7 +6,7 @@ namespace garvoVo.Logic.IXS.Model.Actions
 	public class EarnScorePerBridgeOnAdvancementSheet : IXSActionBase
 	{
 		/// <summary>
-		/// Class name differs from the file name; its type is EarnScorePerBridgeOnAdvancement.
+		/// Earns score per bridge on the advancement sheet. Carries no state beyond the base action.
 		/// </summary>
 		public EarnScorePerBridgeOnAdvancementSheet()
 		{
