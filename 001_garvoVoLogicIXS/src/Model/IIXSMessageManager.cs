@@ -17,23 +17,23 @@ namespace garvoVo.Logic.IXS.Model
     public interface IIXSMessageManager : IMessageManagerBase
     {
         /// <summary>
-        ///   Displaay message that selected player is playing automatically now.
+        ///   Display message that selected player is playing automatically now.
         /// </summary>
         /// <param name="userId"> </param>
         void DisplayAITakeOver(Guid userId);
 
         /// <summary>
-        ///   Displau, that player playerId has placed a tile
+        ///   Display, that player playerId has placed a tile
         /// </summary>
         /// <param name="playerId"> Id of player </param>
         /// <param name="tileId"> Id of tile </param>
-        /// <param name="xPos"> x _position of tile </param>
-        /// <param name="yPos"> y _position of tile </param>
+        /// <param name="xPos"> x position of tile </param>
+        /// <param name="yPos"> y position of tile </param>
         /// <param name="orientation"> Orientation of tile </param>
         void DisplayPlacedTile(Guid playerId, int tileId, int xPos, int yPos, int orientation);
 
         /// <summary>
-        ///   Displau Victory by playerId
+        ///   Display Victory by playerId
         /// </summary>
         void DisplayVictory(List<Guid> scoreorder);
 
@@ -50,13 +50,13 @@ namespace garvoVo.Logic.IXS.Model
         /// <summary>
         /// Displays that the player has started a new round
         /// </summary>
-        /// <param name="playerId">The playerId whos turn has started</param>
+        /// <param name="playerId">The playerId whose turn has started</param>
         /// <param name="round">The round</param>
         /// <param name="phase">The name of the phase</param>
         void DisplayFocusPlayer(Guid playerId, int round, GamePhase phase);
 
         /// <summary>
-        ///   Display fopr a player the income
+        ///   Display for a player the income
         /// </summary>
         /// <param name="playerId"> Player which income was get </param>
         /// <param name="byamount"> Amount the income was increased by </param>
@@ -92,7 +92,7 @@ namespace garvoVo.Logic.IXS.Model
         void DisplayTileConnectedByRoadToCastle(Guid playerId, int tileId, int coordinateX, int coordinateY);
 
         /// <summary>
-        ///   Playew all landscapeobjects that are new
+        ///   Display all landscapeobjects that are new
         /// </summary>
         void DisplayAddedLandscapeObjects(Guid playerId, List<int> newObjects);
 
@@ -102,7 +102,7 @@ namespace garvoVo.Logic.IXS.Model
         void DisplayCompletedRegion(Guid playerId, int regionid);
 
         /// <summary>
-        ///   Dispaly evaluating a landscapecard
+        ///   Display evaluating a landscapecard
         /// </summary>
         void DisplayEvaluatingScoringCard(int scoringcardIndex);
 
@@ -186,14 +186,14 @@ namespace garvoVo.Logic.IXS.Model
         /// </summary>
         /// <param name="playerId">The player for which the score is for</param>
         /// <param name="tileId">The tile id for which the player gets the score</param>
-        /// <param name="score">THe score for this event</param>
+        /// <param name="score">The score for this event</param>
         void DisplayCattleOnCastleRoadScore(Guid playerId, int tileId, int score);
 
         /// <summary>
         /// Display scoring for a ship lighthouse on same water region
         /// </summary>
         /// <param name="playerId">The id of the player</param>
-        /// <param name="regionId">The is of the water region</param>
+        /// <param name="regionId">The id of the water region</param>
         /// <param name="score">The score for this event</param>
         void DisplayEarnScoreForShipLighthouseRegion(Guid playerId, int regionId, int score);
 
@@ -205,7 +205,7 @@ namespace garvoVo.Logic.IXS.Model
         void DisplayScoreForVerticalLine(Guid playerId, List<int> tileIds, int score);
 
         /// <summary>
-        /// Displays the largest see scorinig
+        /// Displays the largest sea scoring
         /// </summary>
         /// <param name="playerId">The id of the player</param>
         /// <param name="regionId">The id of the region</param>
@@ -226,7 +226,7 @@ namespace garvoVo.Logic.IXS.Model
         void DisplayAIThinking(string message);
 
         /// <summary>
-        /// Displays that a tile has been discard because it has been impossible
+        /// Displays that a tile has been discarded because it has been impossible
         /// to place it
         /// </summary>
         /// <param name="playerId">The Id of the player this is for</param>
