@@ -37,18 +37,18 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		{
 			animator.SetBool("Animating", false);
 		}
-		foreach (Animator animator2 in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
+		foreach (Animator animator in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
 		{
-			animator2.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
 		this.GardnerAnimator.SetBool("Animating", false);
-		foreach (Animator animator3 in this.NurseryPlantsAnimators)
+		foreach (Animator animator in this.NurseryPlantsAnimators)
 		{
-			animator3.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
-		foreach (Animator animator4 in this.NurseryFuturePlantsAnimators)
+		foreach (Animator animator in this.NurseryFuturePlantsAnimators)
 		{
-			animator4.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
 		this.CatTokenAnimator.SetBool("Animating", false);
 		this.FlowerPotTokenAnimator.SetBool("Animating", false);
@@ -60,7 +60,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	/// The block parameter is stored inverted, so a Show call with block false makes Clicked ignore
 	/// clicks on the overlay until the next Show.
 	/// </summary>
-	public void Show(int tutorialstep, int totalsteps, bool block, bool michael, int startstep = 0, string possuufix = "")
+	public void Show(int tutorialstep, int totalsteps, bool block, bool michael, int startstep = 0, string positionSuffix = "")
 	{
 		this.block = !block;
 		this.ExitButton.SetActive(true);
@@ -88,9 +88,9 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 			this.Shown = true;
 			// Passing "Hidden" fills in the text and marks the overlay as shown but leaves it off
 			// screen.
-			if (possuufix != "Hidden")
+			if (positionSuffix != "Hidden")
 			{
-				this.tweener.StartTransition("Enter" + possuufix, null);
+				this.tweener.StartTransition("Enter" + positionSuffix, null);
 			}
 		});
 	}
@@ -157,9 +157,9 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		{
 			animator.SetBool("Animating", true);
 		}
-		foreach (Animator animator2 in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
+		foreach (Animator animator in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
 		{
-			animator2.SetBool("Animating", true);
+			animator.SetBool("Animating", true);
 		}
 		// Only the child objects should pulse here. GetComponentsInChildren also returns the two
 		// field animators themselves, so they are switched off again after the loops.
