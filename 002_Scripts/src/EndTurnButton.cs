@@ -45,8 +45,6 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
     /// </summary>
     private int purchaseTileID;
 
-    private static Action alr;
-
     /// <summary>
     /// <para>Property for the <c>Active</c> flag.</para>
     /// </summary>

@@ -332,6 +332,4 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	private bool block;
 
 	private int currentstep;
-
-	private static Action aok;
 }
