@@ -23,7 +23,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
     private Guid currentPlayer;
 
     /// <summary>
-    /// <para>Refence to this own button component.</para>
+    /// <para>Reference to this button's own component.</para>
     /// </summary>
     [SerializeField]
     private Button button;
@@ -101,7 +101,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
 
 
     /// <summary>
-    /// <para>This method is triggered when the player clicks the EndTurn button via UnityUA.</para>
+    /// <para>This method is triggered by the button's onClick when the player clicks the EndTurn button.</para>
     /// <para>It depends on the game phase.</para>
     /// </summary>
     public void EndTurn() {
