@@ -292,14 +292,14 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         int y = (int)tilePosition.y * -1 + 18;
         legalOrientations = new List<int>();
 
-        bool tileLegalOrientationSet = false; //Temporary to save the original orientation in case we decide not to place it.
+        bool hasPlacementOrder = false; //Temporary to save the original orientation in case we decide not to place it.
         int originalOrientation = 0;
         //Var is used to store the old orientation in case we pick the tile off the temporary orientation.
-        for (int tiles = player.TilePlacementOrders.Count - 1; tiles >= 0; tiles--)
+        for (int i = player.TilePlacementOrders.Count - 1; i >= 0; i--)
         {
-            if (player.TilePlacementOrders[tiles].Value == (byte)draggedObject.TileID)
+            if (player.TilePlacementOrders[i].Value == (byte)draggedObject.TileID)
             {
-                tileLegalOrientationSet = true;
+                hasPlacementOrder = true;
                 originalOrientation = gameData.Data.LandscapeTiles[draggedObject.TileID].Orientation;
             }
         }
@@ -313,7 +313,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         }
 
         //This restores the old orientation. Note this should not be removed, else it will changed whenever we do a check for legalorientation.
-        if (tileLegalOrientationSet)
+        if (hasPlacementOrder)
         {
             gameData.Data.LandscapeTiles[draggedObject.TileID].Orientation = originalOrientation;
         }
