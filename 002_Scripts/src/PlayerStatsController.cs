@@ -79,7 +79,7 @@ public class PlayerStatsController : MonoBehaviour
     /// <summary>
     /// True while the score board is open. AddScoreToBoard ignores scores while it is false.
     /// </summary>
-    private bool setup = false;
+    private bool scoreBoardOpen = false;
 
     public Promise SetupScoreBoard(int round)
     {
@@ -180,7 +180,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         // The board width grows by 27 for each active card, so 74 + 2 * 27 = 128 for two cards.
         Go.to(scoreBoard, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", new Vector2(74 + activeScoring.Count * 27, 40)));
 
-        setup = true;
+        scoreBoardOpen = true;
 
         // Resolves after twice the slide duration, which gives the board time to finish opening
         // before callers continue.
@@ -194,7 +194,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void AddScoreToBoard(int score)
     {
-        if (setup && !zfMonoBehaviourSingleton<ScoringController>.Instance.scrollScoring)
+        if (scoreBoardOpen && !zfMonoBehaviourSingleton<ScoringController>.Instance.scrollScoring)
         {
             int round = zfMonoBehaviourSingleton<ScoringController>.Instance.GetRound();
             int scoringCard = zfMonoBehaviourSingleton<ScoringController>.Instance.GetHighlightedScoringCard();
@@ -210,7 +210,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuSlide");
         Go.to(scoreBoard, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 20).onComplete((a) =>
         {
-            setup = false;
+            scoreBoardOpen = false;
         }));
     }
 
@@ -219,7 +219,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         var def = new Deferred();
         // Closing for the badge stops further score entries at once, without waiting for the tween
         // to finish.
-        setup = false;
+        scoreBoardOpen = false;
 
         //Sets colour
         if (rank == 1)
