@@ -87,11 +87,11 @@ public class TileShopController : MonoBehaviour
             {                
                 tileBuffer.Add(tileID);
             }
-            foreach (KeyValuePair<int, byte> placedTiles in player.TilePlacementOrders)
+            foreach (KeyValuePair<int, byte> order in player.TilePlacementOrders)
             {
-                if (!tileBuffer.Contains((int)placedTiles.Value))
+                if (!tileBuffer.Contains((int)order.Value))
                 {
-                    tileBuffer.Add((int)placedTiles.Value);
+                    tileBuffer.Add((int)order.Value);
                 }
             }
         }
