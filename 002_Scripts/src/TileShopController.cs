@@ -89,9 +89,9 @@ public class TileShopController : MonoBehaviour
             }
             foreach (KeyValuePair<int, byte> order in player.TilePlacementOrders)
             {
-                if (!tileBuffer.Contains((int)order.Value))
+                if (!tileBuffer.Contains(order.Value))
                 {
-                    tileBuffer.Add((int)order.Value);
+                    tileBuffer.Add(order.Value);
                 }
             }
         }
