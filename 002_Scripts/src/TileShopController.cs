@@ -205,14 +205,12 @@ public class TileShopController : MonoBehaviour
 
     public GameObject GetTile(int tileId)
     {
-        string s = string.Empty;
         for (int i = 0; i < tiles.Length; i++)
         {
             if (tiles[i].TileIndex == tileId)
             {
                 return tiles[i].GetTile();
             }
-            s += tiles[i].TileIndex + ", ";
         }
         return null;
     }
