@@ -386,15 +386,15 @@ public class MessageManager : zfMonoBehaviourSingleton<MessageManager>, IIXSMess
             message.GameId = game.Id;
             lock (saved)
             {
-                if (!saved.TryGetValue(playerId, out var turn))
+                if (!saved.TryGetValue(playerId, out var requests))
                 {
-                    saved[playerId] = turn = new List<garvoVoMessageBase>();
+                    saved[playerId] = requests = new List<garvoVoMessageBase>();
                 }
-                turn.Add(message);
+                requests.Add(message);
                 if (message is NotifyEndTurnMessage)
                 {
-                    File.AppendAllLines(SavePath(game.Id), turn.Select(m => JsonConvert.SerializeObject(m, typeof(garvoVoMessageBase), SaveFormat)));
-                    turn.Clear();
+                    File.AppendAllLines(SavePath(game.Id), requests.Select(m => JsonConvert.SerializeObject(m, typeof(garvoVoMessageBase), SaveFormat)));
+                    requests.Clear();
                 }
             }
         }
