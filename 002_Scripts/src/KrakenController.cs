@@ -28,8 +28,8 @@ public class KrakenController : zfMonoBehaviourSingleton<KrakenController>
 	{
 		if (this.idle)
 		{
-			RectTransform component = base.GetComponent<RectTransform>();
-			if ((component.anchoredPosition - position).magnitude < this.minRange)
+			RectTransform rect = base.GetComponent<RectTransform>();
+			if ((rect.anchoredPosition - position).magnitude < this.minRange)
 			{
 				this.idle = false;
 			}
