@@ -496,7 +496,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
             return;
 
         // During the tutorial, only steps 6 and 7 allow switching maps.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 6 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 7)
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 6 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 7)
             return;
 
         bool switchMap = false;
@@ -518,7 +518,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
         if (switchMap)
         {
-            if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0)
+            if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial)
             {
                 if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 6 || zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 7)
                     zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
