@@ -25,7 +25,7 @@ public class PlayerStatsController : MonoBehaviour
     private bool loadedImage = false;
     private Deferred animDef;
 
-    private garvoVo.Logic.IXS.Model.Player player;
+    private Player player;
 
     private bool animating = false;
     public bool Interactable { get; set; }
@@ -410,7 +410,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
             AddScoreToBoard(score);
     }
 
-    public void Setup(garvoVo.Logic.IXS.Model.Player player, bool setup)
+    public void Setup(Player player, bool setup)
     {
         if (setup)
         {

@@ -306,7 +306,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
 
         for (int i = 0; i < 4; i++)
         {
-            if (garvoVo.Logic.IXS.Controller.TileController.PlacePiece(gameData.Data, player, draggedObject.TileID, x, y, i, true))
+            if (TileController.PlacePiece(gameData.Data, player, draggedObject.TileID, x, y, i, true))
             {
                 legalOrientations.Add(i);
             }

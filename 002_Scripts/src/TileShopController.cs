@@ -73,7 +73,7 @@ public class TileShopController : MonoBehaviour
         shopTween.StartTransition("Exit");
     }
 
-    public void Setup(garvoVo.Logic.IXS.Model.Player player, bool instantUpdate)
+    public void Setup(Player player, bool instantUpdate)
     {
         int tileBuy = 0;
         GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
@@ -148,7 +148,7 @@ public class TileShopController : MonoBehaviour
     /// Resolves when the last slot's marker finishes, on the assumption that all slots share the
     /// same tween duration.
     /// </summary>
-    public Promise ShowPricing(garvoVo.Logic.IXS.Model.Player player, bool instantUpdate)
+    public Promise ShowPricing(Player player, bool instantUpdate)
     {
         Deferred def = new Deferred();
 
