@@ -23,7 +23,7 @@ public class EndGameHistory : MonoBehaviour {
     /// the recorded rounds, the last recorded round is used.</para>
     /// </summary>
     public float Setup(int round) {
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Falls back to the last recorded round when the index is past the end; an empty
         // RoundStats list still throws.

@@ -116,7 +116,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
 
         MonoBehaviourSingleton<SoundManager>.Instance.Play("EndTurnButton");
 
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Hide action prompt in any case
         zfMonoBehaviourSingleton<ActionPromptController>.Instance.HideActionPrompt();

@@ -36,7 +36,7 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
         // A stored value of 3 marks that rating was already requested, so the button stays hidden.
         RateButton.gameObject.SetActive(PlayerPrefs.GetInt("ShowRate", 1) != 3);        
 
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Keeping a replay is offered only for multiplayer games; QuitClicked reads this active
         // state.
@@ -61,7 +61,7 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
 
     public void QuitClicked() {
         zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.End_Reason = "match_completed";
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // CLEAN UP        
         // --------------------
@@ -70,11 +70,11 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
         if (gd.Data.MetaGameInfos.GameType == GameType.MultiplayerAsynchrounous || gd.Data.MetaGameInfos.GameType == GameType.MultiplayerSynchrounous) {
             // Multiplayer games are archived on the server and dropped from the local game list.
             MessageManager.GameHub.ArchiveGame(new GuidSignal(gd.Data.Id));
-            zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
+            GameHolder.Instance.Games.Remove(gd.Data.Id);
         }
 
         if (gd.Data.MetaGameInfos.GameType == GameType.SinglePlayerHotseat) {
-            zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
+            GameHolder.Instance.Games.Remove(gd.Data.Id);
             var path = Application.persistentDataPath + "/games/";
             // Hotseat games are kept as local files, so the saved file is deleted as well, if any.
             if (File.Exists(path + gd.Data.Id + ".gam"))

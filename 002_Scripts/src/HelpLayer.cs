@@ -52,7 +52,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 
     public void ShowHelp()
     {
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Exactly one panel matches the current phase; any other phase shows none.
         pricingHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);

@@ -16,11 +16,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
 
     public void Setup()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         playerShopDict = new Dictionary<Guid, TileShopController>();
         int count = 0;
@@ -45,11 +41,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void UpdateShops(bool instantUpdate)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         // The local player gets no slot, so positions are needed for one fewer than the player
         // count.
@@ -79,11 +71,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void ShowShops()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         Vector2[] positions = GetPositions(game.Data.PlayerOrder.Count - 1);
 
@@ -154,11 +142,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void SetShopPositions()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         Vector2[] positions = GetPositions(game.Data.PlayerOrder.Count - 1);
 

@@ -84,9 +84,7 @@ public class PlayerStatsController : MonoBehaviour
     public Promise SetupScoreBoard(int round)
     {
         var def = new Deferred();
-        var game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        var game = GameHolder.Instance.GetCurrentGameData();
 
         var activeScoring = new List<string>();
 
@@ -300,9 +298,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
     /// </summary>
     private int GetScoreCardIndex(int scoringCard, int round)
     {
-        var game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        var game = GameHolder.Instance.GetCurrentGameData();
 
         var activeScoring = new List<int>();
 
@@ -500,9 +496,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
             return;
 
         bool switchMap = false;
-        var g = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        var g = GameHolder.Instance.GetCurrentGameData();
         // Tiles on hand are returned before the view leaves the shopping map.
         if (g.Data.GamePhase == GamePhase.PurchasingPhase)
         {

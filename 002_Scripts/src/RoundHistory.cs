@@ -32,7 +32,7 @@ public class RoundHistory : MonoBehaviour {
         // Rounds are stored zero-based and shown one-based.
         roundIndex.text = (round + 1) + string.Empty;
 
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData(); 
+        var gd = GameHolder.Instance.GetCurrentGameData(); 
 
         // Unlike EndGameHistory, this has no fallback, so the round must exist.
         var roundStat = gd.Data.RoundStats[round];

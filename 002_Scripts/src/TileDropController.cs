@@ -197,7 +197,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         {
             return;
         }
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
@@ -255,7 +255,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
@@ -284,7 +284,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     /// </summary>
     public bool SetLegalOrientations(TileDragController draggedObject)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         Player player = gameData.Data.Players[draggedObject.PlayerID];
         // Converts slot coordinates to board indices. The board is offset by 18 and y is flipped,
         // e.g. slot (0,-1) gives (18,19).
@@ -328,7 +328,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;

@@ -76,7 +76,7 @@ public class TileShopController : MonoBehaviour
     public void Setup(Player player, bool instantUpdate)
     {
         int tileBuy = 0;
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         List<int> tileBuffer = new List<int>();
 
         if (gameData.Data.GamePhase == GamePhase.ConstructionPhase)
@@ -245,7 +245,7 @@ public class TileShopController : MonoBehaviour
 
     public void SetupPurchase(bool purchase, Guid playerId)
     {
-        int gold = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData().Data.Players[playerId].Gold;
+        int gold = GameHolder.Instance.GetCurrentGameData().Data.Players[playerId].Gold;
         for (int i = 0; i < tiles.Length; i++)
         {
             // A slot is buyable only if purchasing is on and gold covers its price; an equal

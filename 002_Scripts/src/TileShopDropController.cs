@@ -22,7 +22,7 @@ public class TileShopDropController : MonoBehaviour, IDropHandler
         {
             return;
         }
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.PurchasingPhase)
         {
             return;
