@@ -75,7 +75,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         // The toggle sound plays and the pulse starts only on a real off-to-on change, so repeated
         // activation stays silent and runs one pulse.
         bool wasActive = Active;
-        if (!Active) MonoBehaviourSingleton<SoundManager>.Instance.Play("Toggle");
+        if (!Active) SoundManager.Instance.Play("Toggle");
 
         Active = true;
 
@@ -92,7 +92,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
     /// </summary>
     public void Deactivate() {
         // Plays only on an on-to-off change, so repeated deactivation stays silent.
-        if (Active) MonoBehaviourSingleton<SoundManager>.Instance.Play("Toggle");
+        if (Active) SoundManager.Instance.Play("Toggle");
 
         Active = false;
 
@@ -112,38 +112,38 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         if (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.Idle) return;
 
         // Reset action prompt marker
-        zfMonoBehaviourSingleton<CommerceController>.Instance.SetActiveMarker(false);
+        CommerceController.Instance.SetActiveMarker(false);
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("EndTurnButton");
+        SoundManager.Instance.Play("EndTurnButton");
 
         var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Hide action prompt in any case
-        zfMonoBehaviourSingleton<ActionPromptController>.Instance.HideActionPrompt();
+        ActionPromptController.Instance.HideActionPrompt();
 
         // Only actually do something if the player is actually in the correct phase and his action is finished
         if (gd.Data.GamePhase == GamePhase.SetPricePhase) {
             // In tutorial mode players don't actually want to gain/lose money, so cancel this action and go to next tutorial step
-            if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial) {
+            if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial) {
                 // Only tutorial step 13 may end a pricing turn; every other tutorial step ignores
                 // the click and, by returning here, also leaves the button active.
-                if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 13) {
+                if (MainGameScreenManager.Instance.TutorialStep == 13) {
                     Run.After(0.5f, () => {
-                        zfMonoBehaviourSingleton<CommerceController>.Instance.Hide();
-                        zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
+                        CommerceController.Instance.Hide();
+                        TutorialHelper.Instance.AdvanceTutorial(false);
                     });
                 } else {
                     return;
                 }
             } else {
                 if (pricing) {
-                    zfMonoBehaviourSingleton<CommerceController>.Instance.ConfirmPricing();
+                    CommerceController.Instance.ConfirmPricing();
 
                     pricing = false;
                 }
 
-                MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
-                zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);
+                SoundManager.Instance.Play("TurnEnd");
+                MessageManager.Instance.RequestEndTurn(currentPlayer);
             }
 
         } else if (gd.Data.GamePhase == GamePhase.PurchasingPhase) {
@@ -156,26 +156,26 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
                     TileDragController.draggedObject.Purchase().Done(() => {
 
                         /*  In tutorial mode players don't actually want to gain/lose money, so cancel this action and go to next tutorial step   */
-                        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial)
+                        if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial)
                         {
-                            zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
+                            TutorialHelper.Instance.AdvanceTutorial(false);
                             return;
                         }
 
                         //Request the purchase!!!!!
                         //The host will send to the involved player who got buyed a confirmation-> response to the server
                         //The server sends to the buyer that the trade is accepted -> response to the server that then sends the final message to the host that will confirm the endturn confirming the sale
-                        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
+                        MessageManager.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
 
-                        MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
-                        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
+                        SoundManager.Instance.Play("TurnEnd");
+                        MessageManager.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
                     });
                 }
                 else
                 {
                     
                     //In tutorial mode players don't actually want to gain/lose money, so cancel this action and go to next tutorial step    
-                    if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial)
+                    if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial)
                     {
                         //reactivate purchase
                         purchase = true;
@@ -205,35 +205,35 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
                     // instead of ending the turn with no purchase.
                     if (gold <= gd.Data.Players[currentPlayer].Gold)
                     {
-                        zfMonoBehaviourSingleton<CommerceController>.Instance.DontBuy();
+                        CommerceController.Instance.DontBuy();
                     }
                     else
                     {
                         // Reached only when nothing is affordable; the request is sent with tile
                         // -1.
-                        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
-                        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
+                        MessageManager.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
+                        MessageManager.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
                     }
                 }
             } else {
-                zfMonoBehaviourSingleton<PlayerShopController>.Instance.DeactivateShop();
-                MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
-                zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
+                PlayerShopController.Instance.DeactivateShop();
+                SoundManager.Instance.Play("TurnEnd");
+                MessageManager.Instance.RequestEndTurn(currentPlayer);       // GM.TO GS. end turn, as now we're done with our purchase
             }
         } else if (gd.Data.GamePhase == GamePhase.ConstructionPhase) {
             // Copied before the asynchronous Confirm so the later callback ends the turn for this
             // player even if currentPlayer changes meanwhile.
             var playerId = currentPlayer;
-            if (zfMonoBehaviourSingleton<TileSlotController>.Instance.CheckConfirm()) {
+            if (TileSlotController.Instance.CheckConfirm()) {
                 // Manually check for the confirm. Normal mechanism works this one out.
-                zfMonoBehaviourSingleton<TileSlotController>.Instance.Confirm()
+                TileSlotController.Instance.Confirm()
                     .Done(() => {
-                        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Story || zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial) {
-                            zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
+                        if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Story || MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial) {
+                            TutorialHelper.Instance.AdvanceTutorial(false);
                         } else {
                             Db.LogWarning("END CONSTRUCTION");
-                            MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
-                            zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(playerId);
+                            SoundManager.Instance.Play("TurnEnd");
+                            MessageManager.Instance.RequestEndTurn(playerId);
                         }
                     });
             }
@@ -251,9 +251,9 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton> {
         // Same request sequence as the purchase path in EndTurn, without the tutorial and tile
         // checks.
         purchase = false;
-        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
-        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(currentPlayer);
+        MessageManager.Instance.RequestPurchase(currentPlayer, otherPlayer, purchaseTileID);    // GM.TO GS. request a transaction
+        SoundManager.Instance.Play("TurnEnd");
+        MessageManager.Instance.RequestEndTurn(currentPlayer);
         Deactivate();
     }
 

@@ -30,8 +30,8 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
 	public Promise GameOver(List<Guid> scoreOrder) {
 		Deferred def = new Deferred ();
 
-        MonoBehaviourSingleton<SoundManager>.Instance.StopPlayingGameMusic();
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Outro");
+        SoundManager.Instance.StopPlayingGameMusic();
+        SoundManager.Instance.Play("Outro");
 
         // A stored value of 3 marks that rating was already requested, so the button stays hidden.
         RateButton.gameObject.SetActive(PlayerPrefs.GetInt("ShowRate", 1) != 3);        
@@ -42,7 +42,7 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
         // state.
         ReplayToggle.gameObject.SetActive(gd.Data.MetaGameInfos.GameType == GameType.MultiplayerAsynchrounous || gd.Data.MetaGameInfos.GameType == GameType.MultiplayerSynchrounous);
         
-		zfMonoBehaviourSingleton<ScoringHistoryController>.Instance.Show (true);
+		ScoringHistoryController.Instance.Show (true);
 
         Tween.StartTransition("Enter", () => { 
             def.Resolve();
@@ -60,12 +60,12 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
     }
 
     public void QuitClicked() {
-        zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.End_Reason = "match_completed";
+        MainGameScreenManager.Instance.End_Reason = "match_completed";
         var gd = GameHolder.Instance.GetCurrentGameData();
 
         // CLEAN UP        
         // --------------------
-        zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked ();
+        MainGameScreenManager.Instance.ToMainMenuClicked ();
 
         if (gd.Data.MetaGameInfos.GameType == GameType.MultiplayerAsynchrounous || gd.Data.MetaGameInfos.GameType == GameType.MultiplayerSynchrounous) {
             // Multiplayer games are archived on the server and dropped from the local game list.

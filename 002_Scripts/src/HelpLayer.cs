@@ -43,7 +43,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 	/// <para>Activates the <c>HelpLayer</c></para>
 	/// </summary>
 	public void Activate(bool activate) {
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Click");
+        SoundManager.Instance.Play("Click");
 
         this.group.interactable = activate;
 		// Raycast blocking follows the visible state, so a hidden layer does not catch clicks.
@@ -60,7 +60,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
         constructionHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
 
         // Transition in
-        Go.to(group, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {
+        Go.to(group, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {
             // Made interactive only after the fade in ends, so it cannot be clicked half visible.
             this.Activate(true);
         }));
@@ -68,7 +68,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 
     public void Hide()
     {
-        Go.to(group, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 0f).onComplete((tween) => {
+        Go.to(group, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 0f).onComplete((tween) => {
             //Activate as last to trigger after fadeout
             this.Activate(false);
         }));

@@ -44,7 +44,7 @@ public class PlayerRoundHistory : MonoBehaviour
 			// Assumes at most three score stats, because only three cards exist; a fourth throws.
 			scoreCards[i].gameObject.SetActive(true);
 			scoreCardTitles[i].text = GetTitleFromId(score.Key);
-			scoreCards[i].color = zfMonoBehaviourSingleton<ScoringController>.Instance.scoringColors[score.Key];
+			scoreCards[i].color = ScoringController.Instance.scoringColors[score.Key];
 			// Throws if the player has no entry in that score stat.
 			scoreCardValues[i].text = score.Value.PlayerScores[playerId] + string.Empty;
 

@@ -55,7 +55,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
 
             // Every id in PlayerOrder must have been added in Setup, otherwise the dictionary
             // lookup throws.
-            if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId == MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 //Skip local player
                 playerShopDict[playerId].Hide();
@@ -81,7 +81,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
         {
             Guid playerId = game.Data.PlayerOrder[i];
 
-            if (playerId != zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId != MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 playerShopDict[playerId].ShowShop();
                 playerShopDict[playerId].SetPosition(positions[index]);
@@ -124,7 +124,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
     {
         // The slot controller is prepared before the shops so that both share the same purchase
         // state.
-        zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase();
+        TileSlotController.Instance.SetupPurchase();
 
         for (int i = 0; i < playerShops.Length; i++)
         {
@@ -151,7 +151,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
         for (int i = 0; i < game.Data.PlayerOrder.Count; i++)
         {
             Guid playerId = game.Data.PlayerOrder[i];
-            if (playerId != zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId != MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 playerShopDict[playerId].SetPosition(positions[index]);
                 index += 1;

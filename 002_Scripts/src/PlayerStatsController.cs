@@ -159,7 +159,7 @@ public class PlayerStatsController : MonoBehaviour
 
             if (index >= 0)
             {
-                scoreCardBanner[i].color = zfMonoBehaviourSingleton<ScoringController>.Instance.scoringColors[GetIDFromTitle(activeScoring[index])];
+                scoreCardBanner[i].color = ScoringController.Instance.scoringColors[GetIDFromTitle(activeScoring[index])];
                 scoreCardTitles[i].text = activeScoring[index];
                 scoreCardScores[i].text = "0";
             }
@@ -174,15 +174,15 @@ public class PlayerStatsController : MonoBehaviour
 
         badgeImage.gameObject.SetActive(false);
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuSlide");
+        SoundManager.Instance.Play("MenuSlide");
         // The board width grows by 27 for each active card, so 74 + 2 * 27 = 128 for two cards.
-        Go.to(scoreBoard, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", new Vector2(74 + activeScoring.Count * 27, 40)));
+        Go.to(scoreBoard, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", new Vector2(74 + activeScoring.Count * 27, 40)));
 
         scoreBoardOpen = true;
 
         // Resolves after twice the slide duration, which gives the board time to finish opening
         // before callers continue.
-        Run.After(zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 2, () =>
+        Run.After(ParameterHolder.Instance.GUIMovementDuration * 2, () =>
         {
             def.Resolve();
         });
@@ -192,10 +192,10 @@ public class PlayerStatsController : MonoBehaviour
 
     public void AddScoreToBoard(int score)
     {
-        if (scoreBoardOpen && !zfMonoBehaviourSingleton<ScoringController>.Instance.scrollScoring)
+        if (scoreBoardOpen && !ScoringController.Instance.scrollScoring)
         {
-            int round = zfMonoBehaviourSingleton<ScoringController>.Instance.GetRound();
-            int scoringCard = zfMonoBehaviourSingleton<ScoringController>.Instance.GetHighlightedScoringCard();
+            int round = ScoringController.Instance.GetRound();
+            int scoringCard = ScoringController.Instance.GetHighlightedScoringCard();
 
             int index = GetScoreCardIndex(scoringCard, round);
             scores[index] += score;
@@ -205,8 +205,8 @@ public class PlayerStatsController : MonoBehaviour
 
     public void HideScoreBoard()
     {
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuSlide");
-        Go.to(scoreBoard, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 20).onComplete((a) =>
+        SoundManager.Instance.Play("MenuSlide");
+        Go.to(scoreBoard, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 20).onComplete((a) =>
         {
             scoreBoardOpen = false;
         }));
@@ -227,19 +227,19 @@ public class PlayerStatsController : MonoBehaviour
         else
             badgeImage.color = new Color(1, 0.6f, 0.2f);
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuSlide");
-        Go.to(scoreBoard, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 20).onComplete((b) =>
+        SoundManager.Instance.Play("MenuSlide");
+        Go.to(scoreBoard, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 20).onComplete((b) =>
         {
             badgeRank.text = rank + "";
             badgeImage.gameObject.SetActive(true);
             badgeImage.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
 
-            MonoBehaviourSingleton<SoundManager>.Instance.Play("PlaceCoin");
+            SoundManager.Instance.Play("PlaceCoin");
             // The badge grows to 30 and is then punched towards 60. The promise resolves without
             // waiting for the punch.
-            Go.to(badgeImage.GetComponent<RectTransform>(), zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.25f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 30).onComplete((c) =>
+            Go.to(badgeImage.GetComponent<RectTransform>(), ParameterHolder.Instance.GUIMovementDuration * 0.25f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 30).onComplete((c) =>
             {
-                Go.to(badgeImage.GetComponent<RectTransform>(), zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 60).setEaseType(GoEaseType.Punch));
+                Go.to(badgeImage.GetComponent<RectTransform>(), ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.one * 60).setEaseType(GoEaseType.Punch));
                 def.Resolve();
             }));
         }));
@@ -251,7 +251,7 @@ public class PlayerStatsController : MonoBehaviour
     {
         var def = new Deferred();
 
-        Go.to(badgeImage.GetComponent<RectTransform>(), zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.25f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.zero).onComplete((a) =>
+        Go.to(badgeImage.GetComponent<RectTransform>(), ParameterHolder.Instance.GUIMovementDuration * 0.25f, new GoTweenConfig().vector2Prop("sizeDelta", Vector2.zero).onComplete((a) =>
         {
             badgeImage.gameObject.SetActive(false);
 
@@ -260,7 +260,7 @@ public class PlayerStatsController : MonoBehaviour
                 def.Resolve();
             else
             {
-                GameObject token = zfMonoBehaviourSingleton<Prefabholder>.Instance.GetGoldToken().spawn();
+                GameObject token = Prefabholder.Instance.GetGoldToken().spawn();
                 token.transform.SetParent(MovementLayerManager.Instance.transform);
                 token.transform.localScale = Vector3.one;
                 token.transform.position = badgeImage.transform.position;
@@ -268,7 +268,7 @@ public class PlayerStatsController : MonoBehaviour
                 Text txt = token.GetComponentInChildren<Text>();
                 txt.text = gold + "";
 
-                zfMonoBehaviourSingleton<TokenAnimationHelper>.Instance.GainIncome(player.Id, gold, token, true)
+                TokenAnimationHelper.Instance.GainIncome(player.Id, gold, token, true)
                 .Done(() =>
                 {
                     def.Resolve();
@@ -412,7 +412,7 @@ public class PlayerStatsController : MonoBehaviour
         {
             // The avatar is only fetched on the first setup, and later calls refresh just the
             // numbers.
-            zfMonoBehaviourSingleton<ProfilePicsRepo>.Instance.GetProfilePic(player.ImageUrl).Done((tuple) =>
+            ProfilePicsRepo.Instance.GetProfilePic(player.ImageUrl).Done((tuple) =>
             {
                 avatar.texture = tuple.Item2;
             });
@@ -435,7 +435,7 @@ public class PlayerStatsController : MonoBehaviour
     {
         var def = new Deferred();
 
-        Go.to(GetComponent<RectTransform>(), zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("anchoredPosition", pos).onComplete((tween) =>
+        Go.to(GetComponent<RectTransform>(), ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().vector2Prop("anchoredPosition", pos).onComplete((tween) =>
         {
             def.Resolve();
         }));
@@ -457,18 +457,18 @@ public class PlayerStatsController : MonoBehaviour
         RectTransform rect = GetComponent<RectTransform>();
         Vector2 startPos = rect.anchoredPosition;
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Drag");
+        SoundManager.Instance.Play("Drag");
 
         while (timer < 1f)
         {
             // The full curve takes twice the GUI movement duration.
-            timer += Time.deltaTime / (zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 2f);
+            timer += Time.deltaTime / (ParameterHolder.Instance.GUIMovementDuration * 2f);
             rect.anchoredPosition = LerpBezierPosition(startPos, endPos, Vector2.right * 200, timer);
 
             yield return null;
         }
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Drop");
+        SoundManager.Instance.Play("Drop");
 
         animDef.Resolve();
     }
@@ -492,7 +492,7 @@ public class PlayerStatsController : MonoBehaviour
             return;
 
         // During the tutorial, only steps 6 and 7 allow switching maps.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 6 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 7)
+        if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial && MainGameScreenManager.Instance.TutorialStep != 6 && MainGameScreenManager.Instance.TutorialStep != 7)
             return;
 
         bool switchMap = false;
@@ -500,22 +500,22 @@ public class PlayerStatsController : MonoBehaviour
         // Tiles on hand are returned before the view leaves the shopping map.
         if (g.Data.GamePhase == GamePhase.PurchasingPhase)
         {
-            zfMonoBehaviourSingleton<TileSlotController>.Instance.ReturnAllTiles();
+            TileSlotController.Instance.ReturnAllTiles();
         }
 
         // SwitchToMap sets switchMap through the out parameter before the check below runs.
-        zfMonoBehaviourSingleton<MapController>.Instance.SwitchToMap(player, "button", out switchMap).Done(() =>
+        MapController.Instance.SwitchToMap(player, "button", out switchMap).Done(() =>
          {
              if (switchMap)
-                 zfMonoBehaviourSingleton<MapZoom>.Instance.ZoomToManual();
+                 MapZoom.Instance.ZoomToManual();
          });
 
         if (switchMap)
         {
-            if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialType.Tutorial)
+            if (MainGameScreenManager.Instance.Tutorial == (int)TutorialType.Tutorial)
             {
-                if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 6 || zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 7)
-                    zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
+                if (MainGameScreenManager.Instance.TutorialStep == 6 || MainGameScreenManager.Instance.TutorialStep == 7)
+                    TutorialHelper.Instance.AdvanceTutorial(false);
             }
 
             // The feedback animation is skipped while another one is still running, so that tween
@@ -527,7 +527,7 @@ public class PlayerStatsController : MonoBehaviour
         }
         else
         {
-            MonoBehaviourSingleton<SoundManager>.Instance.Play("TileRotate");
+            SoundManager.Instance.Play("TileRotate");
             if (!animating)
             {
                 WrongInput();
@@ -556,7 +556,7 @@ public class PlayerStatsController : MonoBehaviour
         animating = true;
 
         Vector3 wrongLocation = transform.localPosition + Vector3.right * 10;
-        Go.to(transform, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().localPosition(wrongLocation).setEaseType(GoEaseType.Punch).onComplete((a) =>
+        Go.to(transform, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().localPosition(wrongLocation).setEaseType(GoEaseType.Punch).onComplete((a) =>
         {
             animating = false;
             def.Resolve();
@@ -583,7 +583,7 @@ public class PlayerStatsController : MonoBehaviour
     public Promise ShowShopPreview(int price)
     {
         var def = new Deferred();
-        shopPreviewToken = zfMonoBehaviourSingleton<Prefabholder>.Instance.GetGoldToken().spawn();
+        shopPreviewToken = Prefabholder.Instance.GetGoldToken().spawn();
         shopPreviewToken.transform.SetParent(shopPreviewTarget);
         shopPreviewToken.transform.localScale = Vector3.one;
         shopPreviewToken.transform.position = goldText.transform.position;
@@ -598,7 +598,7 @@ public class PlayerStatsController : MonoBehaviour
 
         Go.to(shopPreviewToken.transform, 0.125f, new GoTweenConfig().scale(1.25f).position(shopPreviewTarget.position).onComplete((a) =>
         {
-            Go.to(shopPreviewToken.transform, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale(1.35f).setEaseType(GoEaseType.Punch));
+            Go.to(shopPreviewToken.transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale(1.35f).setEaseType(GoEaseType.Punch));
             def.Resolve();
         }));
 
@@ -627,12 +627,12 @@ public class PlayerStatsController : MonoBehaviour
             if (!animateWaiting)
                 StartCoroutine(RotateAnimation());
 
-            Go.to(playerStatus, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().floatProp("alpha", 1));
+            Go.to(playerStatus, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().floatProp("alpha", 1));
         }
         else
         {
             animateWaiting = false;
-            Go.to(playerStatus, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().floatProp("alpha", 0));
+            Go.to(playerStatus, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().floatProp("alpha", 0));
         }
     }
 

@@ -360,7 +360,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
             {
                 if (draggedObject.GetOrientation() == legalOrientations[i])
                 {
-                    MonoBehaviourSingleton<SoundManager>.Instance.Play("TileRotate");
+                    SoundManager.Instance.Play("TileRotate");
                     if (i == legalOrientations.Count - 1)
                     {
                         draggedObject.SetOrientation(legalOrientations[0]);

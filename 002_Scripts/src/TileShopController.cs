@@ -19,7 +19,7 @@ public class TileShopController : MonoBehaviour
     {
         Deferred def = new Deferred();
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Enter", () =>
         {
             def.Resolve();
@@ -40,7 +40,7 @@ public class TileShopController : MonoBehaviour
             tiles[i].SetupEmpty();
         }
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Enter", () =>
         {
             float tileTimer = 0;
@@ -69,7 +69,7 @@ public class TileShopController : MonoBehaviour
 
     public void Hide()
     {
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Exit");
     }
 

@@ -79,7 +79,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 			this.Content2.text = (this.Content.text = ScriptLocalization.Get(key));
 			// The counter is shown relative to startstep. Step 5 with startstep 3 and 10 total
 			// steps reads "3/7".
-			zfMonoBehaviourSingleton<TopPanelManager>.Instance.SetTutorialState(string.Concat(new object[]
+			TopPanelManager.Instance.SetTutorialState(string.Concat(new object[]
 			{
 				tutorialstep + 1 - startstep,
 				"/",
@@ -97,10 +97,10 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 
 	public void ExitClicked()
 	{
-		zfMonoBehaviourSingleton<YesNoActionPanelManager>.Instance.Init(ScriptLocalization.Get("EndTutorialText"), delegate
+		YesNoActionPanelManager.Instance.Init(ScriptLocalization.Get("EndTutorialText"), delegate
 		{
 			this.DisableAnims();
-			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked();
+			MainGameScreenManager.Instance.ToMainMenuClicked();
 		}, delegate
 		{
 		}, false, false, false, false);
@@ -136,7 +136,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		}
 		else
 		{
-			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.AdvanceTutorial();
+			MainGameScreenManager.Instance.AdvanceTutorial();
 		}
 	}
 
@@ -214,7 +214,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	/// </summary>
 	public void ShowTooltip(int tooltipID)
 	{
-		if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.InTutorial)
+		if (MainGameScreenManager.Instance.InTutorial)
 		{
 			return;
 		}
