@@ -36,7 +36,7 @@ public class DisplayReadyToPlayCommand : Assets.Scripts.Commands.DisplayReadyToP
         // The first turn deadline is the current server time plus the game's per-turn allowance,
         // set after the rules have started the game.
         GameHolder.Instance.Games[gameId].Data.MetaGameInfos.NextTurnDueTime = ServerTimeHolder.Instance.Time + GameHolder.Instance.Games[gameId].Data.MetaGameInfos.TimeForTurn;
-        MainGameScreenManager._.UpdateHUDInfos();
+        MainGameScreenManager.Instance.UpdateHUDInfos();
         def.Resolve();
         return def.Promise();
     }
