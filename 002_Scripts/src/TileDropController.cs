@@ -202,7 +202,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         {
             return;
         }
-        if(TileDragController.draggedObject == null || TileDragController.draggedObject.GetComponent<TileDragController>().DragState != DragState.Dragging)
+        if(TileDragController.draggedObject == null || TileDragController.draggedObject.DragState != DragState.Dragging)
         {
             return;
         }

@@ -181,7 +181,7 @@ public class TilePurchaseController : MonoBehaviour
         active = false;
         Go.to(deleteMarker, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().floatProp("alpha", 0).onComplete((a) =>
         {
-            TileAnimationHelper.Instance.PutTileIntoBag(tile.transform).Done(() =>
+            TileAnimationHelper.Instance.PutTileIntoBag(tile).Done(() =>
             {
                 def.Resolve();
             });

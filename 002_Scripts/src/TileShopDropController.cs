@@ -18,7 +18,7 @@ public class TileShopDropController : MonoBehaviour, IDropHandler
         {
             return;
         }
-        if (TileDragController.draggedObject == null || TileDragController.draggedObject.GetComponent<TileDragController>().DragState != DragState.Dragging)
+        if (TileDragController.draggedObject == null || TileDragController.draggedObject.DragState != DragState.Dragging)
         {
             return;
         }
