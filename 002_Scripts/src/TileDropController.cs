@@ -388,7 +388,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     {
         int tutorial = MainGameScreenManager.Instance.Tutorial;
         int tutorialStep = MainGameScreenManager.Instance.TutorialStep;
-        if (tutorial > -1 && tutorial == 1)
+        if (tutorial == 1)
         {
             if (tutorialStep == 3)
             {
