@@ -79,12 +79,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 			this.Content2.text = (this.Content.text = ScriptLocalization.Get(key));
 			// The counter is shown relative to startstep. Step 5 with startstep 3 and 10 total
 			// steps reads "3/7".
-			TopPanelManager.Instance.SetTutorialState(string.Concat(new object[]
-			{
-				tutorialstep + 1 - startstep,
-				"/",
-				totalsteps - startstep
-			}));
+			TopPanelManager.Instance.SetTutorialState((tutorialstep + 1 - startstep) + "/" + (totalsteps - startstep));
 			this.Shown = true;
 			// Passing "Hidden" fills in the text and marks the overlay as shown but leaves it off
 			// screen.
