@@ -56,7 +56,7 @@ public class EndGameHistory : MonoBehaviour {
             history.Setup(playerOrder[i], roundStat);
         }
 
-        // Fixed width; the return value is 5 less, which callers presumably use as spacing.
+        // Fixed width; the return value is 5 less.
         float width = 120;
 
         var sizeDelta = GetComponent<RectTransform>().sizeDelta;

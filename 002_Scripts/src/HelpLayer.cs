@@ -11,7 +11,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
     /// </summary>
     private CanvasGroup group;
 
-    // Text panenls that contain information on the corresponding rules
+    // Text panels that contain information on the corresponding rules
     [SerializeField]
     private GameObject pricingHelp;
     [SerializeField]

@@ -2,8 +2,7 @@ using _GarvoVoLibs;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's sounds by their key. The engine stand-in has no audio, so the sounds are only
-/// logged.
+/// Plays the game's sounds by their key.
 /// </summary>
 public class SoundManager : MonoBehaviourSingleton<SoundManager>
 {
