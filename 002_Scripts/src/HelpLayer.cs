@@ -55,9 +55,9 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
         var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Exactly one panel matches the current phase; any other phase shows none.
-        pricingHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);
-        purchaseHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.PurchasingPhase);
-        constructionHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
+        pricingHelp.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);
+        purchaseHelp.SetActive(gd.Data.GamePhase == GamePhase.PurchasingPhase);
+        constructionHelp.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
 
         // Transition in
         Go.to(group, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {
