@@ -23,7 +23,7 @@ public class EndGameHistory : MonoBehaviour {
     /// the recorded rounds, the last recorded round is used.</para>
     /// </summary>
     public float Setup(int round) {
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Falls back to the last recorded round when the index is past the end; an empty
         // RoundStats list still throws.
@@ -56,7 +56,7 @@ public class EndGameHistory : MonoBehaviour {
             history.Setup(playerOrder[i], roundStat);
         }
 
-        // Fixed width; the return value is 5 less, which callers presumably use as spacing.
+        // Fixed width; the return value is 5 less.
         float width = 120;
 
         var sizeDelta = GetComponent<RectTransform>().sizeDelta;

@@ -30,19 +30,19 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
 	public Promise GameOver(List<Guid> scoreOrder) {
 		Deferred def = new Deferred ();
 
-        MonoBehaviourSingleton<SoundManager>.Instance.StopPlayingGameMusic();
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Outro");
+        SoundManager.Instance.StopPlayingGameMusic();
+        SoundManager.Instance.Play("Outro");
 
         // A stored value of 3 marks that rating was already requested, so the button stays hidden.
         RateButton.gameObject.SetActive(PlayerPrefs.GetInt("ShowRate", 1) != 3);        
 
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Keeping a replay is offered only for multiplayer games; QuitClicked reads this active
         // state.
         ReplayToggle.gameObject.SetActive(gd.Data.MetaGameInfos.GameType == GameType.MultiplayerAsynchrounous || gd.Data.MetaGameInfos.GameType == GameType.MultiplayerSynchrounous);
         
-		zfMonoBehaviourSingleton<ScoringHistoryController>.Instance.Show (true);
+		ScoringHistoryController.Instance.Show (true);
 
         Tween.StartTransition("Enter", () => { 
             def.Resolve();
@@ -60,21 +60,21 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen> {
     }
 
     public void QuitClicked() {
-        zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.End_Reason = "match_completed";
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        MainGameScreenManager.Instance.End_Reason = "match_completed";
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // CLEAN UP        
         // --------------------
-        zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked ();
+        MainGameScreenManager.Instance.ToMainMenuClicked ();
 
         if (gd.Data.MetaGameInfos.GameType == GameType.MultiplayerAsynchrounous || gd.Data.MetaGameInfos.GameType == GameType.MultiplayerSynchrounous) {
             // Multiplayer games are archived on the server and dropped from the local game list.
             MessageManager.GameHub.ArchiveGame(new GuidSignal(gd.Data.Id));
-            zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
+            GameHolder.Instance.Games.Remove(gd.Data.Id);
         }
 
         if (gd.Data.MetaGameInfos.GameType == GameType.SinglePlayerHotseat) {
-            zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.Remove(gd.Data.Id);
+            GameHolder.Instance.Games.Remove(gd.Data.Id);
             var path = Application.persistentDataPath + "/games/";
             // Hotseat games are kept as local files, so the saved file is deleted as well, if any.
             if (File.Exists(path + gd.Data.Id + ".gam"))

@@ -11,7 +11,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
     /// </summary>
     private CanvasGroup group;
 
-    // Text panenls that contain information on the corresponding rules
+    // Text panels that contain information on the corresponding rules
     [SerializeField]
     private GameObject pricingHelp;
     [SerializeField]
@@ -43,7 +43,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 	/// <para>Activates the <c>HelpLayer</c></para>
 	/// </summary>
 	public void Activate(bool activate) {
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("Click");
+        SoundManager.Instance.Play("Click");
 
         this.group.interactable = activate;
 		// Raycast blocking follows the visible state, so a hidden layer does not catch clicks.
@@ -52,15 +52,15 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 
     public void ShowHelp()
     {
-        var gd = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+        var gd = GameHolder.Instance.GetCurrentGameData();
 
         // Exactly one panel matches the current phase; any other phase shows none.
-        pricingHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);
-        purchaseHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.PurchasingPhase);
-        constructionHelp.gameObject.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
+        pricingHelp.SetActive(gd.Data.GamePhase == GamePhase.SetPricePhase);
+        purchaseHelp.SetActive(gd.Data.GamePhase == GamePhase.PurchasingPhase);
+        constructionHelp.SetActive(gd.Data.GamePhase == GamePhase.ConstructionPhase);
 
         // Transition in
-        Go.to(group, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {
+        Go.to(group, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete((tween) => {
             // Made interactive only after the fade in ends, so it cannot be clicked half visible.
             this.Activate(true);
         }));
@@ -68,7 +68,7 @@ public class HelpLayer : zfMonoBehaviourSingleton<HelpLayer>
 
     public void Hide()
     {
-        Go.to(group, zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 0f).onComplete((tween) => {
+        Go.to(group, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 0f).onComplete((tween) => {
             //Activate as last to trigger after fadeout
             this.Activate(false);
         }));

@@ -16,11 +16,7 @@ public class PlayerShopController : zfMonoBehaviourSingleton<PlayerShopControlle
 
     public void Setup()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         playerShopDict = new Dictionary<Guid, TileShopController>();
         int count = 0;
@@ -45,11 +41,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void UpdateShops(bool instantUpdate)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         // The local player gets no slot, so positions are needed for one fewer than the player
         // count.
@@ -63,7 +55,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
             // Every id in PlayerOrder must have been added in Setup, otherwise the dictionary
             // lookup throws.
-            if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId == MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 //Skip local player
                 playerShopDict[playerId].Hide();
@@ -79,11 +71,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void ShowShops()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         Vector2[] positions = GetPositions(game.Data.PlayerOrder.Count - 1);
 
@@ -93,7 +81,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         {
             Guid playerId = game.Data.PlayerOrder[i];
 
-            if (playerId != zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId != MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 playerShopDict[playerId].ShowShop();
                 playerShopDict[playerId].SetPosition(positions[index]);
@@ -136,7 +124,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
     {
         // The slot controller is prepared before the shops so that both share the same purchase
         // state.
-        zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase();
+        TileSlotController.Instance.SetupPurchase();
 
         for (int i = 0; i < playerShops.Length; i++)
         {
@@ -154,11 +142,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
 
     public void SetShopPositions()
     {
-        GameData<garvoVo.Logic.IXS.Model.Game,
-    garvoVo.Logic.IXS.Model.Player,
-    garvoVo.Logic.IXS.Model.Statistics> game = zfMonoBehaviourSingleton<GameHolderBase<garvoVo.Logic.IXS.Model.Game,
-garvoVo.Logic.IXS.Model.Player,
-garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
         Vector2[] positions = GetPositions(game.Data.PlayerOrder.Count - 1);
 
@@ -167,7 +151,7 @@ garvoVo.Logic.IXS.Model.Statistics>>.Instance.GetCurrentGameData();
         for (int i = 0; i < game.Data.PlayerOrder.Count; i++)
         {
             Guid playerId = game.Data.PlayerOrder[i];
-            if (playerId != zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+            if (playerId != MainGameScreenManager.Instance.ActiveLocalPlayer)
             {
                 playerShopDict[playerId].SetPosition(positions[index]);
                 index += 1;

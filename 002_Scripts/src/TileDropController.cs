@@ -197,12 +197,12 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         {
             return;
         }
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
         }
-        if(TileDragController.draggedObject == null || TileDragController.draggedObject.GetComponent<TileDragController>().DragState != DragState.Dragging)
+        if(TileDragController.draggedObject == null || TileDragController.draggedObject.DragState != DragState.Dragging)
         {
             return;
         }
@@ -255,7 +255,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
@@ -284,7 +284,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     /// </summary>
     public bool SetLegalOrientations(TileDragController draggedObject)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         Player player = gameData.Data.Players[draggedObject.PlayerID];
         // Converts slot coordinates to board indices. The board is offset by 18 and y is flipped,
         // e.g. slot (0,-1) gives (18,19).
@@ -292,28 +292,28 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
         int y = (int)tilePosition.y * -1 + 18;
         legalOrientations = new List<int>();
 
-        bool tileLegalOrientationSet = false; //Temporary to save the original orientation in case we decide not to place it.
+        bool hasPlacementOrder = false; //Temporary to save the original orientation in case we decide not to place it.
         int originalOrientation = 0;
         //Var is used to store the old orientation in case we pick the tile off the temporary orientation.
-        for (int tiles = player.TilePlacementOrders.Count - 1; tiles >= 0; tiles--)
+        for (int i = player.TilePlacementOrders.Count - 1; i >= 0; i--)
         {
-            if (player.TilePlacementOrders[tiles].Value == (byte)draggedObject.TileID)
+            if (player.TilePlacementOrders[i].Value == (byte)draggedObject.TileID)
             {
-                tileLegalOrientationSet = true;
+                hasPlacementOrder = true;
                 originalOrientation = gameData.Data.LandscapeTiles[draggedObject.TileID].Orientation;
             }
         }
 
         for (int i = 0; i < 4; i++)
         {
-            if (garvoVo.Logic.IXS.Controller.TileController.PlacePiece(gameData.Data, player, draggedObject.TileID, x, y, i, true))
+            if (TileController.PlacePiece(gameData.Data, player, draggedObject.TileID, x, y, i, true))
             {
                 legalOrientations.Add(i);
             }
         }
 
         //This restores the old orientation. Note this should not be removed, else it will changed whenever we do a check for legalorientation.
-        if (tileLegalOrientationSet)
+        if (hasPlacementOrder)
         {
             gameData.Data.LandscapeTiles[draggedObject.TileID].Orientation = originalOrientation;
         }
@@ -328,7 +328,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.ConstructionPhase)
         {
             return;
@@ -360,7 +360,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
             {
                 if (draggedObject.GetOrientation() == legalOrientations[i])
                 {
-                    MonoBehaviourSingleton<SoundManager>.Instance.Play("TileRotate");
+                    SoundManager.Instance.Play("TileRotate");
                     if (i == legalOrientations.Count - 1)
                     {
                         draggedObject.SetOrientation(legalOrientations[0]);
@@ -388,7 +388,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerEnterHand
     {
         int tutorial = MainGameScreenManager.Instance.Tutorial;
         int tutorialStep = MainGameScreenManager.Instance.TutorialStep;
-        if (tutorial > -1 && tutorial == 1)
+        if (tutorial == 1)
         {
             if (tutorialStep == 3)
             {

@@ -19,7 +19,7 @@ public class TileShopController : MonoBehaviour
     {
         Deferred def = new Deferred();
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Enter", () =>
         {
             def.Resolve();
@@ -40,7 +40,7 @@ public class TileShopController : MonoBehaviour
             tiles[i].SetupEmpty();
         }
 
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Enter", () =>
         {
             float tileTimer = 0;
@@ -69,14 +69,14 @@ public class TileShopController : MonoBehaviour
 
     public void Hide()
     {
-        MonoBehaviourSingleton<SoundManager>.Instance.Play("MenuPull");
+        SoundManager.Instance.Play("MenuPull");
         shopTween.StartTransition("Exit");
     }
 
-    public void Setup(garvoVo.Logic.IXS.Model.Player player, bool instantUpdate)
+    public void Setup(Player player, bool instantUpdate)
     {
         int tileBuy = 0;
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         List<int> tileBuffer = new List<int>();
 
         if (gameData.Data.GamePhase == GamePhase.ConstructionPhase)
@@ -87,11 +87,11 @@ public class TileShopController : MonoBehaviour
             {                
                 tileBuffer.Add(tileID);
             }
-            foreach (KeyValuePair<int, byte> placedTiles in player.TilePlacementOrders)
+            foreach (KeyValuePair<int, byte> order in player.TilePlacementOrders)
             {
-                if (!tileBuffer.Contains((int)placedTiles.Value))
+                if (!tileBuffer.Contains(order.Value))
                 {
-                    tileBuffer.Add((int)placedTiles.Value);
+                    tileBuffer.Add(order.Value);
                 }
             }
         }
@@ -148,7 +148,7 @@ public class TileShopController : MonoBehaviour
     /// Resolves when the last slot's marker finishes, on the assumption that all slots share the
     /// same tween duration.
     /// </summary>
-    public Promise ShowPricing(garvoVo.Logic.IXS.Model.Player player, bool instantUpdate)
+    public Promise ShowPricing(Player player, bool instantUpdate)
     {
         Deferred def = new Deferred();
 
@@ -205,14 +205,12 @@ public class TileShopController : MonoBehaviour
 
     public GameObject GetTile(int tileId)
     {
-        string s = string.Empty;
         for (int i = 0; i < tiles.Length; i++)
         {
             if (tiles[i].TileIndex == tileId)
             {
                 return tiles[i].GetTile();
             }
-            s += tiles[i].TileIndex + ", ";
         }
         return null;
     }
@@ -247,7 +245,7 @@ public class TileShopController : MonoBehaviour
 
     public void SetupPurchase(bool purchase, Guid playerId)
     {
-        int gold = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData().Data.Players[playerId].Gold;
+        int gold = GameHolder.Instance.GetCurrentGameData().Data.Players[playerId].Gold;
         for (int i = 0; i < tiles.Length; i++)
         {
             // A slot is buyable only if purchasing is on and gold covers its price; an equal

@@ -18,11 +18,11 @@ public class TileShopDropController : MonoBehaviour, IDropHandler
         {
             return;
         }
-        if (TileDragController.draggedObject == null || TileDragController.draggedObject.GetComponent<TileDragController>().DragState != DragState.Dragging)
+        if (TileDragController.draggedObject == null || TileDragController.draggedObject.DragState != DragState.Dragging)
         {
             return;
         }
-        GameData<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics> gameData = GameHolderBase<garvoVo.Logic.IXS.Model.Game, garvoVo.Logic.IXS.Model.Player, garvoVo.Logic.IXS.Model.Statistics>.Instance.GetCurrentGameData();
+        GameData<Game, Player, Statistics> gameData = GameHolder.Instance.GetCurrentGameData();
         if (gameData.Data.GamePhase != GamePhase.PurchasingPhase)
         {
             return;

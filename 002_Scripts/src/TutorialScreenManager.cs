@@ -37,18 +37,18 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		{
 			animator.SetBool("Animating", false);
 		}
-		foreach (Animator animator2 in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
+		foreach (Animator animator in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
 		{
-			animator2.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
 		this.GardnerAnimator.SetBool("Animating", false);
-		foreach (Animator animator3 in this.NurseryPlantsAnimators)
+		foreach (Animator animator in this.NurseryPlantsAnimators)
 		{
-			animator3.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
-		foreach (Animator animator4 in this.NurseryFuturePlantsAnimators)
+		foreach (Animator animator in this.NurseryFuturePlantsAnimators)
 		{
-			animator4.SetBool("Animating", false);
+			animator.SetBool("Animating", false);
 		}
 		this.CatTokenAnimator.SetBool("Animating", false);
 		this.FlowerPotTokenAnimator.SetBool("Animating", false);
@@ -60,7 +60,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	/// The block parameter is stored inverted, so a Show call with block false makes Clicked ignore
 	/// clicks on the overlay until the next Show.
 	/// </summary>
-	public void Show(int tutorialstep, int totalsteps, bool block, bool michael, int startstep = 0, string possuufix = "")
+	public void Show(int tutorialstep, int totalsteps, bool block, bool michael, int startstep = 0, string positionSuffix = "")
 	{
 		this.block = !block;
 		this.ExitButton.SetActive(true);
@@ -79,28 +79,23 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 			this.Content2.text = (this.Content.text = ScriptLocalization.Get(key));
 			// The counter is shown relative to startstep. Step 5 with startstep 3 and 10 total
 			// steps reads "3/7".
-			zfMonoBehaviourSingleton<TopPanelManager>.Instance.SetTutorialState(string.Concat(new object[]
-			{
-				tutorialstep + 1 - startstep,
-				"/",
-				totalsteps - startstep
-			}));
+			TopPanelManager.Instance.SetTutorialState((tutorialstep + 1 - startstep) + "/" + (totalsteps - startstep));
 			this.Shown = true;
 			// Passing "Hidden" fills in the text and marks the overlay as shown but leaves it off
 			// screen.
-			if (possuufix != "Hidden")
+			if (positionSuffix != "Hidden")
 			{
-				this.tweener.StartTransition("Enter" + possuufix, null);
+				this.tweener.StartTransition("Enter" + positionSuffix, null);
 			}
 		});
 	}
 
 	public void ExitClicked()
 	{
-		zfMonoBehaviourSingleton<YesNoActionPanelManager>.Instance.Init(ScriptLocalization.Get("EndTutorialText"), delegate
+		YesNoActionPanelManager.Instance.Init(ScriptLocalization.Get("EndTutorialText"), delegate
 		{
 			this.DisableAnims();
-			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked();
+			MainGameScreenManager.Instance.ToMainMenuClicked();
 		}, delegate
 		{
 		}, false, false, false, false);
@@ -136,7 +131,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		}
 		else
 		{
-			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.AdvanceTutorial();
+			MainGameScreenManager.Instance.AdvanceTutorial();
 		}
 	}
 
@@ -157,9 +152,9 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 		{
 			animator.SetBool("Animating", true);
 		}
-		foreach (Animator animator2 in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
+		foreach (Animator animator in this.PlantingFieldAnimator1.GetComponentsInChildren<Animator>())
 		{
-			animator2.SetBool("Animating", true);
+			animator.SetBool("Animating", true);
 		}
 		// Only the child objects should pulse here. GetComponentsInChildren also returns the two
 		// field animators themselves, so they are switched off again after the loops.
@@ -214,7 +209,7 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	/// </summary>
 	public void ShowTooltip(int tooltipID)
 	{
-		if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.InTutorial)
+		if (MainGameScreenManager.Instance.InTutorial)
 		{
 			return;
 		}
@@ -332,6 +327,4 @@ public class TutorialScreenManager : zfMonoBehaviourSingleton<TutorialScreenMana
 	private bool block;
 
 	private int currentstep;
-
-	private static Action aok;
 }
