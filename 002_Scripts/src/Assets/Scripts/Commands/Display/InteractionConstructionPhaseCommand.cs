@@ -57,17 +57,17 @@ namespace Assets.Scripts.Commands.Display
 
                     Run.After(0.01f, () =>
                     {
-                        var list = game.Data.GetNextPlayerOrder(PlayerId);
+                        var playerOrder = game.Data.GetNextPlayerOrder(PlayerId);
 
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < playerOrder.Count; i++)
                         {
                             // Here shops are shown for everyone except the active local player,
                             // whereas the later reload block skips PlayerId instead.
-                            if (list[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
+                            if (playerOrder[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
                             {
-                                var player = game.Data.Players[list[i]];
+                                var player = game.Data.Players[playerOrder[i]];
 
-                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                 tileShop.ShowShop();
                             }
@@ -119,15 +119,15 @@ namespace Assets.Scripts.Commands.Display
 
                                     Run.After(0.01f, () =>
                                     {
-                                        var list = game.Data.GetNextPlayerOrder(PlayerId);
+                                        var playerOrder = game.Data.GetNextPlayerOrder(PlayerId);
 
-                                        for (int i = 0; i < list.Count; i++)
+                                        for (int i = 0; i < playerOrder.Count; i++)
                                         {
-                                            if (list[i] != this.PlayerId)
+                                            if (playerOrder[i] != this.PlayerId)
                                             {
-                                                var player = game.Data.Players[list[i]];
+                                                var player = game.Data.Players[playerOrder[i]];
 
-                                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                                 tileShop.ShowShop();
                                             }

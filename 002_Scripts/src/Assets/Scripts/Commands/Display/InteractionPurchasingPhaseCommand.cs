@@ -92,15 +92,15 @@ namespace Assets.Scripts.Commands.Display
                             CommerceController.Instance.ShowPricingDisplay(player.TilePrices, true);
                             PlayerShopController.Instance.Setup();
                             PlayerShopController.Instance.UpdateShops(true);
-                            var list = game.Data.GetNextPlayerOrder(playerId);
+                            var playerOrder = game.Data.GetNextPlayerOrder(playerId);
 
-                            for (int i = 0; i < list.Count; i++)
+                            for (int i = 0; i < playerOrder.Count; i++)
                             {
-                                if (list[i] != this.playerId)
+                                if (playerOrder[i] != this.playerId)
                                 {
-                                    var p = game.Data.Players[list[i]];
+                                    var p = game.Data.Players[playerOrder[i]];
 
-                                    var tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                    var tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                     tileShop.ShowShop().Done(() =>
                                     {
@@ -132,13 +132,13 @@ namespace Assets.Scripts.Commands.Display
                             {
                                 if (game.Data.PlayerGuidsSorted[i] != playerId)
                                 {
-                                    var tp = game.Data.Players[game.Data.PlayerGuidsSorted[i]];
+                                    var otherPlayer = game.Data.Players[game.Data.PlayerGuidsSorted[i]];
 
-                                    for (int j = 0; j < tp.TilePrices.Count; j++)
+                                    for (int j = 0; j < otherPlayer.TilePrices.Count; j++)
                                     {
-                                        if (tp.TilePrices[j] > 0 && tp.TilePrices[j] < min)
+                                        if (otherPlayer.TilePrices[j] > 0 && otherPlayer.TilePrices[j] < min)
                                         {
-                                            min = tp.TilePrices[j];
+                                            min = otherPlayer.TilePrices[j];
                                         }
                                     }
                                 }
@@ -196,15 +196,15 @@ namespace Assets.Scripts.Commands.Display
                                 PlayerShopController.Instance.UpdateShops(true);
                                 // This branch walks PlayerOrder, whereas the active-player branch
                                 // uses GetNextPlayerOrder.
-                                var list = game.Data.PlayerOrder;
+                                var playerOrder = game.Data.PlayerOrder;
 
-                                for (int i = 0; i < list.Count; i++)
+                                for (int i = 0; i < playerOrder.Count; i++)
                                 {
-                                    if (list[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
+                                    if (playerOrder[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
                                     {
-                                        var p = game.Data.Players[list[i]];
+                                        var p = game.Data.Players[playerOrder[i]];
 
-                                        var tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                        var tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                         tileShop.ShowShop().Done(() =>
                                         {
