@@ -100,10 +100,10 @@ namespace Assets.Scripts.Commands.Display
             MainGameScreenManager.Instance.LastStadium = new Game(this.game) {Copy = false, Id = this.game.Id};
             // Outside pricing no turn's start picks the seat the screen shows, so the reload does:
             // the first seat played here, or the first seat.
-            var local = GameHolder.Instance.GetCurrentGameData().LocalPlayers;
+            var localPlayers = GameHolder.Instance.GetCurrentGameData().LocalPlayers;
             if (this.game.GamePhase != GamePhase.SetPricePhase)
             {
-                MainGameScreenManager.Instance.SetActiveLocalPlayer(local.Count > 0 ? local[0] : this.game.PlayerOrder[0], true, "reload", false);
+                MainGameScreenManager.Instance.SetActiveLocalPlayer(localPlayers.Count > 0 ? localPlayers[0] : this.game.PlayerOrder[0], true, "reload", false);
             }
             if(this.game.MetaGameInfos.GameEnded)
             {
