@@ -8,23 +8,19 @@ namespace Assets.Scripts.Bridges
     public static class GameControllerBridge
     {
 
-        /// <summary>
-        /// The cast selects the base class StartGame implementation for this game model.
-        /// </summary>
         public static void StartGame(Game game, IMessageManagerBase mm)
         {
-            ((GameLogicControllerBase<Game, Player, Statistics>)new garvoVo.Logic.IXS.Controller.GameLogicController()).StartGame(game, mm);
+            new garvoVo.Logic.IXS.Controller.GameLogicController().StartGame(game, mm);
         }
 
         public static void Surrender(Game data, Guid surrenderid, MessageManager instance)
         {
-            // The message manager must implement IIXSMessageManager or the cast throws.
-            garvoVo.Logic.IXS.Controller.GameLogicController.Surrender(data, surrenderid, (garvoVo.Logic.IXS.Model.IIXSMessageManager)instance);
+            garvoVo.Logic.IXS.Controller.GameLogicController.Surrender(data, surrenderid, instance);
         }
 
         public static void AiTakeOver(Game data, Guid takeOverId, MessageManager instance)
         {
-            garvoVo.Logic.IXS.Controller.GameLogicController.AITakeOver(data, takeOverId, (garvoVo.Logic.IXS.Model.IIXSMessageManager)instance);
+            garvoVo.Logic.IXS.Controller.GameLogicController.AITakeOver(data, takeOverId, instance);
         }
 
         public static void RequestEndTurn(Game data, Guid msgPlayerId)
