@@ -27,7 +27,7 @@ namespace Assets.Scripts.Bridges
         {
             // Uses a dummy message manager, so no messages from ending the turn reach this
             // client's manager.
-            garvoVo.Logic.IXS.Controller.GameLogicController.RequestEndTurn(data, msgPlayerId, new garvoVo.Logic.IXS.Model.IXSDummyMessageManager());
+            garvoVo.Logic.IXS.Controller.GameLogicController.RequestEndTurn(data, msgPlayerId, new IXSDummyMessageManager());
         }
     }
 }
