@@ -21,12 +21,10 @@ namespace Assets.Scripts.IXSHubs
         public Promise<GameCommandReplySignal> EndTurn(EndTurnSignal signal)
         {
             // Each call gets a fresh Guid as its request id.
-            var p = garvoVoSignalRHubRunner.Execute<GameCommandReplySignal, EndTurnSignal>(
+            return garvoVoSignalRHubRunner.Execute<GameCommandReplySignal, EndTurnSignal>(
                 this,
                 "EndTurn",
-                 signal, Guid.NewGuid(), false, false);
-
-            return p;
+                signal, Guid.NewGuid(), false, false);
         }
     }
 }
