@@ -43,10 +43,10 @@ namespace Assets.Scripts.Commands.Display
                 var player = game.Data.Players[PlayerId];
                 // Each index picks a slot in the player's tile list, whose value indexes
                 // LandscapeTiles; an out-of-range index throws and rejects the promise.
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[topleftindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[toprightindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[bottomleftindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[bottomrightindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[topleftindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[toprightindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[bottomleftindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[bottomrightindex]].Id);
     
                 MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "square score").Done(() =>
                 {
