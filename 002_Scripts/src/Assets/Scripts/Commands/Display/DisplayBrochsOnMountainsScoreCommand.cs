@@ -25,17 +25,17 @@ namespace Assets.Scripts.Commands.Display
             {
                 // The player must exist in the current game data or the indexer throws inside the
                 // callback.
-                var game = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
                 // Highlight is turned on before the animation and off only after the region
                 // highlight finishes.
-                zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(true);
-                zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Data.Players[PlayerId], "mountain brochs score", false).Done(() =>
+                ScoringController.Instance.ShowHighlight(true);
+                MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "mountain brochs score", false).Done(() =>
                 {
                     // Throws inside the Done callback, outside this try, if regionId is missing
                     // from the player's regions.
-                    zfMonoBehaviourSingleton<MapController>.Instance.HighlightRegion(PlayerId, game.Data.Players[PlayerId].Regions[regionId], score, 0.4f).Done(() =>
+                    MapController.Instance.HighlightRegion(PlayerId, game.Data.Players[PlayerId].Regions[regionId], score, 0.4f).Done(() =>
                     {
-                        zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(false);
+                        ScoringController.Instance.ShowHighlight(false);
                         def.Resolve();
                     });
                 });

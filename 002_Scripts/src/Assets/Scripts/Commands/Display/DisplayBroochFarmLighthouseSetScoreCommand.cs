@@ -22,9 +22,9 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
-                zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(true);
-                zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Data.Players[PlayerId], "3 set score", false).Done(() =>
+                var game = GameHolder.Instance.GetCurrentGameData();
+                ScoringController.Instance.ShowHighlight(true);
+                MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "3 set score", false).Done(() =>
                 {
                     // Each set is counted as 5 points: a score of 15 gives 3 sets, and a remainder
                     // such as 17 is dropped from the per-set gains.
@@ -37,16 +37,16 @@ namespace Assets.Scripts.Commands.Display
                         // duration of 0.4 the gains fire at 0, 1 and 2 seconds.
                         Run.After(delay, () =>
                         {
-                            zfMonoBehaviourSingleton<ScoringController>.Instance.GainScoreFromCard(PlayerId, 5);
+                            ScoringController.Instance.GainScoreFromCard(PlayerId, 5);
                         });
-                        delay += zfMonoBehaviourSingleton<ParameterHolder>.Instance.GUIMovementDuration * 2.5f;
+                        delay += ParameterHolder.Instance.GUIMovementDuration * 2.5f;
                     }
 
                     // Runs after the last gain's delay, so with zero sets the highlight is removed
                     // at once.
                     Run.After(delay, () =>
                     {
-                        zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(false);
+                        ScoringController.Instance.ShowHighlight(false);
                         def.Resolve();
                     });
                 });

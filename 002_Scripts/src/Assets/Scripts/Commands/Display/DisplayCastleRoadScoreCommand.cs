@@ -25,17 +25,17 @@ namespace Assets.Scripts.Commands.Display
             try
             {
                 // The player id must be present in the current game's players.
-                var game = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
                 // Highlight wraps the whole sequence and is turned off only when the tile
                 // highlight completes.
-                zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(true);
-                zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Data.Players[PlayerId], "road score", false).Done(() =>
+                ScoringController.Instance.ShowHighlight(true);
+                MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "road score", false).Done(() =>
                 {
                     // Only the single scored tile is highlighted, with score shown and a 0.6
                     // highlight argument.
-                    zfMonoBehaviourSingleton<MapController>.Instance.HighlightTiles(PlayerId, new List<int>() { tileId }, score, 0.6f).Done(() =>
+                    MapController.Instance.HighlightTiles(PlayerId, new List<int>() { tileId }, score, 0.6f).Done(() =>
                     {
-                        zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(false);
+                        ScoringController.Instance.ShowHighlight(false);
                         def.Resolve();
                     });
                 });

@@ -24,18 +24,18 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
-                zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(true);
+                var game = GameHolder.Instance.GetCurrentGameData();
+                ScoringController.Instance.ShowHighlight(true);
                 // Uses the same player lookup as the other score commands; an unknown player id
                 // throws.
-                zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Data.Players[PlayerId], "cattle road score", false).Done(() =>
+                MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "cattle road score", false).Done(() =>
                 {
                     // The bull icon is highlighted on the one tile with a fixed 2 passed instead
                     // of the stored score.
-                    zfMonoBehaviourSingleton<MapController>.Instance.HighlightIcons(PlayerId, new List<int>() { tileId }, new List<MapIcon.IconType>() { MapIcon.IconType.Bull }, 2).Done(() =>
+                    MapController.Instance.HighlightIcons(PlayerId, new List<int>() { tileId }, new List<MapIcon.IconType>() { MapIcon.IconType.Bull }, 2).Done(() =>
                     {
                         // Highlight is removed only once the icon highlight finishes.
-                        zfMonoBehaviourSingleton<ScoringController>.Instance.ShowHighlight(false);
+                        ScoringController.Instance.ShowHighlight(false);
                         def.Resolve();
                     });
                 });

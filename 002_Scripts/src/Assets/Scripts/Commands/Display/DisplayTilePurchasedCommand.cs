@@ -47,7 +47,7 @@ namespace Assets.Scripts.Commands.Display
                         DataHolder.Instance.RemoveTileFromSlot(this.FromplayerId, PieceId);
                         DataHolder.Instance.AddTileToSlots(this.BuyingplayerId, PieceId);
 
-                        var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                        var game = GameHolder.Instance.GetCurrentGameData();
 
                         // Pricing shown is always the active local player's, not the buyer's.
                         CommerceController.Instance.ShowPricingDisplay(

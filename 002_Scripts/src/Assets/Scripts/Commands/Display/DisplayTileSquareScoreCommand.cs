@@ -34,7 +34,7 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 // The highlight is switched off only after the tile animation finishes, so it
                 // stays visible for the whole display.

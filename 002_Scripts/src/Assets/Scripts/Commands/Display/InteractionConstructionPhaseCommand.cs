@@ -45,7 +45,7 @@ namespace Assets.Scripts.Commands.Display
                 PlayerShopController.Instance.HidePricing();
                 PlayerShopController.Instance.DeactivateShop();
                 CommerceController.Instance.Hide();
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 // On reload the shop list is rebuilt, then the other players' shops are reopened
                 // one short delay later so the rebuild is finished first.
@@ -89,8 +89,8 @@ namespace Assets.Scripts.Commands.Display
                     {
                         try
                         {
-                            AIHolder.Instance.SelectedAI(playernumber, GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data)
-                                .AI.DoConstructionPhase(GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data, MessageManager.Instance, this.PlayerId,
+                            AIHolder.Instance.SelectedAI(playernumber, GameHolder.Instance.GetCurrentGameData().Data)
+                                .AI.DoConstructionPhase(GameHolder.Instance.GetCurrentGameData().Data, MessageManager.Instance, this.PlayerId,
                                this.TilesToPlace);
                         }
                         catch (Exception e)

@@ -32,7 +32,7 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
                 // Same AI test as in the other phase commands; && binds tighter than ||.
                 if (game.IsLocal && game.AiPlayers.Contains(this.playerId) || AIHolder.Instance.AlwaysAI && game.LocalPlayers.Contains(this.playerId))
                 {
@@ -44,9 +44,9 @@ namespace Assets.Scripts.Commands.Display
                         try
                         {
                             AIHolder.Instance
-                                .SelectedAI(playernumber, GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data)
+                                .SelectedAI(playernumber, GameHolder.Instance.GetCurrentGameData().Data)
                                 .AI.DoEndTurn(
-                                    GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data,
+                                    GameHolder.Instance.GetCurrentGameData().Data,
                                     MessageManager.Instance, playerId);
                         }
                         catch (Exception e)

@@ -31,7 +31,7 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 TurnOrderController.Instance.GetPlayerInfo(this.PlayerId).SetActiveMarker();
 

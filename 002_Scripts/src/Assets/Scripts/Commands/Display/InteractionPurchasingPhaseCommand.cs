@@ -38,7 +38,7 @@ namespace Assets.Scripts.Commands.Display
                 // Player data is stored before any branch, so every path starts from the same
                 // stored state.
                 DataHolder.Instance.StoreAllPlayers();
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 var player = game.Data.Players[playerId];
 
@@ -66,8 +66,8 @@ namespace Assets.Scripts.Commands.Display
                             try
                             {
                                 AIHolder.Instance.SelectedAI(playernumber,
-                                    GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data)
-                                    .AI.DoPurchasingPhase(GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data,
+                                    GameHolder.Instance.GetCurrentGameData().Data)
+                                    .AI.DoPurchasingPhase(GameHolder.Instance.GetCurrentGameData().Data,
                                     MessageManager.Instance, this.playerId);
                             }
                             catch (Exception e)
