@@ -59,7 +59,7 @@ namespace Assets.Scripts.Commands.Display
                 var newPlayer = game.Data.Players[PlayerId];
                 // If the stored phase differs from the current one, the update is animated;
                 // otherwise it is instant.
-                bool instantUpdate = MainGameScreenManager.Instance.CheckGamePhase(game.Data.GamePhase) == false;
+                bool instantUpdate = !MainGameScreenManager.Instance.CheckGamePhase(game.Data.GamePhase);
                 if (MainGameScreenManager.Instance.SetActiveLocalPlayer(this.PlayerId, instantUpdate, "start turn", false))
                 {
                     EndTurnButton.Instance.Deactivate();
