@@ -25,14 +25,14 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                Db.Log("Player: " + PlayerId, null);
+                Db.Log("Player: " + PlayerId);
 
                 string objects = string.Empty;
                 // Every id is followed by ", ", so the logged list ends with a trailing separator;
                 // an empty list logs an empty string.
                 for (int i = 0; i < NewObjects.Count; i++)
                     objects += NewObjects[i] + ", ";
-                Db.Log("New Objects: " + objects, null);
+                Db.Log("New Objects: " + objects);
 
                 def.Resolve();
             }

@@ -29,7 +29,7 @@ namespace Assets.Scripts.Commands.Display
                     // Each set is counted as 5 points: a score of 15 gives 3 sets, and a remainder
                     // such as 17 is dropped from the per-set gains.
                     var numOfSets = score / 5;
-                    Db.LogWarning("Found " + numOfSets + " sets. Gain " + score + " points.", null);
+                    Db.LogWarning("Found " + numOfSets + " sets. Gain " + score + " points.");
                     float delay = 0;
                     for (int i = 0; i < numOfSets; i++)
                     {
