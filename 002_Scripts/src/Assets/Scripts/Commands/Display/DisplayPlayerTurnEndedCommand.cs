@@ -118,7 +118,6 @@ namespace Assets.Scripts.Commands.Display
                                     {
                                         if (nextPlayerIds[i] != nextPlayer.Id)
                                         {
-                                            var player = game.Data.Players[nextPlayerIds[i]];
                                             var tileShop = PlayerShopController.Instance.GetPlayerShop(nextPlayerIds[i]);
                                             tileShop.ShowShop();
                                         }

@@ -65,8 +65,6 @@ namespace Assets.Scripts.Commands.Display
                             // whereas the later reload block skips PlayerId instead.
                             if (playerOrder[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
                             {
-                                var player = game.Data.Players[playerOrder[i]];
-
                                 TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                 tileShop.ShowShop();
@@ -125,8 +123,6 @@ namespace Assets.Scripts.Commands.Display
                                         {
                                             if (playerOrder[i] != this.PlayerId)
                                             {
-                                                var player = game.Data.Players[playerOrder[i]];
-
                                                 TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                                 tileShop.ShowShop();
@@ -148,7 +144,6 @@ namespace Assets.Scripts.Commands.Display
                         }
                         else
                         {
-                            var player = game.Data.Players[this.PlayerId];
                             // The next tile of the hand: if none fits any more, the end-turn
                             // button discards them.
                             TileSlotController.Instance.StartConstruction(true);
