@@ -1,4 +1,3 @@
-using Assets.Scripts.Commands.Display;
 using System;
 using Promises;
 using _GarvoVoLibs;

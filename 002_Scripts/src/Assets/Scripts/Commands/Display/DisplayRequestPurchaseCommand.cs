@@ -1,4 +1,3 @@
-using Assets.Scripts.Commands.Display;
 using garvoVo.Logic.IXS.Controller;
 using garvoVo.Logic.IXS.Model;
 using Promises;

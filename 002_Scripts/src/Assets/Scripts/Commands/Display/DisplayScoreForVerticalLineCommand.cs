@@ -1,4 +1,3 @@
-using Assets.Scripts.Commands.Display;
 using Promises;
 using System;
 using System.Collections.Generic;
