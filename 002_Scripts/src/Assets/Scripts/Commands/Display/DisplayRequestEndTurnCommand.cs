@@ -10,7 +10,7 @@ namespace Assets.Scripts.Commands.Display
     /// </summary>
     public class DisplayRequestEndTurnCommand : ICommand
 
-{
+    {
         Guid playerId;
         public DisplayRequestEndTurnCommand(Guid pId)
         {

@@ -1,6 +1,6 @@
-using  System;
-using  Promises;
-using  garvoVo.Logic.IXS.Model;
+using System;
+using Promises;
+using garvoVo.Logic.IXS.Model;
 
 namespace Assets.Scripts.Commands.Display
 {
