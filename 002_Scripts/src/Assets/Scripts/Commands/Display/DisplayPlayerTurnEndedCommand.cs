@@ -1,4 +1,3 @@
-using Assets.Scripts.Commands.Display;
 using System;
 using Promises;
 using _GarvoVoLibs;
@@ -118,7 +117,6 @@ namespace Assets.Scripts.Commands.Display
                                     {
                                         if (nextPlayerIds[i] != nextPlayer.Id)
                                         {
-                                            var player = game.Data.Players[nextPlayerIds[i]];
                                             var tileShop = PlayerShopController.Instance.GetPlayerShop(nextPlayerIds[i]);
                                             tileShop.ShowShop();
                                         }

@@ -34,7 +34,7 @@ namespace Assets.Scripts.Commands.Display
 
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 // The highlight is switched off only after the tile animation finishes, so it
                 // stays visible for the whole display.
@@ -43,10 +43,10 @@ namespace Assets.Scripts.Commands.Display
                 var player = game.Data.Players[PlayerId];
                 // Each index picks a slot in the player's tile list, whose value indexes
                 // LandscapeTiles; an out-of-range index throws and rejects the promise.
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[topleftindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[toprightindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[bottomleftindex]].Id);
-                tileIds.Add(game.Data.LandscapeTiles[(int)player.Tiles[bottomrightindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[topleftindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[toprightindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[bottomleftindex]].Id);
+                tileIds.Add(game.Data.LandscapeTiles[player.Tiles[bottomrightindex]].Id);
     
                 MapController.Instance.SwitchAnimation(game.Data.Players[PlayerId], "square score").Done(() =>
                 {

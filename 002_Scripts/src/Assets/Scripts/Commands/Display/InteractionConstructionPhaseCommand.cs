@@ -45,7 +45,7 @@ namespace Assets.Scripts.Commands.Display
                 PlayerShopController.Instance.HidePricing();
                 PlayerShopController.Instance.DeactivateShop();
                 CommerceController.Instance.Hide();
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
+                var game = GameHolder.Instance.GetCurrentGameData();
 
                 // On reload the shop list is rebuilt, then the other players' shops are reopened
                 // one short delay later so the rebuild is finished first.
@@ -57,17 +57,15 @@ namespace Assets.Scripts.Commands.Display
 
                     Run.After(0.01f, () =>
                     {
-                        var list = game.Data.GetNextPlayerOrder(PlayerId);
+                        var playerOrder = game.Data.GetNextPlayerOrder(PlayerId);
 
-                        for (int i = 0; i < list.Count; i++)
+                        for (int i = 0; i < playerOrder.Count; i++)
                         {
                             // Here shops are shown for everyone except the active local player,
                             // whereas the later reload block skips PlayerId instead.
-                            if (list[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
+                            if (playerOrder[i] != MainGameScreenManager.Instance.ActiveLocalPlayer)
                             {
-                                var player = game.Data.Players[list[i]];
-
-                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                 tileShop.ShowShop();
                             }
@@ -89,8 +87,8 @@ namespace Assets.Scripts.Commands.Display
                     {
                         try
                         {
-                            AIHolder.Instance.SelectedAI(playernumber, GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data)
-                                .AI.DoConstructionPhase(GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data, MessageManager.Instance, this.PlayerId,
+                            AIHolder.Instance.SelectedAI(playernumber, GameHolder.Instance.GetCurrentGameData().Data)
+                                .AI.DoConstructionPhase(GameHolder.Instance.GetCurrentGameData().Data, MessageManager.Instance, this.PlayerId,
                                this.TilesToPlace);
                         }
                         catch (Exception e)
@@ -119,15 +117,13 @@ namespace Assets.Scripts.Commands.Display
 
                                     Run.After(0.01f, () =>
                                     {
-                                        var list = game.Data.GetNextPlayerOrder(PlayerId);
+                                        var playerOrder = game.Data.GetNextPlayerOrder(PlayerId);
 
-                                        for (int i = 0; i < list.Count; i++)
+                                        for (int i = 0; i < playerOrder.Count; i++)
                                         {
-                                            if (list[i] != this.PlayerId)
+                                            if (playerOrder[i] != this.PlayerId)
                                             {
-                                                var player = game.Data.Players[list[i]];
-
-                                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(list[i]);
+                                                TileShopController tileShop = PlayerShopController.Instance.GetPlayerShop(playerOrder[i]);
 
                                                 tileShop.ShowShop();
                                             }
@@ -148,7 +144,6 @@ namespace Assets.Scripts.Commands.Display
                         }
                         else
                         {
-                            var player = game.Data.Players[this.PlayerId];
                             // The next tile of the hand: if none fits any more, the end-turn
                             // button discards them.
                             TileSlotController.Instance.StartConstruction(true);
