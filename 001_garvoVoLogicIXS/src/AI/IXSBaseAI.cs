@@ -57,19 +57,19 @@ namespace garvoVo.Logic.IXS.AI
             //{0,0,-1},{0,1,-1},{-1,0,0}
             List<List<int>> choices = new List<List<int>>();
             Player thinkingPlayer = game.Players[playerId];
-            List<KeyValuePair<int, int>> access = new List<KeyValuePair<int, int>>();
+            List<KeyValuePair<int, int>> pricePairs = new List<KeyValuePair<int, int>>();
             // i is the total of the two prices, so both prices stay at least 1 and the sum never
             // exceeds the gold.
             for (int i = 2; i <=  thinkingPlayer.Gold; i ++)
             {
                 for (int j = 1; i-j > 0; j ++)
                 {
-                    access.Add(new KeyValuePair<int, int>(i -j, j));
+                    pricePairs.Add(new KeyValuePair<int, int>(i -j, j));
                 }
             }
             for (int s = 0; s < 3; s++)
             {
-                foreach (KeyValuePair<int, int> prices in access)
+                foreach (KeyValuePair<int, int> prices in pricePairs)
                 {
                     List<int> choice = new List<int>() { prices.Key, prices.Value };
                     // Insert shifts the two prices so the -1 lands at index s, keeping the order
@@ -92,11 +92,11 @@ namespace garvoVo.Logic.IXS.AI
             foreach (KeyValuePair<Guid, Player> otherPlayer in game.Players)
             {
                 if (otherPlayer.Key == playerId) continue;
-                for (int phase = 0; phase < 3; phase++)
+                for (int slot = 0; slot < 3; slot++)
                 {
                     // A price of -1 marks the tile that is not for sale.
-                    if (otherPlayer.Value.TilePrices[phase] > -1 && otherPlayer.Value.TilePrices[phase] <= thinkingPlayer.Gold)
-                        choices.Add(new KeyValuePair<Guid, int>(otherPlayer.Key, otherPlayer.Value.AvailableTiles[phase]));
+                    if (otherPlayer.Value.TilePrices[slot] > -1 && otherPlayer.Value.TilePrices[slot] <= thinkingPlayer.Gold)
+                        choices.Add(new KeyValuePair<Guid, int>(otherPlayer.Key, otherPlayer.Value.AvailableTiles[slot]));
                 }
             }
             //adding -1,-1
@@ -284,9 +284,9 @@ namespace garvoVo.Logic.IXS.AI
                 int numOpenEdges = NumOpenEdgesInRegionIfPlaced(game, player, game.LandscapeTiles[tileId], location, (Position)i);
                 int numTiles = SizeOfRegionIfPlaced(game, player, game.LandscapeTiles[tileId], location, (Position)i);
                 double weightedSize = numTiles + numOpenEdges * aiParameters[personality, (int)AI_PARAMETER.INCREASED_SIZE_FROM_INCOMPLETE];
-                double calculateValue = estimateCompletionPercentage(game, numOpenEdges, type, turnsToGo, personality);
-                if (weightedSize * calculateValue > largest)
-                    largest = weightedSize * calculateValue;
+                double completionChance = estimateCompletionPercentage(game, numOpenEdges, type, turnsToGo, personality);
+                if (weightedSize * completionChance > largest)
+                    largest = weightedSize * completionChance;
             }
             return largest;
         }
@@ -299,9 +299,9 @@ namespace garvoVo.Logic.IXS.AI
                 if (region.LandscapeType != type)
                     continue;
                 double weightedSize = region.TileIds.Count + region.OpenEdges * aiParameters[personality, (int)AI_PARAMETER.INCREASED_SIZE_FROM_INCOMPLETE];
-                double calculateValue = estimateCompletionPercentage(game, region, turnsToGo, personality);
-                if (weightedSize * calculateValue > largest)
-                    largest = weightedSize * calculateValue;
+                double completionChance = estimateCompletionPercentage(game, region, turnsToGo, personality);
+                if (weightedSize * completionChance > largest)
+                    largest = weightedSize * completionChance;
             }
             return largest;
         }
@@ -410,7 +410,7 @@ namespace garvoVo.Logic.IXS.AI
             bool anyScrollsInvolved = false;
             List<int> hasBeenEvaluated = new List<int>();
             // Rounds left after the current one, used as turnsToGo.
-            int roundIndex = game.Rounds.Count - game.CurrentRoundIndex - 1;
+            int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;
             int location = 37 * y + x;
             for (int i = 0; i < 4; i++)
             {
@@ -433,8 +433,8 @@ namespace garvoVo.Logic.IXS.AI
                     if (neighbourOpenEdges < player.Regions[neighbourRegionId].OpenEdges)
                     {
                         anyScrollsInvolved = true;
-                        double after = estimateCompletionPercentage(game, neighbourOpenEdges, player.Regions[neighbourRegionId].LandscapeType, roundIndex, personality);
-                        double before = estimateCompletionPercentage(game, player.Regions[neighbourRegionId], roundIndex, personality);
+                        double after = estimateCompletionPercentage(game, neighbourOpenEdges, player.Regions[neighbourRegionId].LandscapeType, roundsLeft, personality);
+                        double before = estimateCompletionPercentage(game, player.Regions[neighbourRegionId], roundsLeft, personality);
                         EarnScorePerRessourcesAction scoreTile = (EarnScorePerRessourcesAction) game.LandscapeTiles[tileID].BonusScore;
                         increasedValue[(int)scoreTile.RessourceType] += (after-before) * scoreTile.GainedScore / scoreTile.RequiredRessourceAmount;
                     }
@@ -447,7 +447,7 @@ namespace garvoVo.Logic.IXS.AI
                 anyScrollsInvolved = true;
                 int numOpenEdges = NumOpenEdgesInRegionIfPlaced(game, player, game.LandscapeTiles[pieceId], location, Position.Center);
                 double completionPercentage = estimateCompletionPercentage(game, numOpenEdges,
-                    game.LandscapeTiles[pieceId].LandscapeTypes[4], roundIndex, personality);
+                    game.LandscapeTiles[pieceId].LandscapeTypes[4], roundsLeft, personality);
                 EarnScorePerRessourcesAction scoreTile = (EarnScorePerRessourcesAction)game.LandscapeTiles[pieceId].BonusScore;
                 increasedValue[(int)scoreTile.RessourceType] += (1 + completionPercentage) * scoreTile.GainedScore / scoreTile.RequiredRessourceAmount;
             }
@@ -698,8 +698,8 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int landscapeRessourceType in game.Rounds[i])
-                    countdown[landscapeRessourceType].Add(i - game.CurrentRoundIndex);
+                foreach (int scoringCardIndex in game.Rounds[i])
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
             }
 
             for (int i = 0; i < 4; i++) //only consider the first 4 cards for now
@@ -713,9 +713,9 @@ namespace garvoVo.Logic.IXS.AI
                 numUncertainty = 0;
                 for (int j = game.CurrentRoundIndex; j < game.Rounds.Count; j++)
                 {
-                    foreach (int i2 in game.Rounds[j])
+                    foreach (int scoringCardIndex in game.Rounds[j])
                     {
-                        if (i2 == i)
+                        if (scoringCardIndex == i)
                             numUncertainty += uncertaintyModifier[j];
                     }
                                         
@@ -924,9 +924,9 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int landscapeType in game.Rounds[i])
+                foreach (int scoringCardIndex in game.Rounds[i])
                 {
-                    countdown[landscapeType].Add(i - game.CurrentRoundIndex);
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
                 }
             }
 
@@ -940,9 +940,9 @@ namespace garvoVo.Logic.IXS.AI
                 numUncertainty = 0;
                 for (int j = game.CurrentRoundIndex; j < game.Rounds.Count; j++)
                 {
-                    foreach (int i2 in game.Rounds[j])
+                    foreach (int scoringCardIndex in game.Rounds[j])
                     {
-                        if (i2 == i)
+                        if (scoringCardIndex == i)
                             numUncertainty += uncertaintyModifier[j];
                     }
 
@@ -1150,15 +1150,15 @@ namespace garvoVo.Logic.IXS.AI
                     case 14: //1 point per water region we can complete
                         if (TileController.HasLandscapeType(game.LandscapeTiles[pieceId], LandscapeType.Water))
                         {
-                            foreach (int i2 in countdown[i])
+                            foreach (int roundsToGo in countdown[i])
                             {
                                 //in this case we need to say the first is the largest region before, else it will grossly overestimate the value of the second piece - and we will lose the scroll points
                                 double bestBefore = LargestPredictedRegionOfType(game, player, LandscapeType.Water,
-                                    i2, personality);
+                                    roundsToGo, personality);
                                 //Invasions of the same region obviously are counted by considering the largest
                                 double bestAfter = LargestPredictedRegionOfTypeIfPlaced(game,
                                     player, LandscapeType.Water,
-                                    i2, pieceId, location, personality);
+                                    roundsToGo, pieceId, location, personality);
                                 modifier += 2 * (bestAfter - bestBefore);
                             }
                         }
@@ -1207,8 +1207,8 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int m in game.Rounds[i])
-                    countdown[m].Add(i - game.CurrentRoundIndex);
+                foreach (int scoringCardIndex in game.Rounds[i])
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
             }
             for (int i = 0; i < 4; i++)
             {
@@ -1364,10 +1364,10 @@ namespace garvoVo.Logic.IXS.AI
                     if (j == (int)AI_PARAMETER.CUMULATIVE_VALUE_OF_WHISKY_0_ROUNDS_TO_GO)
                     {
                         double value = 0;
-                        for (int weight = 0; weight < 6; weight++)
+                        for (int roundsToGo = 0; roundsToGo < 6; roundsToGo++)
                         {
                             aiParameters[i, j] = value;
-                            value += aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_INT] + aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (weight + 1);
+                            value += aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_INT] + aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (roundsToGo + 1);
                             j++;
                         }
                     }
