@@ -739,38 +739,38 @@ namespace garvoVo.Logic.IXS.AI
                     case 4: //mid strength increasing value with number of brochs
                         fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Broch) * numUncertainty * aiParameters[personality, (int)AI_PARAMETER.PROGRESSIVE_BROCHS];
                         break;
-                    case 5: //Cattle, Whisky, Ship
-                        int bvcow = player.LandscapeObjects[5];
-                        int bvwhi = player.LandscapeObjects[6];
-                        int bvshi = player.LandscapeObjects[4];
-                        int bvmin = Math.Min(bvcow, Math.Min(bvwhi, bvshi));
-                        int bvmax = Math.Max(bvcow, Math.Max(bvwhi, bvshi));
+                    case 5: //Farm, Lighthouse, Broch
+                        int numFarms = player.LandscapeObjects[(int)LandscapeObjectType.Farm];
+                        int numLighthouses = player.LandscapeObjects[(int)LandscapeObjectType.Lighthouse];
+                        int numBrochs = player.LandscapeObjects[(int)LandscapeObjectType.Broch];
+                        int minCount = Math.Min(numFarms, Math.Min(numLighthouses, numBrochs));
+                        int maxCount = Math.Max(numFarms, Math.Max(numLighthouses, numBrochs));
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Farm) > 0)
                         {
                             // A tile adding to the smallest of the three counts gets
                             // CONTRIBUTE_SET_OF_3 when all three are equal, or 5 minus it when
                             // this count trails.
-                            if (bvcow == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvcow == bvmax ?
+                            if (numFarms == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numFarms == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvcow < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numFarms < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                         }
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Lighthouse) > 0)
                         {
-                            if (bvwhi == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvwhi == bvmax ?
+                            if (numLighthouses == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numLighthouses == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvwhi < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numLighthouses < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                             
                         }
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Broch) > 0)
                         {
-                            if (bvshi == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvshi == bvmax ?
+                            if (numBrochs == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numBrochs == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvshi < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numBrochs < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                             
                         }
@@ -1000,7 +1000,7 @@ namespace garvoVo.Logic.IXS.AI
                         break;
                     case 4:
                         break;
-                    case 5: //Cattle, Whisky, Ship
+                    case 5: //Farm, Lighthouse, Broch
                         break;
                     case 6:
                         break;
