@@ -898,24 +898,24 @@ namespace garvoVo.Logic.IXS.AI
             tileToBePlaced.Orientation = orientation;
             //find locations of each neighbouring tile
             int location = x + 37 * y;
-            // Neighbour cells for the 37-wide layout, named by the local labels. Only some have
+            // Neighbour cells for the 37-wide layout, where a row up is -37. Only some have
             // bounds checks, and later OFFSET lookups assume the cell is not on the board edge.
-            int tln = location - 38; // top left neighbour
-            int bln = location - 37; // bottom left neighbour
-            int brn = location - 36; // bottom right neighbour
-            int rn = location - 1; // right neighbour
-            int ln = location + 1; // left neighbour
-            int trn = location + 36; // top right neighbour
-            int tn = location + 37; // top neighbour
-            int bn = location + 38; // bottom neighbour
-            bool tln_occupied =  tln >= 0 && (player.Tiles[tln] != 255);
-            bool bln_occupied = bln >= 0 && (player.Tiles[bln] != 255);
-            bool brn_occupied = brn >= 0 && (player.Tiles[brn] != 255);
-            bool rn_occupied = rn >= 0 && (player.Tiles[rn] != 255);
-            bool ln_occupied = ln < player.Tiles.Length && (player.Tiles[ln] != 255);
-            bool trn_occupied = trn < player.Tiles.Length && (player.Tiles[trn] != 255);
-            bool tn_occupied = tn < player.Tiles.Length && (player.Tiles[tn] != 255);
-            bool bn_occupied = bn < player.Tiles.Length && (player.Tiles[bn] != 255);
+            int topLeft = location - 38; // top left neighbour
+            int top = location - 37; // top neighbour
+            int topRight = location - 36; // top right neighbour
+            int left = location - 1; // left neighbour
+            int right = location + 1; // right neighbour
+            int bottomLeft = location + 36; // bottom left neighbour
+            int bottom = location + 37; // bottom neighbour
+            int bottomRight = location + 38; // bottom right neighbour
+            bool topLeftOccupied =  topLeft >= 0 && (player.Tiles[topLeft] != 255);
+            bool topOccupied = top >= 0 && (player.Tiles[top] != 255);
+            bool topRightOccupied = topRight >= 0 && (player.Tiles[topRight] != 255);
+            bool leftOccupied = left >= 0 && (player.Tiles[left] != 255);
+            bool rightOccupied = right < player.Tiles.Length && (player.Tiles[right] != 255);
+            bool bottomLeftOccupied = bottomLeft < player.Tiles.Length && (player.Tiles[bottomLeft] != 255);
+            bool bottomOccupied = bottom < player.Tiles.Length && (player.Tiles[bottom] != 255);
+            bool bottomRightOccupied = bottomRight < player.Tiles.Length && (player.Tiles[bottomRight] != 255);
 
             double modifier = 0;
 
@@ -958,28 +958,28 @@ namespace garvoVo.Logic.IXS.AI
                         int score = 0;
                         // Each set of three occupied cells around this one closes a 2x2 block with
                         // the new tile.
-                        if (tln_occupied && bln_occupied && rn_occupied)
+                        if (topLeftOccupied && topOccupied && leftOccupied)
                             score++;
-                        if (brn_occupied && bln_occupied && ln_occupied)
+                        if (topRightOccupied && topOccupied && rightOccupied)
                             score++;
-                        if (trn_occupied && tn_occupied && rn_occupied)
+                        if (bottomLeftOccupied && bottomOccupied && leftOccupied)
                             score++;
-                        if (bn_occupied && tn_occupied && ln_occupied)
+                        if (bottomRightOccupied && bottomOccupied && rightOccupied)
                             score++;
                         if (score > 0)
                             modifier += (2 - aiParameters[personality, (int)AI_PARAMETER.NEW_L_SHAPE]) * numUncertainty * score; 
                         else
                         {
-                            int opensides = 0;
-                            if (ln_occupied)
-                                opensides++;
-                            if (bln_occupied)
-                                opensides++;
-                            if (rn_occupied)
-                                opensides++;
-                            if (tn_occupied)
-                                opensides++;
-                            if (opensides > 1)
+                            int occupiedSides = 0;
+                            if (rightOccupied)
+                                occupiedSides++;
+                            if (topOccupied)
+                                occupiedSides++;
+                            if (leftOccupied)
+                                occupiedSides++;
+                            if (bottomOccupied)
+                                occupiedSides++;
+                            if (occupiedSides > 1)
                                 modifier += aiParameters[personality, (int)AI_PARAMETER.NEW_L_SHAPE] * numCumulative;
                             else
                                 modifier += aiParameters[personality, (int)AI_PARAMETER.NEW_LONE_TILE] * numCumulative; 
@@ -1125,26 +1125,26 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += numCumulative * aiParameters[personality, (int)AI_PARAMETER.UNCONNECTED_FACTOR];
                         }
                         break;
-                    case 13: //rangers on dead end
+                    case 13: //vertical lines
                         // Starts at 1 for the new tile; each occupied vertical neighbour adds
                         // itself, and the visitor may add further tiles along the column.
-                        int numDeadEnds = 1; // 'cause we'll add the center
+                        int columnLength = 1; // 'cause we'll add the center
                         List<int> justCenter = new List<int>();
                         List<int> playerTiles = new List<int>(player.TileList);
                         justCenter.Add(pieceId);
-                        if (bln_occupied)
+                        if (topOccupied)
                         {
-                            numDeadEnds++;
-                            ActionController.VisitUpTile(player.Tiles[bln], ref numDeadEnds, playerTiles, justCenter, player, game);
+                            columnLength++;
+                            ActionController.VisitUpTile(player.Tiles[top], ref columnLength, playerTiles, justCenter, player, game);
                         }
-                        if (tn_occupied)
+                        if (bottomOccupied)
                         {
-                            numDeadEnds++;
-                            ActionController.VisitDownTile(player.Tiles[tn], ref numDeadEnds, playerTiles, justCenter, player, game);
+                            columnLength++;
+                            ActionController.VisitDownTile(player.Tiles[bottom], ref columnLength, playerTiles, justCenter, player, game);
                         }
-                        if (numDeadEnds == 2)
+                        if (columnLength == 2)
                             modifier += numCumulative * aiParameters[personality, (int)AI_PARAMETER.NEW_COLUMN_OF_2];
-                        else if (numDeadEnds == 3)
+                        else if (columnLength == 3)
                             modifier += numUncertainty * (3 - aiParameters[personality, (int)AI_PARAMETER.NEW_COLUMN_OF_2]);
                         break;
                     case 14: //1 point per water region we can complete
