@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Model.TransportData;
 using garvoVo.Logic.IXS.Controller;
 using Math = System.Math;
 using System.Collections.Concurrent;
@@ -727,19 +728,19 @@ namespace garvoVo.Logic.IXS.AI
                 Debug.Assert(numUncertainty > 0);
                 switch (game.RoundScorings[i].Id)
                 {
-                    case 0: //ships and broch towns
+                    case (int)ScoringType.ChildsCompetition: //ships and broch towns
                         break;
-                    case 1:  //grain, rangers, and castles
+                    case (int)ScoringType.CrosswordCompetition:  //grain, rangers, and castles
                         break;
-                    case 2: //sheep
+                    case (int)ScoringType.ShepherdsCompetition: //sheep
                         fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Sheep) * numUncertainty;
                         break;
-                    case 3: //USED: orchard
+                    case (int)ScoringType.MemoryCompetition: //USED: orchard
                         break;
-                    case 4: //mid strength increasing value with number of brochs
+                    case (int)ScoringType.ThinkingSportCompetition: //mid strength increasing value with number of brochs
                         fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Broch) * numUncertainty * aiParameters[personality, (int)AI_PARAMETER.PROGRESSIVE_BROCHS];
                         break;
-                    case 5: //Farm, Lighthouse, Broch
+                    case (int)ScoringType.EconomicSportCompetition: //Farm, Lighthouse, Broch
                         int numFarms = player.LandscapeObjects[(int)LandscapeObjectType.Farm];
                         int numLighthouses = player.LandscapeObjects[(int)LandscapeObjectType.Lighthouse];
                         int numBrochs = player.LandscapeObjects[(int)LandscapeObjectType.Broch];
@@ -776,7 +777,7 @@ namespace garvoVo.Logic.IXS.AI
                         }
                         
                         break;
-                    case 6: // Whiskies
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil: // Whiskies
                         int numWhisky = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Whisky);
                         if (numWhisky > 0)
                         {
@@ -795,7 +796,7 @@ namespace garvoVo.Logic.IXS.AI
                             fixedValue += numUncertainty * multiplier * logisticDeriv * numWhisky;
                         }
                         break;
-                    case 7: //Ships
+                    case (int)ScoringType.ModernOlympicSailorsCouncil: //Ships
                         int numShips = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Ship);
                         if (numShips > 0)
                         {
@@ -812,9 +813,9 @@ namespace garvoVo.Logic.IXS.AI
 
                         }
                         break;
-                    case 8: //each region improved one point
+                    case (int)ScoringType.ModernOlympicFarmerCouncil: //each region improved one point
                         break;
-                    case 9: //Whisky 1 and 2 points per round remaining but no comparison against
+                    case (int)ScoringType.ModernOlympicPrimeElephants: //Whisky 1 and 2 points per round remaining but no comparison against
                         int numWhisky2 = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Whisky);
                         if (numWhisky2 > 0)
                         {
@@ -834,17 +835,17 @@ namespace garvoVo.Logic.IXS.AI
                             fixedValue += multiplier * logisticDeriv * sum;
                         }
                         break;
-                    case 10: //Fountains
+                    case (int)ScoringType.ModernOlympicGermanCouncil: //Fountains
                         break;
-                    case 11: //Lighthouse and ships
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil: //Lighthouse and ships
                         break;
-                    case 12: //rangers with respect to castles
+                    case (int)ScoringType.ModernOlympicIndianaCouncil: //rangers with respect to castles
                         break;
-                    case 13: // multiple discrete pots of points
+                    case (int)ScoringType.ModernOlympicKievCouncil: // multiple discrete pots of points
                         break;
-                    case 14: //1 point per water region we can complete
+                    case (int)ScoringType.RogueTraders: //1 point per water region we can complete
                         break;
-                    case 15: // rangers with respect to farms
+                    case (int)ScoringType.GreenPioneers: // rangers with respect to farms
                         break;
                     default:
                         throw new Exception("Unknown score tile");
@@ -954,7 +955,7 @@ namespace garvoVo.Logic.IXS.AI
 
                 switch (game.RoundScorings[i].Id) 
                 {
-                    case 0: //ship regions and townships
+                    case (int)ScoringType.ChildsCompetition: //ship regions and townships
                         int score = 0;
                         // Each set of three occupied cells around this one closes a 2x2 block with
                         // the new tile.
@@ -985,28 +986,28 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += aiParameters[personality, (int)AI_PARAMETER.NEW_LONE_TILE] * numCumulative; 
                         }
                         break;
-                    case 1:  //grain, rangers, and castles
+                    case (int)ScoringType.CrosswordCompetition:  //grain, rangers, and castles
                         int numImprovedRegions = 0;
                         int numRegions = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions, LandscapeType.None, 0);
                         modifier += numRegions * numUncertainty + numImprovedRegions * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES];
                         break;
-                    case 2: //sheep
+                    case (int)ScoringType.ShepherdsCompetition: //sheep
                         break;
-                    case 3: //USED: orchard
+                    case (int)ScoringType.MemoryCompetition: //USED: orchard
                         int numImprovedRegions2 = 0;
                         int numRegions2 = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions2, LandscapeType.None, 3);
                         int numDoubles = numSize2RegionsCreated(game, player, tileToBePlaced, location);
                         modifier += 3 * (numRegions2 - numDoubles * aiParameters[personality, (int)AI_PARAMETER.SIZE_2_REGION_FACTOR]) * numUncertainty + numImprovedRegions2 * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES];
                         break;
-                    case 4:
+                    case (int)ScoringType.ThinkingSportCompetition:
                         break;
-                    case 5: //Farm, Lighthouse, Broch
+                    case (int)ScoringType.EconomicSportCompetition: //Farm, Lighthouse, Broch
                         break;
-                    case 6:
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil:
                         break;
-                    case 7: //ships
+                    case (int)ScoringType.ModernOlympicSailorsCouncil: //ships
                         break;
-                    case 8:
+                    case (int)ScoringType.ModernOlympicFarmerCouncil:
                         //Shepherd
                         int numSheep = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Sheep) + 
                             tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Cattle);
@@ -1038,9 +1039,9 @@ namespace garvoVo.Logic.IXS.AI
                             }
                         }
                         break;
-                    case 9: //Whisky no modifiers
+                    case (int)ScoringType.ModernOlympicPrimeElephants: //Whisky no modifiers
                         break;
-                    case 10: //cows
+                    case (int)ScoringType.ModernOlympicGermanCouncil: //cows
                         int numCows = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Cattle);
                         if (numCows > 0 && TileController.HasAnyRoads(tileToBePlaced))
                         {
@@ -1050,7 +1051,7 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += 2 * aiParameters[personality, (int)AI_PARAMETER.UNCONNECTED_FACTOR] * numCumulative * numCows;
                         }
                         break;
-                    case 11: //lighthouses and ships
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil: //lighthouses and ships
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Ship) > 0 &&
                             tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Lighthouse) > 0)
                         {
@@ -1116,7 +1117,7 @@ namespace garvoVo.Logic.IXS.AI
                             }
                         }
                         break;
-                    case 12: //rangers and castles
+                    case (int)ScoringType.ModernOlympicIndianaCouncil: //rangers and castles
                         if (TileController.HasAnyRoads(tileToBePlaced))
                         {
                             if (TileController.WillConnectToCastle(game, player, location, tileToBePlaced))
@@ -1125,7 +1126,7 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += numCumulative * aiParameters[personality, (int)AI_PARAMETER.UNCONNECTED_FACTOR];
                         }
                         break;
-                    case 13: //vertical lines
+                    case (int)ScoringType.ModernOlympicKievCouncil: //vertical lines
                         // Starts at 1 for the new tile; each occupied vertical neighbour adds
                         // itself, and the visitor may add further tiles along the column.
                         int columnLength = 1; // 'cause we'll add the center
@@ -1147,7 +1148,7 @@ namespace garvoVo.Logic.IXS.AI
                         else if (columnLength == 3)
                             modifier += numUncertainty * (3 - aiParameters[personality, (int)AI_PARAMETER.NEW_COLUMN_OF_2]);
                         break;
-                    case 14: //1 point per water region we can complete
+                    case (int)ScoringType.RogueTraders: //1 point per water region we can complete
                         if (TileController.HasLandscapeType(game.LandscapeTiles[pieceId], LandscapeType.Water))
                         {
                             foreach (int roundsToGo in countdown[i])
@@ -1163,7 +1164,7 @@ namespace garvoVo.Logic.IXS.AI
                             }
                         }
                         break;
-                    case 15: //rangers on Farms
+                    case (int)ScoringType.GreenPioneers: //rangers on Farms
                         int numImprovedRegions3 = 0;
                         int numRegions3 = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions3, LandscapeType.Mountain, 0);
                                 modifier += 2 * (numRegions3 * numUncertainty + numImprovedRegions3 * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES]);
@@ -1217,40 +1218,40 @@ namespace garvoVo.Logic.IXS.AI
 
                 switch (game.RoundScorings[i].Id)
                 {
-                    case 0: //ships and broch towns
+                    case (int)ScoringType.ChildsCompetition: //ships and broch towns
                         int numSquares = ActionController.NumSquaresOnMap(player, null);
                         foreach (int round in countdown[i])
                             value += 2 * numSquares + valueFactor * round;
                         break;
-                    case 1:
+                    case (int)ScoringType.CrosswordCompetition:
                         break;
-                    case 2:
+                    case (int)ScoringType.ShepherdsCompetition:
                         break;
-                    case 3:
+                    case (int)ScoringType.MemoryCompetition:
                         break;
-                    case 4:
+                    case (int)ScoringType.ThinkingSportCompetition:
                         break;
-                    case 5:
+                    case (int)ScoringType.EconomicSportCompetition:
                         break;
-                    case 6:
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil:
                         break;
-                    case 7:
+                    case (int)ScoringType.ModernOlympicSailorsCouncil:
                         break;
-                    case 8:
+                    case (int)ScoringType.ModernOlympicFarmerCouncil:
                         break;
-                    case 9:
+                    case (int)ScoringType.ModernOlympicPrimeElephants:
                         break;
-                    case 10:
+                    case (int)ScoringType.ModernOlympicGermanCouncil:
                         break;
-                    case 11:
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil:
                         break;
-                    case 12:
+                    case (int)ScoringType.ModernOlympicIndianaCouncil:
                         break;
-                    case 13:
+                    case (int)ScoringType.ModernOlympicKievCouncil:
                         break;
-                    case 14:
+                    case (int)ScoringType.RogueTraders:
                         break;
-                    case 15:
+                    case (int)ScoringType.GreenPioneers:
                         break;
                     default:
                         throw new Exception("Unknown score tile");
