@@ -274,7 +274,7 @@ namespace garvoVo.Logic.IXS.AI
             // at least 1 for its own one-tile region.
             double largest = LargestPredictedRegionOfType(game, player, type, turnsToGo, personality);
             //Check the chance to improve each region with this type
-            if (largest < 1 && game.LandscapeTiles[tileId].LandscapeTypes[4] == type)
+            if (largest < 1 && game.LandscapeTiles[tileId].LandscapeTypes[(int)Position.Center] == type)
                 largest = 1;
             for (int i = 0; i < 4; i++)
             {
@@ -448,7 +448,7 @@ namespace garvoVo.Logic.IXS.AI
                 anyScrollsInvolved = true;
                 int numOpenEdges = NumOpenEdgesInRegionIfPlaced(game, player, game.LandscapeTiles[pieceId], location, Position.Center);
                 double completionPercentage = estimateCompletionPercentage(game, numOpenEdges,
-                    game.LandscapeTiles[pieceId].LandscapeTypes[4], roundsLeft, personality);
+                    game.LandscapeTiles[pieceId].LandscapeTypes[(int)Position.Center], roundsLeft, personality);
                 EarnScorePerRessourcesAction scoreTile = (EarnScorePerRessourcesAction)game.LandscapeTiles[pieceId].BonusScore;
                 increasedValue[(int)scoreTile.RessourceType] += (1 + completionPercentage) * scoreTile.GainedScore / scoreTile.RequiredRessourceAmount;
             }
@@ -500,7 +500,7 @@ namespace garvoVo.Logic.IXS.AI
             numImprovedRegions = 0; //number of regions already on the board that this new tile could increase
             LandscapeTile newTile = game.LandscapeTiles[pieceId];
             // A closed central region is complete on its own, as a size-1 region.
-            if (minSize <= 1 && newTile.hasCentralRegion() && (onlyType == LandscapeType.None || newTile.LandscapeTypes[4] == onlyType))
+            if (minSize <= 1 && newTile.hasCentralRegion() && (onlyType == LandscapeType.None || newTile.LandscapeTypes[(int)Position.Center] == onlyType))
                 count++;
 
             // connectedId codes: -99 means an empty neighbour (open edge), -97 means a neighbour
@@ -853,7 +853,7 @@ namespace garvoVo.Logic.IXS.AI
                 }
             }
             //we want the tiles to not necessarily be separate from the trees on the island
-            double[] estimatedObjectsLeft = new double[8];
+            double[] estimatedObjectsLeft = new double[(int)LandscapeObjectType.COUNT];
             int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;
             for (int i = 0; i < estimatedObjectsLeft.Length; i++)
             {
@@ -874,7 +874,7 @@ namespace garvoVo.Logic.IXS.AI
                     
                     // Scrolls the player already owns raise the value of their resource, scaled up
                     // by how likely their region is to close.
-                    score *= (1 + estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tile].RegionIds[4]],
+                    score *= (1 + estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tile].RegionIds[(int)Position.Center]],
                         roundsLeft, personality));
                     estimatedObjectsLeft[(int)resource] += score / needed;
                 }
@@ -1065,7 +1065,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[6]> 0 || regionNeighbour.LandscapeObjects[2] > 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse]> 0 || regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] > 0)
                                         {
                                             alreadyHaveChance = true;
                                             break;
@@ -1087,7 +1087,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[6] > 0 && regionNeighbour.LandscapeObjects[2] == 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse] > 0 && regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] == 0)
                                         {
                                             modifier += 3 * numUncertainty;
                                             break;
@@ -1107,7 +1107,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[2] > 0 && regionNeighbour.LandscapeObjects[6] == 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] > 0 && regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse] == 0)
                                         {
                                             modifier += 3 * numUncertainty;
                                             break;
@@ -1174,7 +1174,7 @@ namespace garvoVo.Logic.IXS.AI
 
                 }
             }
-            double[] increasedScore = new double[8];
+            double[] increasedScore = new double[(int)LandscapeObjectType.COUNT];
             if (helpedIncreaseScrollValue(game, player, pieceId, x, y, ref increasedScore, personality))
             {
                 int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;

@@ -585,7 +585,7 @@ namespace garvoVo.Logic.IXS.AI
 
                     // Scroll value grows with the estimated chance of completing the region that
                     // holds it.
-                    scrollGain *= (1 + IXSBaseAI.estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tid].RegionIds[4]], turnsToUse, aiPersonality));
+                    scrollGain *= (1 + IXSBaseAI.estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tid].RegionIds[(int)Position.Center]], turnsToUse, aiPersonality));
                     double pointsPerScroll = scrollGain / scrollRequired;
 
                     // If we have nothing, approximate as some of us have zero and some of us have one?
