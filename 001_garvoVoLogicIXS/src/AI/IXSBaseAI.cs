@@ -152,17 +152,17 @@ namespace garvoVo.Logic.IXS.AI
             // lowestValueDeltaIndex gets the tile where that margin is smallest.
             double[] valueToMe = new double[3];
             double[] maxValueToOthers = new double[3];
-            double bestValueDelta = (double)999999999;
+            double bestValueDelta = 999999999;
             double greedCoefficient = 1;
             // The greed boost applies only when the player's gold exceeds the average by more than
             // GOLD_THRESHOLD. Example with 20 gold, average 10 and exponent 0.5: coefficient about
             // 1.41.
             if (game.Players[playerId].Gold - averageGold > aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_THRESHOLD])
-                greedCoefficient = Math.Pow( ((double) game.Players[playerId].Gold) / averageGold, aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_EXPONENT]);
+                greedCoefficient = Math.Pow( game.Players[playerId].Gold / averageGold, aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_EXPONENT]);
 
             // Turn position scaled to 0..1: the first player in PlayerOrder gets 0 and the last
             // gets 1. With a single player this divides by zero.
-            double incrementPerPlayer = ((double) game.PlayerOrder.IndexOf(playerId)) / (((double) game.Players.Count)-1.0);
+            double incrementPerPlayer = game.PlayerOrder.IndexOf(playerId) / (game.Players.Count - 1.0);
             double bonusPercentage = incrementPerPlayer * aiParameters[aiPersonality, (int)AI_PARAMETER.POSITION_FACTOR];
             double pricingCoefficient = aiParameters[aiPersonality, (int)AI_PARAMETER.PRICE_FACTOR_ME] + bonusPercentage;
             double incomingCoefficient = aiParameters[aiPersonality, (int)AI_PARAMETER.PRICE_FACTOR_OPP] + bonusPercentage;
@@ -1350,7 +1350,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     string[] pieces = line.Split(',');
                     foreach (string piece in pieces)
-                        parameters.Add((double)float.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
+                        parameters.Add(float.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             int count = 0;
