@@ -91,8 +91,8 @@ namespace garvoVo.Logic.IXS.AI
                 List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
                 IXSBaseAI.calculateValueOfAllPieces(gameCopy, ref valueToEachPlayer, ref bestLocation, playerId, aiPersonality, aimm, false);
 
-                double[] prices = new double[3];
-                int[] deltas = new int[3];
+                double[] valueDeltas = new double[3];
+                int[] estimatedPrices = new int[3];
                 List<int> nextChoice = new List<int>();
                 int totalChoice = 0;
 
@@ -120,7 +120,7 @@ namespace garvoVo.Logic.IXS.AI
 
                 IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, 
                     playerId, thisPlayerIndex, valueToEachPlayer, 
-                    ref prices, ref deltas, ref zeroIndex, 
+                    ref valueDeltas, ref estimatedPrices, ref zeroIndex, 
                     nextPointsPerGold, avgGoldAtStart, aiPersonality);
 
                 for (int i = 0; i < 3; i++)
@@ -133,7 +133,7 @@ namespace garvoVo.Logic.IXS.AI
                     {
                         // Every non-zero slot bids at least 1. The zero slot is marked with -1 and
                         // is left out of the total.
-                        nextChoice.Add(Math.Max(1, deltas[i]));
+                        nextChoice.Add(Math.Max(1, estimatedPrices[i]));
                         totalChoice += nextChoice.Last();
                     }
                 }
@@ -390,8 +390,8 @@ namespace garvoVo.Logic.IXS.AI
 
             int thisPlayerIndex = gameCopy.PlayerGuidsSorted.IndexOf(thisPlayer);
             List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, thisPlayer);
-            double[] prices = new double[3];
-            int[] deltas = new int[3];
+            double[] valueDeltas = new double[3];
+            int[] estimatedPrices = new int[3];
             List<int> nextChoice = new List<int>();
 
             int zeroIndex = -1;
@@ -400,20 +400,20 @@ namespace garvoVo.Logic.IXS.AI
                 avgGoldAtStart += p.Value.Gold;
             avgGoldAtStart /= gameCopy.Players.Count;
 
-            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, thisPlayer, thisPlayerIndex, valueToEachPlayer, ref prices, ref deltas, ref zeroIndex, pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex], avgGoldAtStart, aiPersonality);
+            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, thisPlayer, thisPlayerIndex, valueToEachPlayer, ref valueDeltas, ref estimatedPrices, ref zeroIndex, pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex], avgGoldAtStart, aiPersonality);
 
             foreach (List<int> l in allChoices)
             {
                 int sortScore = 0;
                 for (int i = 0; i < 3; i++)
                 {
-                    // Choosing -1 (zero) on a slot is favoured more the cheaper that slot's
-                    // estimated price. Other choices lose 10 per unit of distance from the
-                    // computed delta.
+                    // Choosing -1 (zero) on a slot is favoured more the smaller that slot's
+                    // value delta. Other choices lose 10 per unit of distance from the
+                    // estimated price.
                     if (l[i] == -1)
-                        sortScore += (int)(Math.Round(-20 * prices[i], 0));
+                        sortScore += (int)(Math.Round(-20 * valueDeltas[i], 0));
                     else
-                        sortScore -= 10 * Math.Abs(l[i] - deltas[i]);
+                        sortScore -= 10 * Math.Abs(l[i] - estimatedPrices[i]);
                 }
 
                 toReturn.Add(new Move() { pricingChoices = l, sortScore = sortScore });
@@ -721,8 +721,8 @@ namespace garvoVo.Logic.IXS.AI
                         break;
                     case (int)(ScoringType.ModernOlympicKievCouncil):
                         // No adjusting, just like what you have is fine
-                        playerScore += roundMultiplier * ActionController.GetScoreForVerticalLines(gameCopy, player, aimm, VIRTICAL_GROUP_OF_2)
-                            + VIRTICAL_POINTS_PER_ROUND * decayFactors;
+                        playerScore += roundMultiplier * ActionController.GetScoreForVerticalLines(gameCopy, player, aimm, VERTICAL_GROUP_OF_2)
+                            + VERTICAL_POINTS_PER_ROUND * decayFactors;
                         break;
                     case (int)(ScoringType.RogueTraders):
                         foreach (int x in scoreCards[i])
@@ -926,8 +926,8 @@ namespace garvoVo.Logic.IXS.AI
                 if (pricingChoices[thisPlayerIndex] == null)
                 {
                     List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
-                    double[] prices = new double[3];
-                    int[] deltas = new int[3];
+                    double[] valueDeltas = new double[3];
+                    int[] estimatedPrices = new int[3];
 
                     double avgGoldAtStart = 0;
                     foreach (KeyValuePair<Guid, Player> p in gameCopy.Players)
@@ -937,7 +937,7 @@ namespace garvoVo.Logic.IXS.AI
                     int zeroIndex = -1;
                     IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, 
                         playerId, thisPlayerIndex, valueToEachPlayer, 
-                        ref prices, ref deltas, ref zeroIndex, 
+                        ref valueDeltas, ref estimatedPrices, ref zeroIndex, 
                         pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex],
                         avgGoldAtStart, aiPersonality);
 
@@ -947,7 +947,7 @@ namespace garvoVo.Logic.IXS.AI
                     for (int i = 0; i < 3; i++)
                     {
                         if (i != zeroIndex)
-                            totalChoice += deltas[i];
+                            totalChoice += estimatedPrices[i];
                     }
 
                     // Subjective, but if you're going to bid more than <5-6> you're probably insane
@@ -960,7 +960,7 @@ namespace garvoVo.Logic.IXS.AI
                         decAmount += ((totalChoice - 2 * decAmount) - gameCopy.Players[playerId].Gold) * 0.5;
 
                     for (int i = 0; i < 3; i++)
-                        deltas[i] -= (int)(decAmount + 0.5);
+                        estimatedPrices[i] -= (int)(decAmount + 0.5);
 
                     bool isContinuing = true;
                     int choiceDiff = 5;
@@ -973,11 +973,11 @@ namespace garvoVo.Logic.IXS.AI
                             {
                                 if (allChoices[i][j] >= 0)
                                 {
-                                    int diff = allChoices[i][j] - deltas[j];
+                                    int diff = allChoices[i][j] - estimatedPrices[j];
                                     // A choice is kept only if every non-zero slot lies within -5
-                                    // to +choiceDiff of its delta. If fewer than 30 choices
-                                    // survive, the full list is rebuilt and the upper bound is
-                                    // dropped.
+                                    // to +choiceDiff of its estimated price. If fewer than 30
+                                    // choices survive, the full list is rebuilt and the upper
+                                    // bound is dropped.
                                     if (diff > choiceDiff || diff < -5)
                                     {
                                         allChoices.RemoveAt(i);
@@ -992,7 +992,7 @@ namespace garvoVo.Logic.IXS.AI
                             allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
                             choiceDiff = 999;
                             for (int i = 0; i < 3; i++)
-                                deltas[i] /= 2;
+                                estimatedPrices[i] /= 2;
                         }
                         else
                             isContinuing = false;
@@ -1426,9 +1426,9 @@ namespace garvoVo.Logic.IXS.AI
         // 1.0
         private static readonly double CONNECTED_ROADS_POINTS_PER_ROUND = 1;
         // Vertical lines:
-        private static readonly double VIRTICAL_GROUP_OF_2 = 1.5;
+        private static readonly double VERTICAL_GROUP_OF_2 = 1.5;
         // 1.0
-        private static readonly double VIRTICAL_POINTS_PER_ROUND = 1;
+        private static readonly double VERTICAL_POINTS_PER_ROUND = 1;
         // Scrolls
         // 1.0
         private static readonly double SCROLL_POINTS_PER_ROUND = 1;
