@@ -58,10 +58,10 @@ namespace garvoVo.Logic.IXS.AI
                 pointsPerGold[p] = new double[game.Rounds.Count];
                 for (int i = 0; i < game.Rounds.Count; i++)
                 {
-                    // Worked example with six rounds: round index 0 gets aiParameters[p,1] * 5 +
-                    // aiParameters[p,0], and the last round gets only aiParameters[p,0]. Gold is
-                    // worth more points the more rounds remain to spend it.
-                    pointsPerGold[p][i] = IXSBaseAI.aiParameters[p, 1] * (game.Rounds.Count - i - 1) + IXSBaseAI.aiParameters[p, 0];
+                    // Worked example with six rounds: round index 0 gets POINTS_PER_GOLD_SLOPE * 5
+                    // + POINTS_PER_GOLD_INT, and the last round gets only POINTS_PER_GOLD_INT. Gold
+                    // is worth more points the more rounds remain to spend it.
+                    pointsPerGold[p][i] = IXSBaseAI.aiParameters[p, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (game.Rounds.Count - i - 1) + IXSBaseAI.aiParameters[p, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_INT];
                 }
             }
 
@@ -139,11 +139,11 @@ namespace garvoVo.Logic.IXS.AI
                 }
 
                 // Subjective, but if you're going to bid more than 5-6 you're probably insane
-                double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, 35] + IXSBaseAI.aiParameters[aiPersonality, 36] * gameCopy.CurrentRoundIndex;
+                double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_INT] + IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_SLOPE] * gameCopy.CurrentRoundIndex;
                 if (totalChoice > maxAcceptableBid)
                 {
                     // Lie and bid low (and lying always has 0 - the problem with our estimation is that it can't verify chances to complete locations, so it assumes it's still possible)
-                    int decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, 37] * (totalChoice - maxAcceptableBid) / 2);
+                    int decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.EXPENSIVE_FACTOR] * (totalChoice - maxAcceptableBid) / 2);
                     if (decAmount > 0)
                     {
                         for (int i = 0; i < 3; i++)
@@ -294,7 +294,7 @@ namespace garvoVo.Logic.IXS.AI
             // Shell sort gaps in descending order, ending at 1 so the final pass is a plain
             // insertion sort.
             int[] gaps = new[] { 301, 132, 57, 23, 10, 4, 1 };
-            for (int g = 0; g < 7; g++)
+            for (int g = 0; g < gaps.Length; g++)
             {
                 int gap = gaps[g];
                 for (int i = gap; i < n; i++)
@@ -867,7 +867,7 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[0, 0] = killerMove[1, 0] = new Move();
                 killerCounter[0, 0] = killerCounter[1, 0] = 0;
 
-                alpha = -31000;
+                alpha = -INF;
                 beta = INF;
                 currDepth = 0;
 
@@ -951,9 +951,9 @@ namespace garvoVo.Logic.IXS.AI
                     }
 
                     // Subjective, but if you're going to bid more than <5-6> you're probably insane
-                    double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, 35] + IXSBaseAI.aiParameters[aiPersonality, 36] * gameCopy.CurrentRoundIndex;
+                    double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_INT] + IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_SLOPE] * gameCopy.CurrentRoundIndex;
                     if (totalChoice > maxAcceptableBid)
-                        decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, 37] * (totalChoice - maxAcceptableBid) / 2);
+                        decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.EXPENSIVE_FACTOR] * (totalChoice - maxAcceptableBid) / 2);
 
                     // Half of any shortfall against this player's gold is added to the reduction.
                     if (totalChoice - 2 * decAmount > gameCopy.Players[playerId].Gold)
@@ -1154,7 +1154,7 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[0, 0] = killerMove[1, 0] = new Move();
                 killerCounter[0, 0] = killerCounter[1, 0] = 0;
 
-                alpha = -31000;
+                alpha = -INF;
                 beta = INF;
                 currDepth = 0;
 
