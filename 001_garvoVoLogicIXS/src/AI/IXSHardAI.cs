@@ -29,7 +29,7 @@ namespace garvoVo.Logic.IXS.AI
         private DateTime timeStart, timeEnd;
         private bool timeDone;
 
-        public static List<IXSHardAI.regionCompletion> regionStatistics;
+        public static List<regionCompletion> regionStatistics;
 
         #region debug and speed controls
         private bool display = false;
@@ -65,7 +65,7 @@ namespace garvoVo.Logic.IXS.AI
                 }
             }
 
-            regionStatistics = new List<IXSHardAI.regionCompletion>();
+            regionStatistics = new List<regionCompletion>();
         }
 
         #region IIXSAI Members (top-level for each phase)
@@ -367,7 +367,6 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[1, currDepth] = move;
                 killerCounter[1, currDepth] = 1;
             }
-            return;
         }
 
         /// <summary>
@@ -606,7 +605,7 @@ namespace garvoVo.Logic.IXS.AI
 
             // Mid-game evaluation assumes that the round has finished and the game is back in the
             // price phase.
-            System.Diagnostics.Debug.Assert(gameCopy.GamePhase == GamePhase.SetPricePhase);
+            Debug.Assert(gameCopy.GamePhase == GamePhase.SetPricePhase);
             double playerScore = player.Score + player.Gold * pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex];
             List<int>[] scoreCards = new List<int>[4];
             for (int i = 0; i < 4; i++)
@@ -896,7 +895,7 @@ namespace garvoVo.Logic.IXS.AI
 
                     if (numSim >= interval)
                     {
-                        if (StopEarly(ref interval, numSim, maxSimulations, pricingCounts[thinkingIndex]) == true)
+                        if (StopEarly(ref interval, numSim, maxSimulations, pricingCounts[thinkingIndex]))
                         {
                             break;
                         }
