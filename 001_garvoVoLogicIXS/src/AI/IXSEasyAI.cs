@@ -69,8 +69,8 @@ namespace garvoVo.Logic.IXS.AI
 
             IXSBaseAI.calculateValueOfAllPieces(gameCopy, ref valueToEachPlayer, ref bestLocation, playerId, aiPersonality, aimm, false);
             
-            double[] origPointsPerBuildSlot = new double[3];
-            int[] pointsPerBuildSlot = new int[3];
+            double[] valueDeltas = new double[3];
+            int[] estimatedPrices = new int[3];
             List<int> prices = new List<int>();
             int totalprice = 0;
 
@@ -83,7 +83,7 @@ namespace garvoVo.Logic.IXS.AI
 
             // now account for ability to buy in current round
             double weightedPointsPerGold = pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex];
-            int numWanderers = 0;
+            int numIncomeScorings = 0;
             // Counts round scorings with id 9 from now to the end; each one raises the worth of
             // gold by 0.1.
             for (int round=gameCopy.CurrentRoundIndex; round<gameCopy.Rounds.Count; round++)
@@ -91,27 +91,27 @@ namespace garvoVo.Logic.IXS.AI
                 foreach (int scoringId in gameCopy.Rounds[round])
                 {
                     if (gameCopy.RoundScorings[scoringId].Id == 9)
-                    { numWanderers += 1; }
+                    { numIncomeScorings += 1; }
                 }
             }
-            weightedPointsPerGold += numWanderers * 0.1;
+            weightedPointsPerGold += numIncomeScorings * 0.1;
 
-            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, playerId, p, valueToEachPlayer, ref origPointsPerBuildSlot,
-           ref pointsPerBuildSlot, ref wandererIndex, weightedPointsPerGold, averageGold, aiPersonality);
+            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, playerId, p, valueToEachPlayer, ref valueDeltas,
+           ref estimatedPrices, ref wandererIndex, weightedPointsPerGold, averageGold, aiPersonality);
 
             
             
             
-            for (int pricings = 0; pricings < 3; pricings++)
+            for (int slot = 0; slot < 3; slot++)
             {
                 // The slot holding the wanderer gets -1 instead of a price and adds nothing to the
                 // total.
-                if (pricings == wandererIndex)
+                if (slot == wandererIndex)
                 { prices.Add(-1); }
                 else
                 {
                     // Prices are at least 1.
-                    prices.Add(Math.Max(1, pointsPerBuildSlot[pricings]));
+                    prices.Add(Math.Max(1, estimatedPrices[slot]));
 
                     totalprice += prices.Last();
                 }
@@ -197,7 +197,7 @@ namespace garvoVo.Logic.IXS.AI
             int p = gameCopy.PlayerGuidsSorted.IndexOf(playerId);
             
             double maxScore = 0;
-            Guid bestName = Guid.Empty;
+            Guid bestSeller = Guid.Empty;
             int bestTileId = -1;
 
             // Values are computed only when the first choice's tile has no stored best location
@@ -225,27 +225,27 @@ namespace garvoVo.Logic.IXS.AI
                 if (kvp.Value < 0)
                 { continue; } // don't want to assess the wanderer card
                 Guid opponent = kvp.Key;
-                int purchasedtileIndex = kvp.Value;
+                int tileId = kvp.Value;
                 
                 double weightedPointsPerGold = pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex];
-                double numWanderers = 0;
-                // Indexed by round, so more than six rounds would go out of range. Wanderers in
-                // later rounds weigh more.
+                double numIncomeScorings = 0;
+                // Indexed by round, so more than six rounds would go out of range. Income scorings
+                // in later rounds weigh more.
                 double[] weightings = new double[] {0.55,0.55,0.75,0.95,1.15,1.35};
                 for (int round=gameCopy.CurrentRoundIndex; round<gameCopy.Rounds.Count; round++)
                 {
                     foreach (int scoringId in gameCopy.Rounds[round])
                     {
                         if (gameCopy.RoundScorings[scoringId].Id == 9)
-                        { numWanderers += weightings[round]; }
+                        { numIncomeScorings += weightings[round]; }
                     }
                 }
-                weightedPointsPerGold += numWanderers * 0.1;
+                weightedPointsPerGold += numIncomeScorings * 0.1;
 
                 // The price is found at the same position in TilePrices as the tile in the
                 // seller's AvailableTiles.
-                int cost = gameCopy.Players[opponent].TilePrices[gameCopy.Players[opponent].AvailableTiles.IndexOf(purchasedtileIndex)];
-                double valueToMe = valueToEachPlayer[p][purchasedtileIndex] - cost * weightedPointsPerGold;
+                int cost = gameCopy.Players[opponent].TilePrices[gameCopy.Players[opponent].AvailableTiles.IndexOf(tileId)];
+                double valueToMe = valueToEachPlayer[p][tileId] - cost * weightedPointsPerGold;
                 double opponentMaxValue = 0;
                 for (int q = 0; q < gameCopy.PlayerGuidsSorted.Count; q++)
                 {
@@ -253,7 +253,7 @@ namespace garvoVo.Logic.IXS.AI
                     // take or keep the tile.
                     if ( opponent == gameCopy.PlayerGuidsSorted[q] || isLaterInOrder[gameCopy.PlayerGuidsSorted[q]])
                     {
-                        opponentMaxValue = Math.Max(opponentMaxValue, valueToEachPlayer[q][purchasedtileIndex] - cost * weightedPointsPerGold);
+                        opponentMaxValue = Math.Max(opponentMaxValue, valueToEachPlayer[q][tileId] - cost * weightedPointsPerGold);
                     }
                 }
                 // The strongest rival's net value is averaged over the other players and added as
@@ -262,18 +262,18 @@ namespace garvoVo.Logic.IXS.AI
                 if (valueToMe > maxScore)
                 {
                     maxScore = valueToMe;
-                    bestName = opponent;
-                    bestTileId = purchasedtileIndex;
+                    bestSeller = opponent;
+                    bestTileId = tileId;
                 }
             }
 
-            // If no tile scores above 0, bestName stays empty and the pass choice is sent.
-            if (!choices.Contains(new KeyValuePair<Guid,int>(bestName,bestTileId)))
+            // If no tile scores above 0, bestSeller stays empty and the pass choice is sent.
+            if (!choices.Contains(new KeyValuePair<Guid,int>(bestSeller,bestTileId)))
             {
                 throw new Exception("Didn't see my purchase choice");
             }
 
-            messageManager.RequestPurchase(playerId, bestName, bestTileId);
+            messageManager.RequestPurchase(playerId, bestSeller, bestTileId);
         }
 
         public void DoConstructionPhase(Game gameOriginal, IIXSMessageManager messageManager, Guid playerId, List<int> tilesToPlace)
@@ -365,45 +365,45 @@ namespace garvoVo.Logic.IXS.AI
 
             double maxScore = -99999;
 
-            foreach (ConstructionOrder purchasedtile in choices)
+            foreach (ConstructionOrder choice in choices)
             {
                 double scoreTotal = 0;
                 // A negative XPos adds no score and is not recorded as a placement.
-                if (purchasedtile.XPos >= 0)
+                if (choice.XPos >= 0)
                 {
-                    scoreTotal = IXSBaseAI.incrementalFixedValueOfPiece(game, player, purchasedtile.TileId, aiPersonality) + IXSBaseAI.incrementalVariableValueOfPiece(game, player, purchasedtile.TileId, purchasedtile.XPos, purchasedtile.YPos, purchasedtile.Orientation, aiPersonality,false);
+                    scoreTotal = IXSBaseAI.incrementalFixedValueOfPiece(game, player, choice.TileId, aiPersonality) + IXSBaseAI.incrementalVariableValueOfPiece(game, player, choice.TileId, choice.XPos, choice.YPos, choice.Orientation, aiPersonality,false);
                 }
                 List<ConstructionOrder> bestChoice = new List<ConstructionOrder>();
                 
                 for (int i = 0; i < 3 - tilesToPlace.Count; i++) { Console.Write("    "); }
-                Console.WriteLine("Tile {0} at {1},{2} o{3} is worth {4}", purchasedtile.TileId, purchasedtile.XPos,
-                    purchasedtile.YPos, purchasedtile.Orientation, scoreTotal);
+                Console.WriteLine("Tile {0} at {1},{2} o{3} is worth {4}", choice.TileId, choice.XPos,
+                    choice.YPos, choice.Orientation, scoreTotal);
                 if (tilesToPlace.Count > 1)
                 {
                     // Packs the position into one index with 37 cells per row, e.g. (3,2) gives
                     // 77.
-                    int index = purchasedtile.YPos * 37 + purchasedtile.XPos;
-                    int orig = game.LandscapeTiles[purchasedtile.TileId].Orientation;
-                    game.LandscapeTiles[purchasedtile.TileId].Orientation = purchasedtile.Orientation; // set the land tile's orientation
-                    if (purchasedtile.XPos >= 0)
+                    int index = choice.YPos * 37 + choice.XPos;
+                    int orig = game.LandscapeTiles[choice.TileId].Orientation;
+                    game.LandscapeTiles[choice.TileId].Orientation = choice.Orientation; // set the land tile's orientation
+                    if (choice.XPos >= 0)
                     {
-                        player.TilePlacementOrders.Add(new KeyValuePair<int, byte>(index,(byte)purchasedtile.TileId));  // this is set after the turn is resolved, so need to track it myself
-                        game.LandscapeTiles[purchasedtile.TileId].Coordinate = new Model.Coordinate{X=purchasedtile.XPos,Y=purchasedtile.YPos};  // set the land tile's coordinate
+                        player.TilePlacementOrders.Add(new KeyValuePair<int, byte>(index,(byte)choice.TileId));  // this is set after the turn is resolved, so need to track it myself
+                        game.LandscapeTiles[choice.TileId].Coordinate = new Model.Coordinate{X=choice.XPos,Y=choice.YPos};  // set the land tile's coordinate
                     }
                     // tilesToPlace is changed for the recursive call and restored after it; the
                     // tile goes back at the end of the list, not its old position.
-                    tilesToPlace.Remove(purchasedtile.TileId);
+                    tilesToPlace.Remove(choice.TileId);
                     scoreTotal = IterateArchivedOrders(game, playerId, tilesToPlace, scoreTotal, ref bestChoice);
-                    tilesToPlace.Add(purchasedtile.TileId);
-                    if (purchasedtile.XPos >= 0)
+                    tilesToPlace.Add(choice.TileId);
+                    if (choice.XPos >= 0)
                     { player.TilePlacementOrders.RemoveAt(player.TilePlacementOrders.Count - 1); } // undo the placement just done.
-                    game.LandscapeTiles[purchasedtile.TileId].Orientation = orig; // reset the land tile's orientation
+                    game.LandscapeTiles[choice.TileId].Orientation = orig; // reset the land tile's orientation
                 }
                 if (scoreTotal > maxScore)
                 {
                     maxScore = scoreTotal;
                     bestOrders = bestChoice;
-                    bestOrders.Insert(0, purchasedtile);
+                    bestOrders.Insert(0, choice);
                 }
             }
             if (UndoThis) { aimm.UndoPriorConstructionOrders(); }
