@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Model.TransportData;
 using garvoVo.Logic.IXS.Model.Actions;
 using garvoVo.BaseLogic.AI;
 
@@ -44,7 +45,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     // Example: with 6 rounds in round 0, parameters 0.5 and 1 give 0.5 * 5 + 1 =
                     // 3.5; in the last round only the base parameter 1 remains.
-                    pointsPerGold[i][j] = IXSBaseAI.aiParameters[i, 1] * (game.Rounds.Count - j - 1) + IXSBaseAI.aiParameters[i, 0];
+                    pointsPerGold[i][j] = IXSBaseAI.aiParameters[i, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (game.Rounds.Count - j - 1) + IXSBaseAI.aiParameters[i, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_INT];
                 }
             }
             regionStatistics = new List<regionCompletion>();
@@ -90,7 +91,7 @@ namespace garvoVo.Logic.IXS.AI
             {
                 foreach (int scoringId in gameCopy.Rounds[round])
                 {
-                    if (gameCopy.RoundScorings[scoringId].Id == 9)
+                    if (gameCopy.RoundScorings[scoringId].Id == (int)ScoringType.ModernOlympicPrimeElephants)
                     { numIncomeScorings += 1; }
                 }
             }
@@ -116,12 +117,12 @@ namespace garvoVo.Logic.IXS.AI
                     totalprice += prices.Last();
                 }
             }
-            double strategicGold = (IXSBaseAI.aiParameters[aiPersonality, 35] + IXSBaseAI.aiParameters[aiPersonality, 36] * gameCopy.CurrentRoundIndex);
+            double strategicGold = (IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_INT] + IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_SLOPE] * gameCopy.CurrentRoundIndex);
             if (totalprice > strategicGold)
             {
                 // Half the excess over the strategic budget, scaled by the personality, is taken
                 // off each slot. Example: total 12, budget 8, factor 1 gives 2 off each price.
-                int num2Subtract = (int)((IXSBaseAI.aiParameters[aiPersonality, 37] * (totalprice - strategicGold))/2);
+                int num2Subtract = (int)((IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.EXPENSIVE_FACTOR] * (totalprice - strategicGold))/2);
                 if (num2Subtract > 0)
                 {
                     for (int i = 0; i < 3; i++)
@@ -236,7 +237,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     foreach (int scoringId in gameCopy.Rounds[round])
                     {
-                        if (gameCopy.RoundScorings[scoringId].Id == 9)
+                        if (gameCopy.RoundScorings[scoringId].Id == (int)ScoringType.ModernOlympicPrimeElephants)
                         { numIncomeScorings += weightings[round]; }
                     }
                 }
