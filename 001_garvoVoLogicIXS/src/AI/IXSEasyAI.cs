@@ -282,7 +282,7 @@ namespace garvoVo.Logic.IXS.AI
             ConstructionOrder bestLoc = new ConstructionOrder();
             // Orders stored earlier are sent one per call, oldest first, without looking at the
             // game again.
-            if (this.archivedOrders.Count > 0)
+            if (archivedOrders.Count > 0)
             {
                 bestLoc = archivedOrders[0];
                 archivedOrders.RemoveAt(0);
@@ -389,7 +389,7 @@ namespace garvoVo.Logic.IXS.AI
                     if (choice.XPos >= 0)
                     {
                         player.TilePlacementOrders.Add(new KeyValuePair<int, byte>(index,(byte)choice.TileId));  // this is set after the turn is resolved, so need to track it myself
-                        game.LandscapeTiles[choice.TileId].Coordinate = new Model.Coordinate{X=choice.XPos,Y=choice.YPos};  // set the land tile's coordinate
+                        game.LandscapeTiles[choice.TileId].Coordinate = new Coordinate{X=choice.XPos,Y=choice.YPos};  // set the land tile's coordinate
                     }
                     // tilesToPlace is changed for the recursive call and restored after it; the
                     // tile goes back at the end of the list, not its old position.
