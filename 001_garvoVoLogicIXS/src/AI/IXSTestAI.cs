@@ -42,14 +42,14 @@ namespace garvoVo.Logic.IXS.AI
             
             for (int i = 0; i < choices.Count; i++)
             {
-                KeyValuePair<Guid, int> choices2 = choices[i];
-                atmm.RequestPurchase(playerId, choices2.Key, choices2.Value);
+                KeyValuePair<Guid, int> choice = choices[i];
+                atmm.RequestPurchase(playerId, choice.Key, choice.Value);
                 atmm.RequestUndo();
             }
             
 
-            KeyValuePair<Guid, int> availabletiles = choices[game.RandGenerator.Next(choices.Count)];
-            messageManager.RequestPurchase(playerId, availabletiles.Key, availabletiles.Value);
+            KeyValuePair<Guid, int> purchasingChoice = choices[game.RandGenerator.Next(choices.Count)];
+            messageManager.RequestPurchase(playerId, purchasingChoice.Key, purchasingChoice.Value);
         }
 
         public void DoConstructionPhase(Game game, IIXSMessageManager messageManager, Guid playerId, List<int> tilesToPlace)
@@ -61,8 +61,8 @@ namespace garvoVo.Logic.IXS.AI
             
             for (int i = 0; i < choices.Count; i++)
             {
-                ConstructionOrder choices2 = choices[i];
-                atmm.RequestPlaceTile(playerId, choices2.TileId, choices2.XPos, choices2.YPos, choices2.Orientation);
+                ConstructionOrder choice = choices[i];
+                atmm.RequestPlaceTile(playerId, choice.TileId, choice.XPos, choice.YPos, choice.Orientation);
                 atmm.RequestUndo();
             }
             
