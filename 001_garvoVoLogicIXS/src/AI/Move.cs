@@ -15,7 +15,7 @@ namespace garvoVo.Logic.IXS.AI
         public List<int> pricingChoices;
 
         /// <summary>
-        /// Player choicec for buying
+        /// Player choice for buying
         /// </summary>
         public KeyValuePair<Guid, int> buyingChoice;
 
