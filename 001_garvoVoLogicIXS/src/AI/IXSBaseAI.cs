@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garvoVo.Logic.IXS.Model;
+using garvoVo.Logic.IXS.Model.TransportData;
 using garvoVo.Logic.IXS.Controller;
 using Math = System.Math;
 using System.Collections.Concurrent;
@@ -57,19 +58,19 @@ namespace garvoVo.Logic.IXS.AI
             //{0,0,-1},{0,1,-1},{-1,0,0}
             List<List<int>> choices = new List<List<int>>();
             Player thinkingPlayer = game.Players[playerId];
-            List<KeyValuePair<int, int>> access = new List<KeyValuePair<int, int>>();
+            List<KeyValuePair<int, int>> pricePairs = new List<KeyValuePair<int, int>>();
             // i is the total of the two prices, so both prices stay at least 1 and the sum never
             // exceeds the gold.
             for (int i = 2; i <=  thinkingPlayer.Gold; i ++)
             {
                 for (int j = 1; i-j > 0; j ++)
                 {
-                    access.Add(new KeyValuePair<int, int>(i -j, j));
+                    pricePairs.Add(new KeyValuePair<int, int>(i -j, j));
                 }
             }
             for (int s = 0; s < 3; s++)
             {
-                foreach (KeyValuePair<int, int> prices in access)
+                foreach (KeyValuePair<int, int> prices in pricePairs)
                 {
                     List<int> choice = new List<int>() { prices.Key, prices.Value };
                     // Insert shifts the two prices so the -1 lands at index s, keeping the order
@@ -92,11 +93,11 @@ namespace garvoVo.Logic.IXS.AI
             foreach (KeyValuePair<Guid, Player> otherPlayer in game.Players)
             {
                 if (otherPlayer.Key == playerId) continue;
-                for (int phase = 0; phase < 3; phase++)
+                for (int slot = 0; slot < 3; slot++)
                 {
                     // A price of -1 marks the tile that is not for sale.
-                    if (otherPlayer.Value.TilePrices[phase] > -1 && otherPlayer.Value.TilePrices[phase] <= thinkingPlayer.Gold)
-                        choices.Add(new KeyValuePair<Guid, int>(otherPlayer.Key, otherPlayer.Value.AvailableTiles[phase]));
+                    if (otherPlayer.Value.TilePrices[slot] > -1 && otherPlayer.Value.TilePrices[slot] <= thinkingPlayer.Gold)
+                        choices.Add(new KeyValuePair<Guid, int>(otherPlayer.Key, otherPlayer.Value.AvailableTiles[slot]));
                 }
             }
             //adding -1,-1
@@ -151,17 +152,17 @@ namespace garvoVo.Logic.IXS.AI
             // lowestValueDeltaIndex gets the tile where that margin is smallest.
             double[] valueToMe = new double[3];
             double[] maxValueToOthers = new double[3];
-            double bestValueDelta = (double)999999999;
+            double bestValueDelta = 999999999;
             double greedCoefficient = 1;
             // The greed boost applies only when the player's gold exceeds the average by more than
             // GOLD_THRESHOLD. Example with 20 gold, average 10 and exponent 0.5: coefficient about
             // 1.41.
             if (game.Players[playerId].Gold - averageGold > aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_THRESHOLD])
-                greedCoefficient = Math.Pow( ((double) game.Players[playerId].Gold) / averageGold, aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_EXPONENT]);
+                greedCoefficient = Math.Pow( game.Players[playerId].Gold / averageGold, aiParameters[aiPersonality, (int)AI_PARAMETER.GOLD_EXPONENT]);
 
             // Turn position scaled to 0..1: the first player in PlayerOrder gets 0 and the last
             // gets 1. With a single player this divides by zero.
-            double incrementPerPlayer = ((double) game.PlayerOrder.IndexOf(playerId)) / (((double) game.Players.Count)-1.0);
+            double incrementPerPlayer = game.PlayerOrder.IndexOf(playerId) / (game.Players.Count - 1.0);
             double bonusPercentage = incrementPerPlayer * aiParameters[aiPersonality, (int)AI_PARAMETER.POSITION_FACTOR];
             double pricingCoefficient = aiParameters[aiPersonality, (int)AI_PARAMETER.PRICE_FACTOR_ME] + bonusPercentage;
             double incomingCoefficient = aiParameters[aiPersonality, (int)AI_PARAMETER.PRICE_FACTOR_OPP] + bonusPercentage;
@@ -273,7 +274,7 @@ namespace garvoVo.Logic.IXS.AI
             // at least 1 for its own one-tile region.
             double largest = LargestPredictedRegionOfType(game, player, type, turnsToGo, personality);
             //Check the chance to improve each region with this type
-            if (largest < 1 && game.LandscapeTiles[tileId].LandscapeTypes[4] == type)
+            if (largest < 1 && game.LandscapeTiles[tileId].LandscapeTypes[(int)Position.Center] == type)
                 largest = 1;
             for (int i = 0; i < 4; i++)
             {
@@ -284,9 +285,9 @@ namespace garvoVo.Logic.IXS.AI
                 int numOpenEdges = NumOpenEdgesInRegionIfPlaced(game, player, game.LandscapeTiles[tileId], location, (Position)i);
                 int numTiles = SizeOfRegionIfPlaced(game, player, game.LandscapeTiles[tileId], location, (Position)i);
                 double weightedSize = numTiles + numOpenEdges * aiParameters[personality, (int)AI_PARAMETER.INCREASED_SIZE_FROM_INCOMPLETE];
-                double calculateValue = estimateCompletionPercentage(game, numOpenEdges, type, turnsToGo, personality);
-                if (weightedSize * calculateValue > largest)
-                    largest = weightedSize * calculateValue;
+                double completionChance = estimateCompletionPercentage(game, numOpenEdges, type, turnsToGo, personality);
+                if (weightedSize * completionChance > largest)
+                    largest = weightedSize * completionChance;
             }
             return largest;
         }
@@ -299,9 +300,9 @@ namespace garvoVo.Logic.IXS.AI
                 if (region.LandscapeType != type)
                     continue;
                 double weightedSize = region.TileIds.Count + region.OpenEdges * aiParameters[personality, (int)AI_PARAMETER.INCREASED_SIZE_FROM_INCOMPLETE];
-                double calculateValue = estimateCompletionPercentage(game, region, turnsToGo, personality);
-                if (weightedSize * calculateValue > largest)
-                    largest = weightedSize * calculateValue;
+                double completionChance = estimateCompletionPercentage(game, region, turnsToGo, personality);
+                if (weightedSize * completionChance > largest)
+                    largest = weightedSize * completionChance;
             }
             return largest;
         }
@@ -410,7 +411,7 @@ namespace garvoVo.Logic.IXS.AI
             bool anyScrollsInvolved = false;
             List<int> hasBeenEvaluated = new List<int>();
             // Rounds left after the current one, used as turnsToGo.
-            int roundIndex = game.Rounds.Count - game.CurrentRoundIndex - 1;
+            int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;
             int location = 37 * y + x;
             for (int i = 0; i < 4; i++)
             {
@@ -433,8 +434,8 @@ namespace garvoVo.Logic.IXS.AI
                     if (neighbourOpenEdges < player.Regions[neighbourRegionId].OpenEdges)
                     {
                         anyScrollsInvolved = true;
-                        double after = estimateCompletionPercentage(game, neighbourOpenEdges, player.Regions[neighbourRegionId].LandscapeType, roundIndex, personality);
-                        double before = estimateCompletionPercentage(game, player.Regions[neighbourRegionId], roundIndex, personality);
+                        double after = estimateCompletionPercentage(game, neighbourOpenEdges, player.Regions[neighbourRegionId].LandscapeType, roundsLeft, personality);
+                        double before = estimateCompletionPercentage(game, player.Regions[neighbourRegionId], roundsLeft, personality);
                         EarnScorePerRessourcesAction scoreTile = (EarnScorePerRessourcesAction) game.LandscapeTiles[tileID].BonusScore;
                         increasedValue[(int)scoreTile.RessourceType] += (after-before) * scoreTile.GainedScore / scoreTile.RequiredRessourceAmount;
                     }
@@ -447,7 +448,7 @@ namespace garvoVo.Logic.IXS.AI
                 anyScrollsInvolved = true;
                 int numOpenEdges = NumOpenEdgesInRegionIfPlaced(game, player, game.LandscapeTiles[pieceId], location, Position.Center);
                 double completionPercentage = estimateCompletionPercentage(game, numOpenEdges,
-                    game.LandscapeTiles[pieceId].LandscapeTypes[4], roundIndex, personality);
+                    game.LandscapeTiles[pieceId].LandscapeTypes[(int)Position.Center], roundsLeft, personality);
                 EarnScorePerRessourcesAction scoreTile = (EarnScorePerRessourcesAction)game.LandscapeTiles[pieceId].BonusScore;
                 increasedValue[(int)scoreTile.RessourceType] += (1 + completionPercentage) * scoreTile.GainedScore / scoreTile.RequiredRessourceAmount;
             }
@@ -499,7 +500,7 @@ namespace garvoVo.Logic.IXS.AI
             numImprovedRegions = 0; //number of regions already on the board that this new tile could increase
             LandscapeTile newTile = game.LandscapeTiles[pieceId];
             // A closed central region is complete on its own, as a size-1 region.
-            if (minSize <= 1 && newTile.hasCentralRegion() && (onlyType == LandscapeType.None || newTile.LandscapeTypes[4] == onlyType))
+            if (minSize <= 1 && newTile.hasCentralRegion() && (onlyType == LandscapeType.None || newTile.LandscapeTypes[(int)Position.Center] == onlyType))
                 count++;
 
             // connectedId codes: -99 means an empty neighbour (open edge), -97 means a neighbour
@@ -698,8 +699,8 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int landscapeRessourceType in game.Rounds[i])
-                    countdown[landscapeRessourceType].Add(i - game.CurrentRoundIndex);
+                foreach (int scoringCardIndex in game.Rounds[i])
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
             }
 
             for (int i = 0; i < 4; i++) //only consider the first 4 cards for now
@@ -713,9 +714,9 @@ namespace garvoVo.Logic.IXS.AI
                 numUncertainty = 0;
                 for (int j = game.CurrentRoundIndex; j < game.Rounds.Count; j++)
                 {
-                    foreach (int i2 in game.Rounds[j])
+                    foreach (int scoringCardIndex in game.Rounds[j])
                     {
-                        if (i2 == i)
+                        if (scoringCardIndex == i)
                             numUncertainty += uncertaintyModifier[j];
                     }
                                         
@@ -727,56 +728,56 @@ namespace garvoVo.Logic.IXS.AI
                 Debug.Assert(numUncertainty > 0);
                 switch (game.RoundScorings[i].Id)
                 {
-                    case 0: //ships and broch towns
+                    case (int)ScoringType.ChildsCompetition: //ships and broch towns
                         break;
-                    case 1:  //grain, rangers, and castles
+                    case (int)ScoringType.CrosswordCompetition:  //grain, rangers, and castles
                         break;
-                    case 2: //sheep
+                    case (int)ScoringType.ShepherdsCompetition: //sheep
                         fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Sheep) * numUncertainty;
                         break;
-                    case 3: //USED: orchard
+                    case (int)ScoringType.MemoryCompetition: //USED: orchard
                         break;
-                    case 4: //mid strength increasing value with number of brochs
+                    case (int)ScoringType.ThinkingSportCompetition: //mid strength increasing value with number of brochs
                         fixedValue += tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Broch) * numUncertainty * aiParameters[personality, (int)AI_PARAMETER.PROGRESSIVE_BROCHS];
                         break;
-                    case 5: //Cattle, Whisky, Ship
-                        int bvcow = player.LandscapeObjects[5];
-                        int bvwhi = player.LandscapeObjects[6];
-                        int bvshi = player.LandscapeObjects[4];
-                        int bvmin = Math.Min(bvcow, Math.Min(bvwhi, bvshi));
-                        int bvmax = Math.Max(bvcow, Math.Max(bvwhi, bvshi));
+                    case (int)ScoringType.EconomicSportCompetition: //Farm, Lighthouse, Broch
+                        int numFarms = player.LandscapeObjects[(int)LandscapeObjectType.Farm];
+                        int numLighthouses = player.LandscapeObjects[(int)LandscapeObjectType.Lighthouse];
+                        int numBrochs = player.LandscapeObjects[(int)LandscapeObjectType.Broch];
+                        int minCount = Math.Min(numFarms, Math.Min(numLighthouses, numBrochs));
+                        int maxCount = Math.Max(numFarms, Math.Max(numLighthouses, numBrochs));
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Farm) > 0)
                         {
                             // A tile adding to the smallest of the three counts gets
                             // CONTRIBUTE_SET_OF_3 when all three are equal, or 5 minus it when
                             // this count trails.
-                            if (bvcow == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvcow == bvmax ?
+                            if (numFarms == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numFarms == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvcow < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numFarms < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                         }
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Lighthouse) > 0)
                         {
-                            if (bvwhi == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvwhi == bvmax ?
+                            if (numLighthouses == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numLighthouses == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvwhi < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numLighthouses < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                             
                         }
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Broch) > 0)
                         {
-                            if (bvshi == bvmin)//if in first place, don't give a boost if in clear second but a high boost otherwise
-                                fixedValue += numUncertainty * (bvshi == bvmax ?
+                            if (numBrochs == minCount)//if in first place, don't give a boost if in clear second but a high boost otherwise
+                                fixedValue += numUncertainty * (numBrochs == maxCount ?
                                     aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3] : 5 - aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3]);
-                            else if (bvshi < bvmax)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
+                            else if (numBrochs < maxCount)//improving fourth place to third (or later), will not increase the prize so incentivise without this boost
                                 fixedValue += numCumulative * aiParameters[personality, (int)AI_PARAMETER.CONTRIBUTE_SET_OF_3];
                             
                         }
                         
                         break;
-                    case 6: // Whiskies
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil: // Whiskies
                         int numWhisky = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Whisky);
                         if (numWhisky > 0)
                         {
@@ -795,7 +796,7 @@ namespace garvoVo.Logic.IXS.AI
                             fixedValue += numUncertainty * multiplier * logisticDeriv * numWhisky;
                         }
                         break;
-                    case 7: //Ships
+                    case (int)ScoringType.ModernOlympicSailorsCouncil: //Ships
                         int numShips = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Ship);
                         if (numShips > 0)
                         {
@@ -812,9 +813,9 @@ namespace garvoVo.Logic.IXS.AI
 
                         }
                         break;
-                    case 8: //each region improved one point
+                    case (int)ScoringType.ModernOlympicFarmerCouncil: //each region improved one point
                         break;
-                    case 9: //Whisky 1 and 2 points per round remaining but no comparison against
+                    case (int)ScoringType.ModernOlympicPrimeElephants: //Whisky 1 and 2 points per round remaining but no comparison against
                         int numWhisky2 = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Whisky);
                         if (numWhisky2 > 0)
                         {
@@ -834,17 +835,17 @@ namespace garvoVo.Logic.IXS.AI
                             fixedValue += multiplier * logisticDeriv * sum;
                         }
                         break;
-                    case 10: //Fountains
+                    case (int)ScoringType.ModernOlympicGermanCouncil: //Fountains
                         break;
-                    case 11: //Lighthouse and ships
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil: //Lighthouse and ships
                         break;
-                    case 12: //rangers with respect to castles
+                    case (int)ScoringType.ModernOlympicIndianaCouncil: //rangers with respect to castles
                         break;
-                    case 13: // multiple discrete pots of points
+                    case (int)ScoringType.ModernOlympicKievCouncil: // multiple discrete pots of points
                         break;
-                    case 14: //1 point per water region we can complete
+                    case (int)ScoringType.RogueTraders: //1 point per water region we can complete
                         break;
-                    case 15: // rangers with respect to farms
+                    case (int)ScoringType.GreenPioneers: // rangers with respect to farms
                         break;
                     default:
                         throw new Exception("Unknown score tile");
@@ -852,7 +853,7 @@ namespace garvoVo.Logic.IXS.AI
                 }
             }
             //we want the tiles to not necessarily be separate from the trees on the island
-            double[] estimatedObjectsLeft = new double[8];
+            double[] estimatedObjectsLeft = new double[(int)LandscapeObjectType.COUNT];
             int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;
             for (int i = 0; i < estimatedObjectsLeft.Length; i++)
             {
@@ -873,7 +874,7 @@ namespace garvoVo.Logic.IXS.AI
                     
                     // Scrolls the player already owns raise the value of their resource, scaled up
                     // by how likely their region is to close.
-                    score *= (1 + estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tile].RegionIds[4]],
+                    score *= (1 + estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tile].RegionIds[(int)Position.Center]],
                         roundsLeft, personality));
                     estimatedObjectsLeft[(int)resource] += score / needed;
                 }
@@ -898,24 +899,24 @@ namespace garvoVo.Logic.IXS.AI
             tileToBePlaced.Orientation = orientation;
             //find locations of each neighbouring tile
             int location = x + 37 * y;
-            // Neighbour cells for the 37-wide layout, named by the local labels. Only some have
+            // Neighbour cells for the 37-wide layout, where a row up is -37. Only some have
             // bounds checks, and later OFFSET lookups assume the cell is not on the board edge.
-            int tln = location - 38; // top left neighbour
-            int bln = location - 37; // bottom left neighbour
-            int brn = location - 36; // bottom right neighbour
-            int rn = location - 1; // right neighbour
-            int ln = location + 1; // left neighbour
-            int trn = location + 36; // top right neighbour
-            int tn = location + 37; // top neighbour
-            int bn = location + 38; // bottom neighbour
-            bool tln_occupied =  tln >= 0 && (player.Tiles[tln] != 255);
-            bool bln_occupied = bln >= 0 && (player.Tiles[bln] != 255);
-            bool brn_occupied = brn >= 0 && (player.Tiles[brn] != 255);
-            bool rn_occupied = rn >= 0 && (player.Tiles[rn] != 255);
-            bool ln_occupied = ln < player.Tiles.Length && (player.Tiles[ln] != 255);
-            bool trn_occupied = trn < player.Tiles.Length && (player.Tiles[trn] != 255);
-            bool tn_occupied = tn < player.Tiles.Length && (player.Tiles[tn] != 255);
-            bool bn_occupied = bn < player.Tiles.Length && (player.Tiles[bn] != 255);
+            int topLeft = location - 38; // top left neighbour
+            int top = location - 37; // top neighbour
+            int topRight = location - 36; // top right neighbour
+            int left = location - 1; // left neighbour
+            int right = location + 1; // right neighbour
+            int bottomLeft = location + 36; // bottom left neighbour
+            int bottom = location + 37; // bottom neighbour
+            int bottomRight = location + 38; // bottom right neighbour
+            bool topLeftOccupied =  topLeft >= 0 && (player.Tiles[topLeft] != 255);
+            bool topOccupied = top >= 0 && (player.Tiles[top] != 255);
+            bool topRightOccupied = topRight >= 0 && (player.Tiles[topRight] != 255);
+            bool leftOccupied = left >= 0 && (player.Tiles[left] != 255);
+            bool rightOccupied = right < player.Tiles.Length && (player.Tiles[right] != 255);
+            bool bottomLeftOccupied = bottomLeft < player.Tiles.Length && (player.Tiles[bottomLeft] != 255);
+            bool bottomOccupied = bottom < player.Tiles.Length && (player.Tiles[bottom] != 255);
+            bool bottomRightOccupied = bottomRight < player.Tiles.Length && (player.Tiles[bottomRight] != 255);
 
             double modifier = 0;
 
@@ -924,9 +925,9 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int landscapeType in game.Rounds[i])
+                foreach (int scoringCardIndex in game.Rounds[i])
                 {
-                    countdown[landscapeType].Add(i - game.CurrentRoundIndex);
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
                 }
             }
 
@@ -940,9 +941,9 @@ namespace garvoVo.Logic.IXS.AI
                 numUncertainty = 0;
                 for (int j = game.CurrentRoundIndex; j < game.Rounds.Count; j++)
                 {
-                    foreach (int i2 in game.Rounds[j])
+                    foreach (int scoringCardIndex in game.Rounds[j])
                     {
-                        if (i2 == i)
+                        if (scoringCardIndex == i)
                             numUncertainty += uncertaintyModifier[j];
                     }
 
@@ -954,59 +955,59 @@ namespace garvoVo.Logic.IXS.AI
 
                 switch (game.RoundScorings[i].Id) 
                 {
-                    case 0: //ship regions and townships
+                    case (int)ScoringType.ChildsCompetition: //ship regions and townships
                         int score = 0;
                         // Each set of three occupied cells around this one closes a 2x2 block with
                         // the new tile.
-                        if (tln_occupied && bln_occupied && rn_occupied)
+                        if (topLeftOccupied && topOccupied && leftOccupied)
                             score++;
-                        if (brn_occupied && bln_occupied && ln_occupied)
+                        if (topRightOccupied && topOccupied && rightOccupied)
                             score++;
-                        if (trn_occupied && tn_occupied && rn_occupied)
+                        if (bottomLeftOccupied && bottomOccupied && leftOccupied)
                             score++;
-                        if (bn_occupied && tn_occupied && ln_occupied)
+                        if (bottomRightOccupied && bottomOccupied && rightOccupied)
                             score++;
                         if (score > 0)
                             modifier += (2 - aiParameters[personality, (int)AI_PARAMETER.NEW_L_SHAPE]) * numUncertainty * score; 
                         else
                         {
-                            int opensides = 0;
-                            if (ln_occupied)
-                                opensides++;
-                            if (bln_occupied)
-                                opensides++;
-                            if (rn_occupied)
-                                opensides++;
-                            if (tn_occupied)
-                                opensides++;
-                            if (opensides > 1)
+                            int occupiedSides = 0;
+                            if (rightOccupied)
+                                occupiedSides++;
+                            if (topOccupied)
+                                occupiedSides++;
+                            if (leftOccupied)
+                                occupiedSides++;
+                            if (bottomOccupied)
+                                occupiedSides++;
+                            if (occupiedSides > 1)
                                 modifier += aiParameters[personality, (int)AI_PARAMETER.NEW_L_SHAPE] * numCumulative;
                             else
                                 modifier += aiParameters[personality, (int)AI_PARAMETER.NEW_LONE_TILE] * numCumulative; 
                         }
                         break;
-                    case 1:  //grain, rangers, and castles
+                    case (int)ScoringType.CrosswordCompetition:  //grain, rangers, and castles
                         int numImprovedRegions = 0;
                         int numRegions = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions, LandscapeType.None, 0);
                         modifier += numRegions * numUncertainty + numImprovedRegions * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES];
                         break;
-                    case 2: //sheep
+                    case (int)ScoringType.ShepherdsCompetition: //sheep
                         break;
-                    case 3: //USED: orchard
+                    case (int)ScoringType.MemoryCompetition: //USED: orchard
                         int numImprovedRegions2 = 0;
                         int numRegions2 = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions2, LandscapeType.None, 3);
                         int numDoubles = numSize2RegionsCreated(game, player, tileToBePlaced, location);
                         modifier += 3 * (numRegions2 - numDoubles * aiParameters[personality, (int)AI_PARAMETER.SIZE_2_REGION_FACTOR]) * numUncertainty + numImprovedRegions2 * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES];
                         break;
-                    case 4:
+                    case (int)ScoringType.ThinkingSportCompetition:
                         break;
-                    case 5: //Cattle, Whisky, Ship
+                    case (int)ScoringType.EconomicSportCompetition: //Farm, Lighthouse, Broch
                         break;
-                    case 6:
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil:
                         break;
-                    case 7: //ships
+                    case (int)ScoringType.ModernOlympicSailorsCouncil: //ships
                         break;
-                    case 8:
+                    case (int)ScoringType.ModernOlympicFarmerCouncil:
                         //Shepherd
                         int numSheep = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Sheep) + 
                             tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Cattle);
@@ -1038,9 +1039,9 @@ namespace garvoVo.Logic.IXS.AI
                             }
                         }
                         break;
-                    case 9: //Whisky no modifiers
+                    case (int)ScoringType.ModernOlympicPrimeElephants: //Whisky no modifiers
                         break;
-                    case 10: //cows
+                    case (int)ScoringType.ModernOlympicGermanCouncil: //cows
                         int numCows = tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Cattle);
                         if (numCows > 0 && TileController.HasAnyRoads(tileToBePlaced))
                         {
@@ -1050,7 +1051,7 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += 2 * aiParameters[personality, (int)AI_PARAMETER.UNCONNECTED_FACTOR] * numCumulative * numCows;
                         }
                         break;
-                    case 11: //lighthouses and ships
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil: //lighthouses and ships
                         if (tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Ship) > 0 &&
                             tileToBePlaced.GetAllLandscapeObjects(LandscapeObjectType.Lighthouse) > 0)
                         {
@@ -1064,7 +1065,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[6]> 0 || regionNeighbour.LandscapeObjects[2] > 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse]> 0 || regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] > 0)
                                         {
                                             alreadyHaveChance = true;
                                             break;
@@ -1086,7 +1087,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[6] > 0 && regionNeighbour.LandscapeObjects[2] == 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse] > 0 && regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] == 0)
                                         {
                                             modifier += 3 * numUncertainty;
                                             break;
@@ -1106,7 +1107,7 @@ namespace garvoVo.Logic.IXS.AI
                                     {
                                         Region regionNeighbour = player.Regions[TileController.GetRegionId(game.LandscapeTiles[tileNeighbour],
                                             TileController.GetOppositePosition((Position)i2))];
-                                        if (regionNeighbour.LandscapeObjects[2] > 0 && regionNeighbour.LandscapeObjects[6] == 0)
+                                        if (regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Ship] > 0 && regionNeighbour.LandscapeObjects[(int)LandscapeObjectType.Lighthouse] == 0)
                                         {
                                             modifier += 3 * numUncertainty;
                                             break;
@@ -1116,7 +1117,7 @@ namespace garvoVo.Logic.IXS.AI
                             }
                         }
                         break;
-                    case 12: //rangers and castles
+                    case (int)ScoringType.ModernOlympicIndianaCouncil: //rangers and castles
                         if (TileController.HasAnyRoads(tileToBePlaced))
                         {
                             if (TileController.WillConnectToCastle(game, player, location, tileToBePlaced))
@@ -1125,45 +1126,45 @@ namespace garvoVo.Logic.IXS.AI
                                 modifier += numCumulative * aiParameters[personality, (int)AI_PARAMETER.UNCONNECTED_FACTOR];
                         }
                         break;
-                    case 13: //rangers on dead end
+                    case (int)ScoringType.ModernOlympicKievCouncil: //vertical lines
                         // Starts at 1 for the new tile; each occupied vertical neighbour adds
                         // itself, and the visitor may add further tiles along the column.
-                        int numDeadEnds = 1; // 'cause we'll add the center
+                        int columnLength = 1; // 'cause we'll add the center
                         List<int> justCenter = new List<int>();
                         List<int> playerTiles = new List<int>(player.TileList);
                         justCenter.Add(pieceId);
-                        if (bln_occupied)
+                        if (topOccupied)
                         {
-                            numDeadEnds++;
-                            ActionController.VisitUpTile(player.Tiles[bln], ref numDeadEnds, playerTiles, justCenter, player, game);
+                            columnLength++;
+                            ActionController.VisitUpTile(player.Tiles[top], ref columnLength, playerTiles, justCenter, player, game);
                         }
-                        if (tn_occupied)
+                        if (bottomOccupied)
                         {
-                            numDeadEnds++;
-                            ActionController.VisitDownTile(player.Tiles[tn], ref numDeadEnds, playerTiles, justCenter, player, game);
+                            columnLength++;
+                            ActionController.VisitDownTile(player.Tiles[bottom], ref columnLength, playerTiles, justCenter, player, game);
                         }
-                        if (numDeadEnds == 2)
+                        if (columnLength == 2)
                             modifier += numCumulative * aiParameters[personality, (int)AI_PARAMETER.NEW_COLUMN_OF_2];
-                        else if (numDeadEnds == 3)
+                        else if (columnLength == 3)
                             modifier += numUncertainty * (3 - aiParameters[personality, (int)AI_PARAMETER.NEW_COLUMN_OF_2]);
                         break;
-                    case 14: //1 point per water region we can complete
+                    case (int)ScoringType.RogueTraders: //1 point per water region we can complete
                         if (TileController.HasLandscapeType(game.LandscapeTiles[pieceId], LandscapeType.Water))
                         {
-                            foreach (int i2 in countdown[i])
+                            foreach (int roundsToGo in countdown[i])
                             {
                                 //in this case we need to say the first is the largest region before, else it will grossly overestimate the value of the second piece - and we will lose the scroll points
                                 double bestBefore = LargestPredictedRegionOfType(game, player, LandscapeType.Water,
-                                    i2, personality);
+                                    roundsToGo, personality);
                                 //Invasions of the same region obviously are counted by considering the largest
                                 double bestAfter = LargestPredictedRegionOfTypeIfPlaced(game,
                                     player, LandscapeType.Water,
-                                    i2, pieceId, location, personality);
+                                    roundsToGo, pieceId, location, personality);
                                 modifier += 2 * (bestAfter - bestBefore);
                             }
                         }
                         break;
-                    case 15: //rangers on Farms
+                    case (int)ScoringType.GreenPioneers: //rangers on Farms
                         int numImprovedRegions3 = 0;
                         int numRegions3 = NumRegionsThisTileCompletes(game, player, pieceId, x, y, ref numImprovedRegions3, LandscapeType.Mountain, 0);
                                 modifier += 2 * (numRegions3 * numUncertainty + numImprovedRegions3 * aiParameters[personality, (int)AI_PARAMETER.REDUCE_OPEN_EDGES]);
@@ -1173,7 +1174,7 @@ namespace garvoVo.Logic.IXS.AI
 
                 }
             }
-            double[] increasedScore = new double[8];
+            double[] increasedScore = new double[(int)LandscapeObjectType.COUNT];
             if (helpedIncreaseScrollValue(game, player, pieceId, x, y, ref increasedScore, personality))
             {
                 int roundsLeft = game.Rounds.Count - game.CurrentRoundIndex - 1;
@@ -1207,8 +1208,8 @@ namespace garvoVo.Logic.IXS.AI
                 countdown[i] = new List<int>();
             for (int i = game.CurrentRoundIndex; i < game.Rounds.Count; i++)
             {
-                foreach (int m in game.Rounds[i])
-                    countdown[m].Add(i - game.CurrentRoundIndex);
+                foreach (int scoringCardIndex in game.Rounds[i])
+                    countdown[scoringCardIndex].Add(i - game.CurrentRoundIndex);
             }
             for (int i = 0; i < 4; i++)
             {
@@ -1217,40 +1218,40 @@ namespace garvoVo.Logic.IXS.AI
 
                 switch (game.RoundScorings[i].Id)
                 {
-                    case 0: //ships and broch towns
+                    case (int)ScoringType.ChildsCompetition: //ships and broch towns
                         int numSquares = ActionController.NumSquaresOnMap(player, null);
                         foreach (int round in countdown[i])
                             value += 2 * numSquares + valueFactor * round;
                         break;
-                    case 1:
+                    case (int)ScoringType.CrosswordCompetition:
                         break;
-                    case 2:
+                    case (int)ScoringType.ShepherdsCompetition:
                         break;
-                    case 3:
+                    case (int)ScoringType.MemoryCompetition:
                         break;
-                    case 4:
+                    case (int)ScoringType.ThinkingSportCompetition:
                         break;
-                    case 5:
+                    case (int)ScoringType.EconomicSportCompetition:
                         break;
-                    case 6:
+                    case (int)ScoringType.ModernOlympicWhiKoCouncil:
                         break;
-                    case 7:
+                    case (int)ScoringType.ModernOlympicSailorsCouncil:
                         break;
-                    case 8:
+                    case (int)ScoringType.ModernOlympicFarmerCouncil:
                         break;
-                    case 9:
+                    case (int)ScoringType.ModernOlympicPrimeElephants:
                         break;
-                    case 10:
+                    case (int)ScoringType.ModernOlympicGermanCouncil:
                         break;
-                    case 11:
+                    case (int)ScoringType.ModernOlympicAlbertaCouncil:
                         break;
-                    case 12:
+                    case (int)ScoringType.ModernOlympicIndianaCouncil:
                         break;
-                    case 13:
+                    case (int)ScoringType.ModernOlympicKievCouncil:
                         break;
-                    case 14:
+                    case (int)ScoringType.RogueTraders:
                         break;
-                    case 15:
+                    case (int)ScoringType.GreenPioneers:
                         break;
                     default:
                         throw new Exception("Unknown score tile");
@@ -1349,7 +1350,7 @@ namespace garvoVo.Logic.IXS.AI
                 {
                     string[] pieces = line.Split(',');
                     foreach (string piece in pieces)
-                        parameters.Add((double)float.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
+                        parameters.Add(float.Parse(piece, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             int count = 0;
@@ -1364,10 +1365,10 @@ namespace garvoVo.Logic.IXS.AI
                     if (j == (int)AI_PARAMETER.CUMULATIVE_VALUE_OF_WHISKY_0_ROUNDS_TO_GO)
                     {
                         double value = 0;
-                        for (int weight = 0; weight < 6; weight++)
+                        for (int roundsToGo = 0; roundsToGo < 6; roundsToGo++)
                         {
                             aiParameters[i, j] = value;
-                            value += aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_INT] + aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (weight + 1);
+                            value += aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_INT] + aiParameters[i, (int)AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (roundsToGo + 1);
                             j++;
                         }
                     }

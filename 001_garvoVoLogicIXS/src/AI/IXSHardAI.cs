@@ -29,7 +29,7 @@ namespace garvoVo.Logic.IXS.AI
         private DateTime timeStart, timeEnd;
         private bool timeDone;
 
-        public static List<IXSHardAI.regionCompletion> regionStatistics;
+        public static List<regionCompletion> regionStatistics;
 
         #region debug and speed controls
         private bool display = false;
@@ -58,14 +58,14 @@ namespace garvoVo.Logic.IXS.AI
                 pointsPerGold[p] = new double[game.Rounds.Count];
                 for (int i = 0; i < game.Rounds.Count; i++)
                 {
-                    // Worked example with six rounds: round index 0 gets aiParameters[p,1] * 5 +
-                    // aiParameters[p,0], and the last round gets only aiParameters[p,0]. Gold is
-                    // worth more points the more rounds remain to spend it.
-                    pointsPerGold[p][i] = IXSBaseAI.aiParameters[p, 1] * (game.Rounds.Count - i - 1) + IXSBaseAI.aiParameters[p, 0];
+                    // Worked example with six rounds: round index 0 gets POINTS_PER_GOLD_SLOPE * 5
+                    // + POINTS_PER_GOLD_INT, and the last round gets only POINTS_PER_GOLD_INT. Gold
+                    // is worth more points the more rounds remain to spend it.
+                    pointsPerGold[p][i] = IXSBaseAI.aiParameters[p, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_SLOPE] * (game.Rounds.Count - i - 1) + IXSBaseAI.aiParameters[p, (int)IXSBaseAI.AI_PARAMETER.POINTS_PER_GOLD_INT];
                 }
             }
 
-            regionStatistics = new List<IXSHardAI.regionCompletion>();
+            regionStatistics = new List<regionCompletion>();
         }
 
         #region IIXSAI Members (top-level for each phase)
@@ -91,8 +91,8 @@ namespace garvoVo.Logic.IXS.AI
                 List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
                 IXSBaseAI.calculateValueOfAllPieces(gameCopy, ref valueToEachPlayer, ref bestLocation, playerId, aiPersonality, aimm, false);
 
-                double[] prices = new double[3];
-                int[] deltas = new int[3];
+                double[] valueDeltas = new double[3];
+                int[] estimatedPrices = new int[3];
                 List<int> nextChoice = new List<int>();
                 int totalChoice = 0;
 
@@ -120,7 +120,7 @@ namespace garvoVo.Logic.IXS.AI
 
                 IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, 
                     playerId, thisPlayerIndex, valueToEachPlayer, 
-                    ref prices, ref deltas, ref zeroIndex, 
+                    ref valueDeltas, ref estimatedPrices, ref zeroIndex, 
                     nextPointsPerGold, avgGoldAtStart, aiPersonality);
 
                 for (int i = 0; i < 3; i++)
@@ -133,17 +133,17 @@ namespace garvoVo.Logic.IXS.AI
                     {
                         // Every non-zero slot bids at least 1. The zero slot is marked with -1 and
                         // is left out of the total.
-                        nextChoice.Add(Math.Max(1, deltas[i]));
+                        nextChoice.Add(Math.Max(1, estimatedPrices[i]));
                         totalChoice += nextChoice.Last();
                     }
                 }
 
                 // Subjective, but if you're going to bid more than 5-6 you're probably insane
-                double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, 35] + IXSBaseAI.aiParameters[aiPersonality, 36] * gameCopy.CurrentRoundIndex;
+                double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_INT] + IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_SLOPE] * gameCopy.CurrentRoundIndex;
                 if (totalChoice > maxAcceptableBid)
                 {
                     // Lie and bid low (and lying always has 0 - the problem with our estimation is that it can't verify chances to complete locations, so it assumes it's still possible)
-                    int decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, 37] * (totalChoice - maxAcceptableBid) / 2);
+                    int decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.EXPENSIVE_FACTOR] * (totalChoice - maxAcceptableBid) / 2);
                     if (decAmount > 0)
                     {
                         for (int i = 0; i < 3; i++)
@@ -294,7 +294,7 @@ namespace garvoVo.Logic.IXS.AI
             // Shell sort gaps in descending order, ending at 1 so the final pass is a plain
             // insertion sort.
             int[] gaps = new[] { 301, 132, 57, 23, 10, 4, 1 };
-            for (int g = 0; g < 7; g++)
+            for (int g = 0; g < gaps.Length; g++)
             {
                 int gap = gaps[g];
                 for (int i = gap; i < n; i++)
@@ -367,7 +367,6 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[1, currDepth] = move;
                 killerCounter[1, currDepth] = 1;
             }
-            return;
         }
 
         /// <summary>
@@ -390,8 +389,8 @@ namespace garvoVo.Logic.IXS.AI
 
             int thisPlayerIndex = gameCopy.PlayerGuidsSorted.IndexOf(thisPlayer);
             List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, thisPlayer);
-            double[] prices = new double[3];
-            int[] deltas = new int[3];
+            double[] valueDeltas = new double[3];
+            int[] estimatedPrices = new int[3];
             List<int> nextChoice = new List<int>();
 
             int zeroIndex = -1;
@@ -400,20 +399,20 @@ namespace garvoVo.Logic.IXS.AI
                 avgGoldAtStart += p.Value.Gold;
             avgGoldAtStart /= gameCopy.Players.Count;
 
-            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, thisPlayer, thisPlayerIndex, valueToEachPlayer, ref prices, ref deltas, ref zeroIndex, pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex], avgGoldAtStart, aiPersonality);
+            IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, thisPlayer, thisPlayerIndex, valueToEachPlayer, ref valueDeltas, ref estimatedPrices, ref zeroIndex, pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex], avgGoldAtStart, aiPersonality);
 
             foreach (List<int> l in allChoices)
             {
                 int sortScore = 0;
                 for (int i = 0; i < 3; i++)
                 {
-                    // Choosing -1 (zero) on a slot is favoured more the cheaper that slot's
-                    // estimated price. Other choices lose 10 per unit of distance from the
-                    // computed delta.
+                    // Choosing -1 (zero) on a slot is favoured more the smaller that slot's
+                    // value delta. Other choices lose 10 per unit of distance from the
+                    // estimated price.
                     if (l[i] == -1)
-                        sortScore += (int)(Math.Round(-20 * prices[i], 0));
+                        sortScore += (int)(Math.Round(-20 * valueDeltas[i], 0));
                     else
-                        sortScore -= 10 * Math.Abs(l[i] - deltas[i]);
+                        sortScore -= 10 * Math.Abs(l[i] - estimatedPrices[i]);
                 }
 
                 toReturn.Add(new Move() { pricingChoices = l, sortScore = sortScore });
@@ -585,7 +584,7 @@ namespace garvoVo.Logic.IXS.AI
 
                     // Scroll value grows with the estimated chance of completing the region that
                     // holds it.
-                    scrollGain *= (1 + IXSBaseAI.estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tid].RegionIds[4]], turnsToUse, aiPersonality));
+                    scrollGain *= (1 + IXSBaseAI.estimateCompletionPercentage(game, player.Regions[game.LandscapeTiles[tid].RegionIds[(int)Position.Center]], turnsToUse, aiPersonality));
                     double pointsPerScroll = scrollGain / scrollRequired;
 
                     // If we have nothing, approximate as some of us have zero and some of us have one?
@@ -606,7 +605,7 @@ namespace garvoVo.Logic.IXS.AI
 
             // Mid-game evaluation assumes that the round has finished and the game is back in the
             // price phase.
-            System.Diagnostics.Debug.Assert(gameCopy.GamePhase == GamePhase.SetPricePhase);
+            Debug.Assert(gameCopy.GamePhase == GamePhase.SetPricePhase);
             double playerScore = player.Score + player.Gold * pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex];
             List<int>[] scoreCards = new List<int>[4];
             for (int i = 0; i < 4; i++)
@@ -721,8 +720,8 @@ namespace garvoVo.Logic.IXS.AI
                         break;
                     case (int)(ScoringType.ModernOlympicKievCouncil):
                         // No adjusting, just like what you have is fine
-                        playerScore += roundMultiplier * ActionController.GetScoreForVerticalLines(gameCopy, player, aimm, VIRTICAL_GROUP_OF_2)
-                            + VIRTICAL_POINTS_PER_ROUND * decayFactors;
+                        playerScore += roundMultiplier * ActionController.GetScoreForVerticalLines(gameCopy, player, aimm, VERTICAL_GROUP_OF_2)
+                            + VERTICAL_POINTS_PER_ROUND * decayFactors;
                         break;
                     case (int)(ScoringType.RogueTraders):
                         foreach (int x in scoreCards[i])
@@ -867,7 +866,7 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[0, 0] = killerMove[1, 0] = new Move();
                 killerCounter[0, 0] = killerCounter[1, 0] = 0;
 
-                alpha = -31000;
+                alpha = -INF;
                 beta = INF;
                 currDepth = 0;
 
@@ -896,7 +895,7 @@ namespace garvoVo.Logic.IXS.AI
 
                     if (numSim >= interval)
                     {
-                        if (StopEarly(ref interval, numSim, maxSimulations, pricingCounts[thinkingIndex]) == true)
+                        if (StopEarly(ref interval, numSim, maxSimulations, pricingCounts[thinkingIndex]))
                         {
                             break;
                         }
@@ -926,8 +925,8 @@ namespace garvoVo.Logic.IXS.AI
                 if (pricingChoices[thisPlayerIndex] == null)
                 {
                     List<List<int>> allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
-                    double[] prices = new double[3];
-                    int[] deltas = new int[3];
+                    double[] valueDeltas = new double[3];
+                    int[] estimatedPrices = new int[3];
 
                     double avgGoldAtStart = 0;
                     foreach (KeyValuePair<Guid, Player> p in gameCopy.Players)
@@ -937,7 +936,7 @@ namespace garvoVo.Logic.IXS.AI
                     int zeroIndex = -1;
                     IXSBaseAI.CalculateQuickPricesAndDeltas(gameCopy, 
                         playerId, thisPlayerIndex, valueToEachPlayer, 
-                        ref prices, ref deltas, ref zeroIndex, 
+                        ref valueDeltas, ref estimatedPrices, ref zeroIndex, 
                         pointsPerGold[aiPersonality][gameCopy.CurrentRoundIndex],
                         avgGoldAtStart, aiPersonality);
 
@@ -947,20 +946,20 @@ namespace garvoVo.Logic.IXS.AI
                     for (int i = 0; i < 3; i++)
                     {
                         if (i != zeroIndex)
-                            totalChoice += deltas[i];
+                            totalChoice += estimatedPrices[i];
                     }
 
                     // Subjective, but if you're going to bid more than <5-6> you're probably insane
-                    double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, 35] + IXSBaseAI.aiParameters[aiPersonality, 36] * gameCopy.CurrentRoundIndex;
+                    double maxAcceptableBid = IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_INT] + IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.TOTAL_VAL_THRESH_SLOPE] * gameCopy.CurrentRoundIndex;
                     if (totalChoice > maxAcceptableBid)
-                        decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, 37] * (totalChoice - maxAcceptableBid) / 2);
+                        decAmount = (int)(IXSBaseAI.aiParameters[aiPersonality, (int)IXSBaseAI.AI_PARAMETER.EXPENSIVE_FACTOR] * (totalChoice - maxAcceptableBid) / 2);
 
                     // Half of any shortfall against this player's gold is added to the reduction.
                     if (totalChoice - 2 * decAmount > gameCopy.Players[playerId].Gold)
                         decAmount += ((totalChoice - 2 * decAmount) - gameCopy.Players[playerId].Gold) * 0.5;
 
                     for (int i = 0; i < 3; i++)
-                        deltas[i] -= (int)(decAmount + 0.5);
+                        estimatedPrices[i] -= (int)(decAmount + 0.5);
 
                     bool isContinuing = true;
                     int choiceDiff = 5;
@@ -973,11 +972,11 @@ namespace garvoVo.Logic.IXS.AI
                             {
                                 if (allChoices[i][j] >= 0)
                                 {
-                                    int diff = allChoices[i][j] - deltas[j];
+                                    int diff = allChoices[i][j] - estimatedPrices[j];
                                     // A choice is kept only if every non-zero slot lies within -5
-                                    // to +choiceDiff of its delta. If fewer than 30 choices
-                                    // survive, the full list is rebuilt and the upper bound is
-                                    // dropped.
+                                    // to +choiceDiff of its estimated price. If fewer than 30
+                                    // choices survive, the full list is rebuilt and the upper
+                                    // bound is dropped.
                                     if (diff > choiceDiff || diff < -5)
                                     {
                                         allChoices.RemoveAt(i);
@@ -992,7 +991,7 @@ namespace garvoVo.Logic.IXS.AI
                             allChoices = IXSBaseAI.GetAllSetPricePhaseChoices(gameCopy, playerId);
                             choiceDiff = 999;
                             for (int i = 0; i < 3; i++)
-                                deltas[i] /= 2;
+                                estimatedPrices[i] /= 2;
                         }
                         else
                             isContinuing = false;
@@ -1154,7 +1153,7 @@ namespace garvoVo.Logic.IXS.AI
                 killerMove[0, 0] = killerMove[1, 0] = new Move();
                 killerCounter[0, 0] = killerCounter[1, 0] = 0;
 
-                alpha = -31000;
+                alpha = -INF;
                 beta = INF;
                 currDepth = 0;
 
@@ -1426,9 +1425,9 @@ namespace garvoVo.Logic.IXS.AI
         // 1.0
         private static readonly double CONNECTED_ROADS_POINTS_PER_ROUND = 1;
         // Vertical lines:
-        private static readonly double VIRTICAL_GROUP_OF_2 = 1.5;
+        private static readonly double VERTICAL_GROUP_OF_2 = 1.5;
         // 1.0
-        private static readonly double VIRTICAL_POINTS_PER_ROUND = 1;
+        private static readonly double VERTICAL_POINTS_PER_ROUND = 1;
         // Scrolls
         // 1.0
         private static readonly double SCROLL_POINTS_PER_ROUND = 1;
