@@ -1,4 +1,3 @@
-using System;
 using garvoVo.Logic;
 using I2.Loc;
 using UI;
