@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using garvoVo.Logic.IXS.Model;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using Promises;
 using Assets._GarvoVoLibs.Net;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.garvoVoMessaging.Signals;
-using garvoVo.Logic.IXS.Model;
 using UnityEngine.UI;
 /// <summary>
 /// <para>The <c>GameOverScreen</c> is appearing once the game ran to its end and shows the game result, including the scorebar.</para>

@@ -1,5 +1,4 @@
 using _GarvoVoLibs;
-using garvoVo.Logic.IXS.Model;
 using Promises;
 using System;
 

@@ -1,4 +1,3 @@
-using garvoVo.Logic.IXS.Model;
 using Promises;
 using System;
 using System.Collections.Generic;

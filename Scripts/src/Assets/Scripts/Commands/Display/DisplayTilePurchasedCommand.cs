@@ -1,6 +1,5 @@
 using System;
 using Promises;
-using garvoVo.Logic.IXS.Model;
 
 namespace Assets.Scripts.Commands.Display
 {
